@@ -1,0 +1,17 @@
+using Rhino.Geometry;
+
+namespace Aurora.Behaviours
+{
+    public class BehaviourEngine
+    {
+        /// <summary>
+        /// Not read anywhere in this class.
+        /// </summary>
+        float[] activePoints;
+
+        public BehaviourEngine()
+        {
+
+        }
+    }
+}

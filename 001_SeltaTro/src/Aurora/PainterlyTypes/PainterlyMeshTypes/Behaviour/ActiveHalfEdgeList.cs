@@ -1,0 +1,21 @@
+using ILGPU;
+using ILGPU.Runtime;
+using ILGPU.Algorithms;
+using Rhino;
+using Rhino.Geometry;
+using Plankton;
+using PainterlyExpansion.PainterlyTypes;
+
+namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Behaviour
+{
+    /// <summary>
+    /// Has no fields or members yet.
+    /// </summary>
+    public class ActiveHalfEdgeList
+    {
+        public ActiveHalfEdgeList()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <inheritdoc cref="System.Runtime.CompilerServices.CompilerGeneratedAttribute" />
+    internal sealed class EmbeddedAttribute : global::System.Attribute
+    {
+    }
+}

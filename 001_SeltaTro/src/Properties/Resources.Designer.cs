@@ -1,0 +1,4 @@
+namespace Properties {
+    internal class Resources : Aurora.Properties.Resources {
+    }
+}

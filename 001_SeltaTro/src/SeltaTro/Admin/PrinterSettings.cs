@@ -1,0 +1,172 @@
+using System;
+using System.Windows.Forms;
+using System.Data;
+
+using SeltaTro.Forms;
+using SeltaTro.Controls;
+using SeltaTro.Template.Forms;
+using SeltaTro.Utility;
+using SeltaTro.Serial;
+
+namespace SeltaTro.Admin
+{
+	/// <summary>
+	/// Printer model and port panel. Values are loaded when the panel is shown and written back on
+	/// save under the "Printer" section.
+	/// </summary>
+	public class PrinterSettings : AdminPanel
+	{
+		String[] Models;
+
+		private System.ComponentModel.IContainer components;
+		private Label3D label3D1;
+		private Button btnModel;
+		private PortSettings portSettings1;
+
+		public PrinterSettings()
+		{
+			InitializeComponent();
+		}
+
+		// Use in-built gallery
+		//
+		int PickIt(String Caption, String[] Options)
+		{
+			using (DataTable dt = new DataTable("Options"))
+			{
+				dt.Columns.Add("Caption", typeof(String));
+				dt.Columns.Add("Value", typeof(int));
+
+				int i = 0;
+
+				foreach (String s in Options)
+					dt.Rows.Add(s, i++);
+
+				Object o = frmDialog.Instance.ShowGallery(dt, Caption, "Caption", "Value");
+				// Returns -1 when nothing is chosen, unlike the PortSettings version, which keeps
+				// the current index.
+				return (o == null ? -1 : (int)o);
+			}
+		}
+
+		// Event Handlers
+		//
+		void PrinterSettings_OnShown()
+		{
+			try
+			{
+				// btnModel_Click indexes this array, so it must be filled before the picker is
+				// used.
+				Models = Printer.GetDriverNames();
+
+				btnModel.Text = LocalSettings.ReadString("Printer", "Model", "VKP80II");
+
+				// These ints are PortSettings array indexes (Baud 8 is "57600", Bits 0 is "8"). An
+				// out-of-range stored value throws and skips the assignments after it.
+				portSettings1.Mode			= LocalSettings.ReadInt("Printer", "Mode",			0);
+				portSettings1.Port			= LocalSettings.ReadInt("Printer", "Port",			2);
+				portSettings1.Baud			= LocalSettings.ReadInt("Printer", "Baud",			8);
+				portSettings1.Parity		= LocalSettings.ReadInt("Printer", "Parity",		0);
+				portSettings1.DataBits		= LocalSettings.ReadInt("Printer", "Bits",			0);
+				portSettings1.Host			= LocalSettings.ReadString("Printer", "Host", String.Empty);
+			}
+			catch (Exception x) { ErrorDialog.ShowException(x); }
+		}
+
+		void PrinterSettings_OnSave()
+		{
+			try
+			{
+				// Keys mirror PrinterSettings_OnShown, and data bits use "Bits". The model caption
+				// is saved as it stands.
+				LocalSettings.WriteString("Printer", "Model",				btnModel.Text);
+				LocalSettings.WriteInt("Printer", "Mode",	portSettings1.Mode);
+				LocalSettings.WriteInt("Printer", "Port",	portSettings1.Port);
+				LocalSettings.WriteInt("Printer", "Baud",	portSettings1.Baud);
+				LocalSettings.WriteInt("Printer", "Parity",	portSettings1.Parity);
+				LocalSettings.WriteInt("Printer", "Bits",	portSettings1.DataBits);
+				LocalSettings.WriteString("Printer", "Host",			portSettings1.Host);
+			}
+			catch (Exception x) { ErrorDialog.ShowException(x); }
+		}
+
+		// Event Handlers
+		//
+		private void btnModel_Click(object sender, EventArgs e)
+		{
+			int n = PickIt("Printer Model", Models);
+			if (n >= 0)
+				btnModel.Text = Models[n];
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+				components.Dispose();
+			base.Dispose(disposing);
+		}
+
+		private void InitializeComponent()
+		{
+			this.label3D1 = new Label3D();
+			this.btnModel = new Button();
+			this.portSettings1 = new PortSettings();
+			this.SuspendLayout();
+			//
+			// label3D1
+			//
+			this.label3D1.BackColor = System.Drawing.Color.Transparent;
+			this.label3D1.BorderColor = System.Drawing.Color.Black;
+			this.label3D1.BorderWidth = 0;
+			this.label3D1.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.label3D1.ForeColor = System.Drawing.Color.Black;
+			this.label3D1.HighlightColor = System.Drawing.Color.White;
+			this.label3D1.Location = new System.Drawing.Point(3, 3);
+			this.label3D1.Name = "label3D1";
+			this.label3D1.Offset = 2;
+			this.label3D1.Rotation = 0;
+			this.label3D1.ShadowColor = System.Drawing.Color.DarkGray;
+			this.label3D1.Size = new System.Drawing.Size(67, 30);
+			this.label3D1.TabIndex = 20;
+			this.label3D1.Text = "Model";
+			this.label3D1.TextPosition = TextAlignment.CenterLeft;
+			this.label3D1.TextStyle = TextStyle.Flat;
+			//
+			// btnModel
+			//
+			this.btnModel.BackColor = System.Drawing.Color.Silver;
+			this.btnModel.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.btnModel.Location = new System.Drawing.Point(3, 39);
+			this.btnModel.Name = "btnModel";
+			this.btnModel.Size = new System.Drawing.Size(183, 42);
+			this.btnModel.TabIndex = 19;
+			this.btnModel.Click += new System.EventHandler(this.btnModel_Click);
+			//
+			// portSettings1
+			//
+			this.portSettings1.BackColor = System.Drawing.Color.Gainsboro;
+			this.portSettings1.Baud = 0;
+			this.portSettings1.DataBits = 0;
+			this.portSettings1.Host = "";
+			this.portSettings1.Location = new System.Drawing.Point(0, 87);
+			this.portSettings1.Mode = 0;
+			this.portSettings1.Name = "portSettings1";
+			this.portSettings1.Parity = 0;
+			this.portSettings1.Port = 0;
+			this.portSettings1.Size = new System.Drawing.Size(394, 175);
+			this.portSettings1.TabIndex = 21;
+			//
+			// PrinterSettings
+			//
+			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+			this.AutoScaleMode = AutoScaleMode.Dpi;
+			this.Controls.Add(this.portSettings1);
+			this.Controls.Add(this.label3D1);
+			this.Controls.Add(this.btnModel);
+			this.Name = "PrinterSettings";
+			this.OnShown += new PopupPanel.AdminEventHandler(this.PrinterSettings_OnShown);
+			this.OnSave += new PopupPanel.AdminEventHandler(this.PrinterSettings_OnSave);
+			this.ResumeLayout(false);
+		}
+	}
+}

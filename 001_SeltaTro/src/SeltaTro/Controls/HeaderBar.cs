@@ -1,0 +1,166 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace SeltaTro.Controls
+{
+    public class HeaderBar : Control
+    {
+        public enum TextAlignment
+        {
+            TopLeft,
+            TopCenter,
+            TopRight,
+            LeftCenter,
+            Center,
+            RightCenter,
+            BottomLeft,
+            BottomCenter,
+            BottomRight
+        }
+
+        private System.ComponentModel.IContainer components;
+
+        Color _EndColor = Color.DarkBlue;
+        Color _StartColor = Color.RoyalBlue;
+
+        public HeaderBar()
+        {
+            InitializeComponent();
+        }
+
+        public Color EndColor
+        {
+            get { return _EndColor; }
+            set
+            {
+                _EndColor = value;
+                Invalidate();
+            }
+        }
+
+        public TextAlignment Alignment { get; set; }
+
+        public Color StartColor
+        {
+            get { return _StartColor; }
+            set
+            {
+                _StartColor = value;
+                Invalidate();
+            }
+        }
+
+        #region Paint
+
+        /// <summary>
+        /// With no parent a Transparent BackColor clears to Transparent; otherwise the parent color
+        /// is used so the header blends in.
+        /// </summary>
+        protected override void OnPaint(PaintEventArgs pe)
+        {
+            if (BackColor == Color.Transparent && Parent != null)
+            {
+                // Use Parent if Transparent and Has a Parent
+                pe.Graphics.Clear(Parent.BackColor);
+            }
+            else
+            {
+                // Use Transparent or Parent
+                pe.Graphics.Clear(BackColor);
+            }
+
+            // Text is placed with a fixed 4-pixel margin from the edges it aligns to; the default
+            // case, Center, centres in both directions.
+            SizeF size = pe.Graphics.MeasureString(Text, Font);
+
+            float x;
+            float y;
+
+            switch (Alignment)
+            {
+                case TextAlignment.BottomCenter:
+                    x = ClientRectangle.Width / 2 - size.Width / 2;
+                    y = ClientRectangle.Height - size.Height - 4;
+                    break;
+
+                case TextAlignment.BottomLeft:
+                    x = 4;
+                    y = ClientRectangle.Height - size.Height - 4;
+                    break;
+
+                case TextAlignment.BottomRight:
+                    x = ClientRectangle.Width - size.Width - 4;
+                    y = ClientRectangle.Height - size.Height - 4;
+                    break;
+
+                case TextAlignment.LeftCenter:
+                    x = 4;
+                    y = ClientRectangle.Height / 2 - size.Height / 2;
+                    break;
+
+                case TextAlignment.RightCenter:
+                    x = ClientRectangle.Width - size.Width - 4;
+                    y = ClientRectangle.Height / 2 - size.Height / 2;
+                    break;
+
+                case TextAlignment.TopCenter:
+                    x = ClientRectangle.Width / 2 - size.Width / 2;
+                    y = 4;
+                    break;
+
+                case TextAlignment.TopLeft:
+                    x = 4;
+                    y = 4;
+                    break;
+
+                case TextAlignment.TopRight:
+                    x = ClientRectangle.Width - size.Width - 4;
+                    y = 4;
+                    break;
+
+                default:
+                    x = ClientRectangle.Width / 2 - size.Width / 2;
+                    y = ClientRectangle.Height / 2 - size.Height / 2;
+                    break;
+            }
+
+            // The text is drawn once at the computed point, after the background clear, so it is
+            // never covered by it.
+            pe.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), x, y);
+
+            base.OnPaint(pe);
+        }
+
+        #endregion Paint
+
+        #region Dispose
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                if (components != null)
+                {
+                    components.Dispose();
+                }
+            }
+            base.Dispose(disposing);
+        }
+
+        #endregion Dispose
+
+        #region Designer generated code
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+        }
+
+        #endregion Designer generated code
+    }
+
+    public class HeaderItem
+    {
+        public string Caption { get; set; }
+    }
+}

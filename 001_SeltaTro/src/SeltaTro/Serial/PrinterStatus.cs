@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+
+namespace SeltaTro.Serial
+{
+    public class PrinterStatus : Form
+    {
+        #region Designer Code
+
+        private System.ComponentModel.IContainer components;
+        private System.Windows.Forms.Panel panel3D1;
+        private Controls.Label3D label3D1;
+        private Controls.ImageBox imageBox1;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+        #region Windows Form Designer generated code
+
+        private void InitializeComponent()
+        {
+            var resources = new System.ComponentModel.ComponentResourceManager(typeof(PrinterStatus));
+            this.panel3D1 = new System.Windows.Forms.Panel();
+            this.imageBox1 = new SeltaTro.Controls.ImageBox();
+            this.label3D1 = new SeltaTro.Controls.Label3D();
+            this.panel3D1.SuspendLayout();
+            this.SuspendLayout();
+            //
+            // panel3D1
+            //
+            this.panel3D1.BackColor = System.Drawing.Color.Azure;
+            this.panel3D1.Controls.Add(this.label3D1);
+            this.panel3D1.Controls.Add(this.imageBox1);
+            this.panel3D1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.panel3D1.Location = new System.Drawing.Point(0, 0);
+            this.panel3D1.Name = "panel3D1";
+            this.panel3D1.Size = new System.Drawing.Size(400, 300);
+            //
+            // imageBox1
+            //
+            this.imageBox1.BackColor = System.Drawing.Color.Azure;
+            this.imageBox1.BorderColor = System.Drawing.Color.Black;
+            this.imageBox1.Image = (System.Drawing.Image)resources.GetObject("imageBox1.Image");
+            this.imageBox1.ImageName = null;
+            this.imageBox1.Location = new System.Drawing.Point(17, 15);
+            this.imageBox1.Name = "imageBox1";
+            this.imageBox1.Size = new System.Drawing.Size(366, 220);
+            this.imageBox1.StretchMode = SeltaTro.Controls.ImageBox.ImageMode.Stretch;
+            this.imageBox1.TabIndex = 0;
+            this.imageBox1.Text = "imageBox1";
+            //
+            // label3D1
+            //
+            this.label3D1.BackColor = System.Drawing.Color.Azure;
+            this.label3D1.BorderColor = System.Drawing.Color.Black;
+            this.label3D1.BorderWidth = 0;
+            this.label3D1.Font = new System.Drawing.Font("Arial", 20F, System.Drawing.FontStyle.Bold);
+            this.label3D1.ForeColor = System.Drawing.Color.Black;
+            this.label3D1.HighlightColor = System.Drawing.Color.White;
+            this.label3D1.Location = new System.Drawing.Point(17, 241);
+            this.label3D1.Name = "label3D1";
+            this.label3D1.Offset = 1;
+            this.label3D1.Rotation = 0;
+            this.label3D1.ShadowColor = System.Drawing.Color.DimGray;
+            this.label3D1.Size = new System.Drawing.Size(366, 56);
+            this.label3D1.TabIndex = 1;
+            this.label3D1.Text = "Printing...";
+            this.label3D1.TextPosition = TextAlignment.Center;
+            this.label3D1.TextStyle = TextStyle.Shadow;
+            //
+            // PrinterStatus
+            //
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.AutoScroll = true;
+            this.ClientSize = new System.Drawing.Size(400, 300);
+            this.ControlBox = false;
+            this.Controls.Add(this.panel3D1);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+            this.Name = "PrinterStatus";
+            this.Text = "PrinterStatus";
+            this.TopMost = true;
+            this.panel3D1.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+
+        #endregion
+
+        #endregion
+
+        public PrinterStatus()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Centres the form on the full primary screen bounds, taskbar included; e.g. 1920x1080
+        /// with a 400x300 form gives Left 760, Top 390.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+
+            //Screen Resolution
+            var iScreenWidth = Screen.PrimaryScreen.Bounds.Width / 2;
+            var iScreenHeight = Screen.PrimaryScreen.Bounds.Height / 2;
+
+            //Form Center
+            Left = iScreenWidth - (Width / 2);
+            Top = iScreenHeight - (Height / 2);
+        }
+
+        #region Caption
+        public string Caption
+        {
+            get => label3D1.Text;
+            set => SetCaption(value);
+        }
+
+        private delegate void CaptionCallback(string value);
+
+        private void SetCaption(string value)
+        {
+            if (label3D1.InvokeRequired)
+            {
+                CaptionCallback cb = SetCaption;
+                // Invoke blocks until the UI thread has run SetCaption again, so the trace line
+                // and text change happen once, on the UI thread, before the caller continues.
+                label3D1.Invoke(cb, new object[] { value });
+                return;
+            }
+
+            Trace.WriteLine("Status: " + value);
+            label3D1.Text = value;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,416 @@
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Data;
+
+using SeltaTro.Template.Forms;
+using SeltaTro.Template.Application;
+
+namespace SeltaTro.Template.Admin
+{
+	/// <summary>
+	/// Popup panel for one table's name, display field and the sequences run on add, edit and
+	/// delete. A sequence value of Guid.Empty means none is set.
+	/// </summary>
+	public class TableEditor : SeltaTro.Controls.PopupPanel 
+	{
+		private System.ComponentModel.Container components = null;
+
+		private SeltaTro.Controls.ImageBox imageBox1;
+		private SeltaTro.Controls.Label3D label3D3;
+		private System.Windows.Forms.Button button3;
+		private SeltaTro.Controls.Label3D label3D1;
+		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.CheckBox checkBox1;
+		private System.Windows.Forms.Panel panel1;
+		private SeltaTro.Controls.ImageBox imageBox4;
+		private SeltaTro.Controls.ImageBox imageBox2;
+		private SeltaTro.Controls.ImageBox imageBox3;
+		private SeltaTro.Controls.Label3D label3D2;
+		private SeltaTro.Controls.ImageBox imageBox5;
+
+		/// <summary>
+		/// The name, display field and this flag live in the controls themselves, so setting them
+		/// also updates what is shown.
+		/// </summary>
+		public bool AddCustoms { 
+			get { return this.checkBox1.Checked; } 
+			set { this.checkBox1.Checked = value; }
+		}
+
+		public Guid	 AddSequence { get; set; }
+		public Guid DeleteSequence { get; set; }
+		
+		public string DisplayField { 
+			get { return this.button1.Text; } 
+			set { this.button1.Text = value; } 
+		}
+
+		public Guid EditSequence { get; set; }
+
+		public Guid TableId { get; set; }
+
+		public string TableName { 
+			get { return this.button3.Text; } 
+			set { 
+				this.button3.Text = value; 
+				// The panel caption tracks the table name.
+				Caption = value;
+			} 
+		}
+
+		#region TableEditor
+		public TableEditor() 
+		{
+			InitializeComponent();
+		}
+		#endregion
+
+		#region imageBox1_Click
+		private void imageBox1_Click(object sender, System.EventArgs e) {
+			try {
+				using(ColumnManager dlg = new ColumnManager()) {
+					dlg.TableId = this.TableId;
+					dlg.Caption = TableName;
+					SeltaTro.Forms.PopupDlg.ShowPanel(dlg);
+				}
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region button3_Click
+		private void button3_Click(object sender, System.EventArgs e) {
+			try {
+				string name = TableName;
+
+				// The name is applied only when the dialog returns OK.
+				if (frmDialog.Instance.GetStringValue("Table Name", ref name) == DialogResult.OK)
+					this.TableName = name;
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region pictureBox4_Click
+		private void pictureBox4_Click(object sender, System.EventArgs e) {
+			try {
+				// Finds the current sequence's name so the chooser can start on it. If the id is
+				// unset or not found, it starts with an empty name.
+				DataRow row = ZendaliaApplication.Session.FindRecord("Sequences", "Oid", this.EditSequence);
+
+				string name = string.Empty;
+
+				if (row != null && !row.IsNull("Name"))
+					name = row["Name"].ToString();
+
+				row = SequenceManager.ChooseSequence(name);
+
+				// A null result means nothing was chosen, and the current value is kept.
+				if (row != null)
+					this.EditSequence = (Guid) row["Oid"];
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region pictureBox2_Click
+		private void pictureBox2_Click(object sender, System.EventArgs e) {
+			try {
+				DataRow row = ZendaliaApplication.Session.FindRecord("Sequences", "Oid", this.DeleteSequence);
+
+				string name = string.Empty;
+
+				if (row != null && !row.IsNull("Name"))
+					name = row["Name"].ToString();
+
+				row = SequenceManager.ChooseSequence(name);
+
+				if (row != null)
+					this.DeleteSequence = (Guid) row["Oid"];
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region pictureBox1_Click
+		/// <summary>
+		/// This handler is wired to imageBox3 and sets the add sequence. imageBox2 sets the delete
+		/// sequence and imageBox4 sets the edit sequence.
+		/// </summary>
+		private void pictureBox1_Click(object sender, System.EventArgs e) {
+			try {
+				DataRow row = ZendaliaApplication.Session.FindRecord("Sequences", "Oid", this.AddSequence);
+
+				string name = string.Empty;
+
+				if (row != null && !row.IsNull("Name"))
+					name = row["Name"].ToString();
+
+				row = SequenceManager.ChooseSequence(name);
+
+				if (row != null)
+					this.AddSequence = (Guid) row["Oid"];
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region button1_Click
+		private void button1_Click(object sender, System.EventArgs e) {
+			try {
+				string column = ColumnManager.ChooseColumn(TableId, DisplayField);
+
+				// A null or empty column keeps the current display field.
+				if (!string.IsNullOrEmpty(column))
+					DisplayField = column;
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region imageBox5_Click
+		private void imageBox5_Click(object sender, System.EventArgs e) {
+			try {
+				// All three sequences are cleared together, and only on "Yes".
+				if (frmDialog.Instance.ShowMessage("Please Confirm", "Clear macros?", new string[] {"Yes", "No"}) == "Yes") {
+					this.AddSequence	= Guid.Empty;
+					this.DeleteSequence = Guid.Empty;
+					this.EditSequence	= Guid.Empty;
+				}
+			}
+			catch(Exception exc) {
+				SeltaTro.Forms.ErrorDialog.ShowException(exc);
+			}
+		}
+		#endregion
+		#region Dispose
+		protected override void Dispose(bool disposing) 
+		{
+			if (disposing) {
+				if (components != null) {
+					components.Dispose();
+				}
+			}
+			base.Dispose(disposing);
+		}
+		#endregion
+
+		#region Component Designer generated code
+		private void InitializeComponent() 
+		{
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TableEditor));
+			this.label3D3 = new SeltaTro.Controls.Label3D();
+			this.button3 = new System.Windows.Forms.Button();
+			this.imageBox1 = new SeltaTro.Controls.ImageBox();
+			this.label3D1 = new SeltaTro.Controls.Label3D();
+			this.button1 = new System.Windows.Forms.Button();
+			this.checkBox1 = new System.Windows.Forms.CheckBox();
+			this.panel1 = new System.Windows.Forms.Panel();
+			this.imageBox4 = new SeltaTro.Controls.ImageBox();
+			this.imageBox2 = new SeltaTro.Controls.ImageBox();
+			this.imageBox3 = new SeltaTro.Controls.ImageBox();
+			this.label3D2 = new SeltaTro.Controls.Label3D();
+			this.imageBox5 = new SeltaTro.Controls.ImageBox();
+			this.panel1.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// label3D3
+			// 
+			this.label3D3.BackColor = System.Drawing.Color.Transparent;
+			this.label3D3.BorderColor = System.Drawing.Color.Black;
+			this.label3D3.BorderWidth = 0;
+			this.label3D3.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.label3D3.ForeColor = System.Drawing.Color.Black;
+			this.label3D3.HighlightColor = System.Drawing.Color.White;
+			this.label3D3.Location = new System.Drawing.Point(3, 3);
+			this.label3D3.Name = "label3D3";
+			this.label3D3.Offset = 2;
+			this.label3D3.Rotation = 0;
+			this.label3D3.ShadowColor = System.Drawing.Color.DarkGray;
+			this.label3D3.Size = new System.Drawing.Size(101, 30);
+			this.label3D3.TabIndex = 15;
+			this.label3D3.Text = "Name";
+			this.label3D3.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
+			this.label3D3.TextStyle = SeltaTro.Controls.TextStyle.Flat;
+			// 
+			// button3
+			// 
+			this.button3.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right)));
+			this.button3.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.button3.Location = new System.Drawing.Point(3, 37);
+			this.button3.Name = "button3";
+			this.button3.Size = new System.Drawing.Size(366, 42);
+			this.button3.TabIndex = 14;
+			this.button3.Click += new System.EventHandler(this.button3_Click);
+			// 
+			// imageBox1
+			// 
+			this.imageBox1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.imageBox1.BackColor = System.Drawing.Color.Transparent;
+			this.imageBox1.BorderColor = System.Drawing.Color.Black;
+			this.imageBox1.Image = ((System.Drawing.Image)(resources.GetObject("imageBox1.Image")));
+			this.imageBox1.ImageName = null;
+			this.imageBox1.Location = new System.Drawing.Point(387, 15);
+			this.imageBox1.Name = "imageBox1";
+			this.imageBox1.Size = new System.Drawing.Size(76, 64);
+			this.imageBox1.StretchMode = SeltaTro.Controls.ImageBox.ImageMode.Center;
+			this.imageBox1.TabIndex = 16;
+			this.imageBox1.Text = "imageBox1";
+			this.imageBox1.Click += new System.EventHandler(this.imageBox1_Click);
+			// 
+			// label3D1
+			// 
+			this.label3D1.BackColor = System.Drawing.Color.Transparent;
+			this.label3D1.BorderColor = System.Drawing.Color.Black;
+			this.label3D1.BorderWidth = 0;
+			this.label3D1.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.label3D1.ForeColor = System.Drawing.Color.Black;
+			this.label3D1.HighlightColor = System.Drawing.Color.White;
+			this.label3D1.Location = new System.Drawing.Point(3, 85);
+			this.label3D1.Name = "label3D1";
+			this.label3D1.Offset = 2;
+			this.label3D1.Rotation = 0;
+			this.label3D1.ShadowColor = System.Drawing.Color.DarkGray;
+			this.label3D1.Size = new System.Drawing.Size(177, 30);
+			this.label3D1.TabIndex = 18;
+			this.label3D1.Text = "Display Field";
+			this.label3D1.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
+			this.label3D1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
+			// 
+			// button1
+			// 
+			this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
+				| System.Windows.Forms.AnchorStyles.Right)));
+			this.button1.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.button1.Location = new System.Drawing.Point(3, 119);
+			this.button1.Name = "button1";
+			this.button1.Size = new System.Drawing.Size(460, 42);
+			this.button1.TabIndex = 17;
+			this.button1.Click += new System.EventHandler(this.button1_Click);
+			// 
+			// checkBox1
+			// 
+			this.checkBox1.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.checkBox1.Location = new System.Drawing.Point(258, 177);
+			this.checkBox1.Name = "checkBox1";
+			this.checkBox1.Size = new System.Drawing.Size(179, 20);
+			this.checkBox1.TabIndex = 21;
+			this.checkBox1.Text = "Add Custom Fields";
+			this.checkBox1.Visible = false;
+			// 
+			// panel1
+			// 
+			this.panel1.BackColor = System.Drawing.Color.White;
+			this.panel1.Controls.Add(this.imageBox5);
+			this.panel1.Controls.Add(this.imageBox4);
+			this.panel1.Controls.Add(this.imageBox2);
+			this.panel1.Controls.Add(this.imageBox3);
+			this.panel1.Location = new System.Drawing.Point(3, 203);
+			this.panel1.Name = "panel1";
+			this.panel1.Size = new System.Drawing.Size(330, 71);
+			// 
+			// imageBox4
+			// 
+			this.imageBox4.BackColor = System.Drawing.Color.Transparent;
+			this.imageBox4.BorderColor = System.Drawing.Color.Black;
+			this.imageBox4.Image = ((System.Drawing.Image)(resources.GetObject("imageBox4.Image")));
+			this.imageBox4.ImageName = null;
+			this.imageBox4.Location = new System.Drawing.Point(167, 3);
+			this.imageBox4.Name = "imageBox4";
+			this.imageBox4.Size = new System.Drawing.Size(64, 64);
+			this.imageBox4.StretchMode = SeltaTro.Controls.ImageBox.ImageMode.Stretch;
+			this.imageBox4.TabIndex = 25;
+			this.imageBox4.Text = "imageBox4";
+			this.imageBox4.Click += new System.EventHandler(this.pictureBox4_Click);
+			// 
+			// imageBox2
+			// 
+			this.imageBox2.BackColor = System.Drawing.Color.Transparent;
+			this.imageBox2.BorderColor = System.Drawing.Color.Black;
+			this.imageBox2.Image = ((System.Drawing.Image)(resources.GetObject("imageBox2.Image")));
+			this.imageBox2.ImageName = null;
+			this.imageBox2.Location = new System.Drawing.Point(85, 3);
+			this.imageBox2.Name = "imageBox2";
+			this.imageBox2.Size = new System.Drawing.Size(64, 64);
+			this.imageBox2.StretchMode = SeltaTro.Controls.ImageBox.ImageMode.Stretch;
+			this.imageBox2.TabIndex = 24;
+			this.imageBox2.Text = "imageBox2";
+			this.imageBox2.Click += new System.EventHandler(this.pictureBox2_Click);
+			// 
+			// imageBox3
+			// 
+			this.imageBox3.BackColor = System.Drawing.Color.Transparent;
+			this.imageBox3.BorderColor = System.Drawing.Color.Black;
+			this.imageBox3.Image = ((System.Drawing.Image)(resources.GetObject("imageBox3.Image")));
+			this.imageBox3.ImageName = null;
+			this.imageBox3.Location = new System.Drawing.Point(3, 3);
+			this.imageBox3.Name = "imageBox3";
+			this.imageBox3.Size = new System.Drawing.Size(64, 64);
+			this.imageBox3.StretchMode = SeltaTro.Controls.ImageBox.ImageMode.Stretch;
+			this.imageBox3.TabIndex = 23;
+			this.imageBox3.Text = "imageBox3";
+			this.imageBox3.Click += new System.EventHandler(this.pictureBox1_Click);
+			// 
+			// label3D2
+			// 
+			this.label3D2.BackColor = System.Drawing.Color.Transparent;
+			this.label3D2.BorderColor = System.Drawing.Color.Black;
+			this.label3D2.BorderWidth = 0;
+			this.label3D2.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold);
+			this.label3D2.ForeColor = System.Drawing.Color.Black;
+			this.label3D2.HighlightColor = System.Drawing.Color.White;
+			this.label3D2.Location = new System.Drawing.Point(3, 167);
+			this.label3D2.Name = "label3D2";
+			this.label3D2.Offset = 2;
+			this.label3D2.Rotation = 0;
+			this.label3D2.ShadowColor = System.Drawing.Color.DarkGray;
+			this.label3D2.Size = new System.Drawing.Size(177, 30);
+			this.label3D2.TabIndex = 26;
+			this.label3D2.Text = "Editor Sequences";
+			this.label3D2.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
+			this.label3D2.TextStyle = SeltaTro.Controls.TextStyle.Flat;
+			// 
+			// imageBox5
+			// 
+			this.imageBox5.BackColor = System.Drawing.Color.Transparent;
+			this.imageBox5.BorderColor = System.Drawing.Color.Black;
+			this.imageBox5.Image = ((System.Drawing.Image)(resources.GetObject("imageBox5.Image")));
+			this.imageBox5.ImageName = null;
+			this.imageBox5.Location = new System.Drawing.Point(255, 4);
+			this.imageBox5.Name = "imageBox5";
+			this.imageBox5.Size = new System.Drawing.Size(64, 64);
+			this.imageBox5.StretchMode = SeltaTro.Controls.ImageBox.ImageMode.Stretch;
+			this.imageBox5.TabIndex = 26;
+			this.imageBox5.Text = "imageBox5";
+			this.imageBox5.Click += new System.EventHandler(this.imageBox5_Click);
+			// 
+			// TableEditor
+			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+			this.Controls.Add(this.label3D2);
+			this.Controls.Add(this.panel1);
+			this.Controls.Add(this.checkBox1);
+			this.Controls.Add(this.label3D1);
+			this.Controls.Add(this.button1);
+			this.Controls.Add(this.imageBox1);
+			this.Controls.Add(this.label3D3);
+			this.Controls.Add(this.button3);
+			this.Name = "TableEditor";
+			this.Size = new System.Drawing.Size(467, 288);
+			this.panel1.ResumeLayout(false);
+			this.ResumeLayout(false);
+
+		}
+		#endregion
+	}
+}

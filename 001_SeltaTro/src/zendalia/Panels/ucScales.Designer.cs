@@ -1,0 +1,341 @@
+namespace zendalia.Panels
+{
+    partial class ucScales
+    {
+        /// <summary> 
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.panel1 = new System.Windows.Forms.Panel();
+            this.panel2 = new System.Windows.Forms.Panel();
+            this.panel6 = new System.Windows.Forms.Panel();
+            this.scale4 = new SeltaTro.Scales.ScaleControl();
+            this.label3D4 = new SeltaTro.Controls.Label3D();
+            this.panel5 = new System.Windows.Forms.Panel();
+            this.scale3 = new SeltaTro.Scales.ScaleControl();
+            this.label3D3 = new SeltaTro.Controls.Label3D();
+            this.panel4 = new System.Windows.Forms.Panel();
+            this.scale2 = new SeltaTro.Scales.ScaleControl();
+            this.label3D2 = new SeltaTro.Controls.Label3D();
+            this.panel3 = new System.Windows.Forms.Panel();
+            this.scale1 = new SeltaTro.Scales.ScaleControl();
+            this.label3D1 = new SeltaTro.Controls.Label3D();
+            this.logoButton1 = new SeltaTro.Controls.LogoButton();
+            this.btnStart = new System.Windows.Forms.Button();
+            this.panel1.SuspendLayout();
+            this.panel2.SuspendLayout();
+            this.panel6.SuspendLayout();
+            this.panel5.SuspendLayout();
+            this.panel4.SuspendLayout();
+            this.panel3.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // panel1
+            // 
+            this.panel1.Controls.Add(this.btnStart);
+            this.panel1.Controls.Add(this.logoButton1);
+            this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.panel1.Location = new System.Drawing.Point(0, 491);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new System.Drawing.Size(979, 52);
+            // 
+            // panel2
+            // 
+            this.panel2.Controls.Add(this.panel6);
+            this.panel2.Controls.Add(this.panel5);
+            this.panel2.Controls.Add(this.panel4);
+            this.panel2.Controls.Add(this.panel3);
+            this.panel2.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.panel2.Location = new System.Drawing.Point(0, 0);
+            this.panel2.Name = "panel2";
+            this.panel2.Size = new System.Drawing.Size(979, 491);
+            this.panel2.Resize += new System.EventHandler(this.panel2_Resize);
+            // 
+            // panel6
+            // 
+            this.panel6.Controls.Add(this.scale4);
+            this.panel6.Controls.Add(this.label3D4);
+            this.panel6.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.panel6.Location = new System.Drawing.Point(0, 342);
+            this.panel6.Name = "panel6";
+            this.panel6.Size = new System.Drawing.Size(979, 149);
+            // 
+            // scale4
+            // 
+            this.scale4.AutoChangeLight = true;
+            this.scale4.AveragePieceWeight = 0D;
+            this.scale4.CanPressLight = true;
+            this.scale4.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.scale4.LightState = SeltaTro.Controls.TrafficLight.LightState.Off;
+            this.scale4.Location = new System.Drawing.Point(75, 0);
+            this.scale4.Name = "scale4";
+            this.scale4.ScaleName = "A";
+            this.scale4.ShowNTEP = false;
+            this.scale4.ShowScaleSelect = false;
+            this.scale4.ShowTareButton = true;
+            this.scale4.ShowTrafficLight = true;
+            this.scale4.ShowUnitsSelect = false;
+            this.scale4.ShowZeroButton = true;
+            this.scale4.Size = new System.Drawing.Size(904, 149);
+            this.scale4.TabIndex = 3;
+            this.scale4.Tare = 0D;
+            this.scale4.TarePassword = null;
+            this.scale4.ZeroPassword = null;
+            // 
+            // label3D4
+            // 
+            this.label3D4.BackColor = System.Drawing.Color.White;
+            this.label3D4.BorderColor = System.Drawing.Color.Black;
+            this.label3D4.BorderWidth = 0;
+            this.label3D4.Dock = System.Windows.Forms.DockStyle.Left;
+            this.label3D4.ForeColor = System.Drawing.Color.Black;
+            this.label3D4.HighlightColor = System.Drawing.Color.White;
+            this.label3D4.Location = new System.Drawing.Point(0, 0);
+            this.label3D4.Name = "label3D4";
+            this.label3D4.Offset = 1;
+            this.label3D4.Rotation = 0;
+            this.label3D4.ShadowColor = System.Drawing.Color.DimGray;
+            this.label3D4.Size = new System.Drawing.Size(75, 149);
+            this.label3D4.TabIndex = 2;
+            this.label3D4.Text = "GROSS WEIGHT";
+            this.label3D4.TextPosition = SeltaTro.TextAlignment.Center;
+            this.label3D4.TextStyle = SeltaTro.TextStyle.Shadow;
+            // 
+            // panel5
+            // 
+            this.panel5.Controls.Add(this.scale3);
+            this.panel5.Controls.Add(this.label3D3);
+            this.panel5.Dock = System.Windows.Forms.DockStyle.Top;
+            this.panel5.Location = new System.Drawing.Point(0, 226);
+            this.panel5.Name = "panel5";
+            this.panel5.Size = new System.Drawing.Size(979, 116);
+            // 
+            // scale3
+            // 
+            this.scale3.AutoChangeLight = true;
+            this.scale3.AveragePieceWeight = 0D;
+            this.scale3.CanPressLight = true;
+            this.scale3.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.scale3.LightState = SeltaTro.Controls.TrafficLight.LightState.Off;
+            this.scale3.Location = new System.Drawing.Point(75, 0);
+            this.scale3.Name = "scale3";
+            this.scale3.ScaleName = "A";
+            this.scale3.ShowNTEP = false;
+            this.scale3.ShowScaleSelect = false;
+            this.scale3.ShowTareButton = true;
+            this.scale3.ShowTrafficLight = true;
+            this.scale3.ShowUnitsSelect = false;
+            this.scale3.ShowZeroButton = true;
+            this.scale3.Size = new System.Drawing.Size(904, 116);
+            this.scale3.TabIndex = 3;
+            this.scale3.Tare = 0D;
+            this.scale3.TarePassword = null;
+            this.scale3.ZeroPassword = null;
+            // 
+            // label3D3
+            // 
+            this.label3D3.BackColor = System.Drawing.Color.White;
+            this.label3D3.BorderColor = System.Drawing.Color.Black;
+            this.label3D3.BorderWidth = 0;
+            this.label3D3.Dock = System.Windows.Forms.DockStyle.Left;
+            this.label3D3.ForeColor = System.Drawing.Color.Black;
+            this.label3D3.HighlightColor = System.Drawing.Color.White;
+            this.label3D3.Location = new System.Drawing.Point(0, 0);
+            this.label3D3.Name = "label3D3";
+            this.label3D3.Offset = 1;
+            this.label3D3.Rotation = 0;
+            this.label3D3.ShadowColor = System.Drawing.Color.DimGray;
+            this.label3D3.Size = new System.Drawing.Size(75, 116);
+            this.label3D3.TabIndex = 2;
+            this.label3D3.Text = "TRAILER AXLE";
+            this.label3D3.TextPosition = SeltaTro.TextAlignment.Center;
+            this.label3D3.TextStyle = SeltaTro.TextStyle.Shadow;
+            // 
+            // panel4
+            // 
+            this.panel4.Controls.Add(this.scale2);
+            this.panel4.Controls.Add(this.label3D2);
+            this.panel4.Dock = System.Windows.Forms.DockStyle.Top;
+            this.panel4.Location = new System.Drawing.Point(0, 107);
+            this.panel4.Name = "panel4";
+            this.panel4.Size = new System.Drawing.Size(979, 119);
+            // 
+            // scale2
+            // 
+            this.scale2.AutoChangeLight = true;
+            this.scale2.AveragePieceWeight = 0D;
+            this.scale2.CanPressLight = true;
+            this.scale2.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.scale2.LightState = SeltaTro.Controls.TrafficLight.LightState.Off;
+            this.scale2.Location = new System.Drawing.Point(75, 0);
+            this.scale2.Name = "scale2";
+            this.scale2.ScaleName = "A";
+            this.scale2.ShowNTEP = false;
+            this.scale2.ShowScaleSelect = false;
+            this.scale2.ShowTareButton = true;
+            this.scale2.ShowTrafficLight = true;
+            this.scale2.ShowUnitsSelect = false;
+            this.scale2.ShowZeroButton = true;
+            this.scale2.Size = new System.Drawing.Size(904, 119);
+            this.scale2.TabIndex = 3;
+            this.scale2.Tare = 0D;
+            this.scale2.TarePassword = null;
+            this.scale2.ZeroPassword = null;
+            // 
+            // label3D2
+            // 
+            this.label3D2.BackColor = System.Drawing.Color.White;
+            this.label3D2.BorderColor = System.Drawing.Color.Black;
+            this.label3D2.BorderWidth = 0;
+            this.label3D2.Dock = System.Windows.Forms.DockStyle.Left;
+            this.label3D2.ForeColor = System.Drawing.Color.Black;
+            this.label3D2.HighlightColor = System.Drawing.Color.White;
+            this.label3D2.Location = new System.Drawing.Point(0, 0);
+            this.label3D2.Name = "label3D2";
+            this.label3D2.Offset = 1;
+            this.label3D2.Rotation = 0;
+            this.label3D2.ShadowColor = System.Drawing.Color.DimGray;
+            this.label3D2.Size = new System.Drawing.Size(75, 119);
+            this.label3D2.TabIndex = 2;
+            this.label3D2.Text = "DRIVE AXLE";
+            this.label3D2.TextPosition = SeltaTro.TextAlignment.Center;
+            this.label3D2.TextStyle = SeltaTro.TextStyle.Shadow;
+            // 
+            // panel3
+            // 
+            this.panel3.Controls.Add(this.scale1);
+            this.panel3.Controls.Add(this.label3D1);
+            this.panel3.Dock = System.Windows.Forms.DockStyle.Top;
+            this.panel3.Location = new System.Drawing.Point(0, 0);
+            this.panel3.Name = "panel3";
+            this.panel3.Size = new System.Drawing.Size(979, 107);
+            // 
+            // scale1
+            // 
+            this.scale1.AutoChangeLight = true;
+            this.scale1.AveragePieceWeight = 0D;
+            this.scale1.CanPressLight = true;
+            this.scale1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.scale1.LightState = SeltaTro.Controls.TrafficLight.LightState.Off;
+            this.scale1.Location = new System.Drawing.Point(75, 0);
+            this.scale1.Name = "scale1";
+            this.scale1.ScaleName = "A";
+            this.scale1.ShowNTEP = false;
+            this.scale1.ShowScaleSelect = false;
+            this.scale1.ShowTareButton = true;
+            this.scale1.ShowTrafficLight = true;
+            this.scale1.ShowUnitsSelect = false;
+            this.scale1.ShowZeroButton = true;
+            this.scale1.Size = new System.Drawing.Size(904, 107);
+            this.scale1.TabIndex = 3;
+            this.scale1.Tare = 0D;
+            this.scale1.TarePassword = null;
+            this.scale1.ZeroPassword = null;
+            // 
+            // label3D1
+            // 
+            this.label3D1.BackColor = System.Drawing.Color.White;
+            this.label3D1.BorderColor = System.Drawing.Color.Black;
+            this.label3D1.BorderWidth = 0;
+            this.label3D1.Dock = System.Windows.Forms.DockStyle.Left;
+            this.label3D1.ForeColor = System.Drawing.Color.Black;
+            this.label3D1.HighlightColor = System.Drawing.Color.White;
+            this.label3D1.Location = new System.Drawing.Point(0, 0);
+            this.label3D1.Name = "label3D1";
+            this.label3D1.Offset = 1;
+            this.label3D1.Rotation = 0;
+            this.label3D1.ShadowColor = System.Drawing.Color.DimGray;
+            this.label3D1.Size = new System.Drawing.Size(75, 107);
+            this.label3D1.TabIndex = 2;
+            this.label3D1.Text = "STEER AXLE";
+            this.label3D1.TextPosition = SeltaTro.TextAlignment.Center;
+            this.label3D1.TextStyle = SeltaTro.TextStyle.Shadow;
+            // 
+            // logoButton1
+            // 
+            this.logoButton1.BackColor = System.Drawing.Color.Transparent;
+            this.logoButton1.Dock = System.Windows.Forms.DockStyle.Right;
+            this.logoButton1.IsPressed = false;
+            this.logoButton1.Location = new System.Drawing.Point(779, 0);
+            this.logoButton1.Name = "logoButton1";
+            this.logoButton1.Size = new System.Drawing.Size(200, 52);
+            this.logoButton1.TabIndex = 1;
+            this.logoButton1.TechPassword = null;
+            this.logoButton1.Text = "logoButton1";
+            this.logoButton1.TimerDuration = 3;
+            this.logoButton1.UserPassword = null;
+            this.logoButton1.BeforePassword += new SeltaTro.Controls.LogoButton.LogoEventHandler(this.logoButton1_BeforePassword);
+            this.logoButton1.AfterPassword += new SeltaTro.Controls.LogoButton.LogoEventHandler(this.logoButton1_AfterPassword);
+            // 
+            // btnStart
+            // 
+            this.btnStart.BackColor = System.Drawing.Color.PaleGreen;
+            this.btnStart.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.btnStart.Font = new System.Drawing.Font("Tahoma", 28F, System.Drawing.FontStyle.Bold);
+            this.btnStart.Location = new System.Drawing.Point(0, 0);
+            this.btnStart.Name = "btnStart";
+            this.btnStart.Size = new System.Drawing.Size(779, 52);
+            this.btnStart.TabIndex = 2;
+            this.btnStart.Text = "START";
+            this.btnStart.Click += new System.EventHandler(this.START_Click);
+            // 
+            // ucScales
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.Controls.Add(this.panel2);
+            this.Controls.Add(this.panel1);
+            this.Name = "ucScales";
+            this.Size = new System.Drawing.Size(979, 543);
+            this.panel1.ResumeLayout(false);
+            this.panel2.ResumeLayout(false);
+            this.panel6.ResumeLayout(false);
+            this.panel5.ResumeLayout(false);
+            this.panel4.ResumeLayout(false);
+            this.panel3.ResumeLayout(false);
+            this.ResumeLayout(false);
+
+        }
+
+        #endregion
+
+        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Panel panel2;
+        private System.Windows.Forms.Panel panel3;
+        private System.Windows.Forms.Panel panel6;
+        private SeltaTro.Scales.ScaleControl scale4;
+        private SeltaTro.Controls.Label3D label3D4;
+        private System.Windows.Forms.Panel panel5;
+        private SeltaTro.Scales.ScaleControl scale3;
+        private SeltaTro.Controls.Label3D label3D3;
+        private System.Windows.Forms.Panel panel4;
+        private SeltaTro.Scales.ScaleControl scale2;
+        private SeltaTro.Controls.Label3D label3D2;
+        private SeltaTro.Scales.ScaleControl scale1;
+        private SeltaTro.Controls.Label3D label3D1;
+        private System.Windows.Forms.Button btnStart;
+        private SeltaTro.Controls.LogoButton logoButton1;
+    }
+}
