@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using SeltaTro.Serialization;
 using RemObjects.SDK.Types;
 
 
