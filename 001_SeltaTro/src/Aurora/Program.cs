@@ -2,12 +2,8 @@ using System;
 using System.Windows.Forms;
 using SeltaTro.Utility;
 using System.IO;
-using SeltaTro.Business;
 using SeltaTro.Garvevo;
 using System.IO.Ports;
-using SeltaTro.Devices;
-using SeltaTro.Serialization;
-using SeltaTro.Enums;
 
 
 

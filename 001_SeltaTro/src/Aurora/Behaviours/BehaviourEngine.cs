@@ -1,5 +1,3 @@
-using Rhino.Geometry;
-
 namespace Aurora.Behaviours
 {
     public class BehaviourEngine

@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using SeltaTro.Data;
-using SeltaTro.Template.Design;
 
 namespace Aurora.Desktop
 {

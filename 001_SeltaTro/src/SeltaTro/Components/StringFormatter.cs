@@ -350,7 +350,7 @@ namespace SeltaTro.Components
             return string.Empty;
         }
 
-        public string FormatText(string Template, Dictionary<string, object> variables)
+        public string FormatText(string Template, Dictionary<string, object> variables = null)
         {
             // Splits on CR only, and the CR itself is dropped. A trailing LF stays inside the next
             // line, so CRLF templates lose their CR; write \r in the template to emit one.

@@ -377,6 +377,10 @@ namespace SeltaTro.Garvevo
         {
             return true;
         }
+        public static bool SendMail(string msgTo, string msgSubject, string msgText)
+        {
+            return SendMail(msgTo, msgSubject, msgText, null);
+        }
         public static void SetOutput(string Output, bool State)
         {
 

@@ -32,7 +32,7 @@ namespace zendalia.Panels
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ucMacroRunner));
-            this.ucMessageBox1 = new zendalia.ucMessageBox();
+            this.ucMessageBox1 = new zendalia.Panels.ucMessageBox();
             this.SuspendLayout();
             // 
             // ucMessageBox1

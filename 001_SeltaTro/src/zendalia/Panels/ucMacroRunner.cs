@@ -1075,7 +1075,7 @@ namespace zendalia.Panels
                     }
 
                     // The numeric keypad accepts only digits and '.'; other keys are dropped.
-                    if (Keyboard.Mode == SeltaTro.Template.Admin.ucKeyboard.KeyboardMode.Numeric)
+                    if (Keyboard.Mode == ucKeyboard.KeyboardMode.Numeric)
                     {
                         if ((key >= '0' && key <= '9') || key == '.')
                         {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing.Drawing2D;
-using Aurora.Models;
 
 namespace zendalia.Panels
 {

@@ -5,11 +5,8 @@ using System.Windows.Forms;
 
 using SeltaTro;
 using SeltaTro.Utility;
-using SeltaTro.Dialogs;
 using SeltaTro.Garvevo;
 using SeltaTro.Controls;
-
-using Aurora.Models;
 
 namespace zendalia.Panels
 {
@@ -138,7 +135,7 @@ namespace zendalia.Panels
                 // the entry must match exactly.
                 if (string.IsNullOrEmpty(password) || password == SeltaTro.Forms.PasswordDialog.GetPassword())
                 {
-                    using (SeltaTro.Template.Admin.ScaleMenu scaleMenu = new SeltaTro.Template.Admin.ScaleMenu())
+                    using (SeltaTro.Controls.Scales.ScaleMenu scaleMenu = new SeltaTro.Controls.Scales.ScaleMenu())
                     {
                         scaleMenu.ScaleName = ScaleName;
 

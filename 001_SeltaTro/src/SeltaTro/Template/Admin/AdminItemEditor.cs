@@ -41,7 +41,7 @@ namespace SeltaTro.Template.Admin
 
             if (!Item.IsNull("Mode"))
             {
-                mode = Convert.ToInt32(mode);
+                mode = Convert.ToInt32(Item["Mode"]);
             }
 
             btnMode.Text = modes[mode];
@@ -137,6 +137,7 @@ namespace SeltaTro.Template.Admin
             {
                 mode = 0;
             }
+            Item["Mode"] = mode;
             RefreshDisplay();
 
         }

@@ -5,7 +5,6 @@ using SeltaTro;
 using SeltaTro.Controls;
 using SeltaTro.Forms;
 using SeltaTro.Template.Forms;
-using SeltaTro.Template.Constants;
 using SeltaTro.Template.Application;
 
 namespace SeltaTro.Template.Admin

@@ -10,9 +10,6 @@ using SeltaTro;
 using SeltaTro.Forms;
 using SeltaTro.Template.Application;
 using SeltaTro.Template.Forms;
-using SeltaTro.Template.Containers;
-using SeltaTro.Template.Editors;
-using SeltaTro.Template.FormFields;
 
 namespace SeltaTro.Template.Admin
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SeltaTro.Garvevo;
 using SeltaTro.Controls;
-using SeltaTro.Template.Admin.Controls;
 using Aurora.Properties;
 using SeltaTro.Template.Forms;
 

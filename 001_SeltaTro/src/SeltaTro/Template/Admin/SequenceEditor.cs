@@ -4,7 +4,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Aurora.Properties;
-using Aurora.Views;
 
 
 namespace SeltaTro.Template.Admin
@@ -221,7 +220,7 @@ namespace SeltaTro.Template.Admin
             this.label3D3.Location = new System.Drawing.Point(3, 3);
             this.label3D3.Name = "label3D3";
             this.label3D3.Offset = 2;
-            this.label3D3.Rotation = 0F;
+            this.label3D3.Rotation = 0;
             this.label3D3.ShadowColor = System.Drawing.Color.DarkGray;
             this.label3D3.Size = new System.Drawing.Size(101, 30);
             this.label3D3.TabIndex = 8;
@@ -251,7 +250,7 @@ namespace SeltaTro.Template.Admin
             this.label3D1.Location = new System.Drawing.Point(3, 85);
             this.label3D1.Name = "label3D1";
             this.label3D1.Offset = 2;
-            this.label3D1.Rotation = 0F;
+            this.label3D1.Rotation = 0;
             this.label3D1.ShadowColor = System.Drawing.Color.DarkGray;
             this.label3D1.Size = new System.Drawing.Size(101, 30);
             this.label3D1.TabIndex = 10;
@@ -281,7 +280,7 @@ namespace SeltaTro.Template.Admin
             this.label3D2.Location = new System.Drawing.Point(3, 167);
             this.label3D2.Name = "label3D2";
             this.label3D2.Offset = 2;
-            this.label3D2.Rotation = 0F;
+            this.label3D2.Rotation = 0;
             this.label3D2.ShadowColor = System.Drawing.Color.DarkGray;
             this.label3D2.Size = new System.Drawing.Size(101, 30);
             this.label3D2.TabIndex = 12;

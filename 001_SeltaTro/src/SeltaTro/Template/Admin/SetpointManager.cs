@@ -4,11 +4,8 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using SeltaTro;
-using SeltaTro.Classes;
 using SeltaTro.Controls;
 using SeltaTro.Forms;
-using SeltaTro.Interfaces;
-using SeltaTro.Template.Controls;
 using SeltaTro.Template.Forms;
 using SeltaTro.Template.Application;
 

@@ -2,7 +2,6 @@ using SeltaTro.Controls;
 using SeltaTro.Forms;
 using SeltaTro.Template.Application;
 using SeltaTro.Template.Forms;
-using SeltaTro.Template.Interfaces;
 using System;
 using System.Data;
 using System.Drawing;
