@@ -132,8 +132,8 @@ namespace SeltaTro.Admin
 			this.label3D1.Size = new System.Drawing.Size(67, 30);
 			this.label3D1.TabIndex = 20;
 			this.label3D1.Text = "Model";
-			this.label3D1.TextPosition = SeltaTro.TextAlignment.CenterLeft;
-			this.label3D1.TextStyle = SeltaTro.TextStyle.Flat;
+			this.label3D1.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
+			this.label3D1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
 			// 
 			// btnModel
 			// 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using SeltaTro.Control_Extensions;
 
 namespace SeltaTro.Controls
 {

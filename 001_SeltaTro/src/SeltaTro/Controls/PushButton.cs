@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using SeltaTro.Control_Extensions;
 
 namespace SeltaTro.Controls
 {

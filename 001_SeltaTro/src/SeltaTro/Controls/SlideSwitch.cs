@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using SeltaTro.Control_Extensions;
 
 namespace SeltaTro.Controls
 {

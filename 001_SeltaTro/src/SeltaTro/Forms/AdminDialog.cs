@@ -237,7 +237,7 @@ namespace SeltaTro.Forms
 				return;
 
 			AdminPageItem adminItem = (AdminPageItem)item.Value;
-			if (adminItem.Action == AdminPageItem.ItemType.Panel)
+			if (adminItem.Action == AdminPageItem.ItemType.ShowPanel)
 				Forms.PopupDlg.ShowPanel(adminItem.PageType);
 			else
 				adminItem.DoCallback();

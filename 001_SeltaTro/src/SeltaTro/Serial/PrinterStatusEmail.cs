@@ -114,7 +114,7 @@ namespace SeltaTro.Serial
             // never get this admin entry.
             if (Environment.OSVersion.Platform == PlatformID.WinCE)
             {
-                AdminDialog.RegisterCallback("E-Mail", "Server", AdminDialog.AdminGroup.Both, null, diade_ExecuteAction);
+                AdminDialog.RegisterCallback("E-Mail", "Server", AdminGroup.Both, null, diade_ExecuteAction);
             }
         }
 
@@ -317,8 +317,8 @@ namespace SeltaTro.Serial
             this.label3D2.Size = new System.Drawing.Size(223, 60);
             this.label3D2.TabIndex = 1;
             this.label3D2.Text = "Email On Paper Low:";
-            this.label3D2.TextPosition = SeltaTro.Graphics.TextAlignment.Center;
-            this.label3D2.TextStyle = SeltaTro.Graphics.TextStyle.Shadow;
+            this.label3D2.TextPosition = SeltaTro.Controls.TextAlignment.Center;
+            this.label3D2.TextStyle = SeltaTro.Controls.TextStyle.Shadow;
             // 
             // panel2
             // 
@@ -362,8 +362,8 @@ namespace SeltaTro.Serial
             this.label3D1.Size = new System.Drawing.Size(223, 60);
             this.label3D1.TabIndex = 1;
             this.label3D1.Text = "Email On Paper Out:";
-            this.label3D1.TextPosition = SeltaTro.Graphics.TextAlignment.Center;
-            this.label3D1.TextStyle = SeltaTro.Graphics.TextStyle.Shadow;
+            this.label3D1.TextPosition = SeltaTro.Controls.TextAlignment.Center;
+            this.label3D1.TextStyle = SeltaTro.Controls.TextStyle.Shadow;
             // 
             // panel3
             // 
@@ -429,7 +429,7 @@ namespace SeltaTro.Serial
             this.editBoxname.Caption = null;
             this.editBoxname.CursorStyle = SeltaTro.Controls.CursorStyle.None;
             this.editBoxname.DataType = SeltaTro.Controls.EditBox.EditValueType.String;
-            this.editBoxname.Keyboard = SeltaTro.KeyboardLockout.KeypoardType.Alpha;
+            this.editBoxname.Keyboard = SeltaTro.Controls.EditBox.KeypoardType.Alpha;
             this.editBoxname.Location = new System.Drawing.Point(248, 6);
             this.editBoxname.Name = "editBoxname";
             this.editBoxname.PasswordChar = '\0';
@@ -456,8 +456,8 @@ namespace SeltaTro.Serial
             this.label3D3.Size = new System.Drawing.Size(223, 50);
             this.label3D3.TabIndex = 2;
             this.label3D3.Text = "Device Name:";
-            this.label3D3.TextPosition = SeltaTro.Graphics.TextAlignment.Center;
-            this.label3D3.TextStyle = SeltaTro.Graphics.TextStyle.Shadow;
+            this.label3D3.TextPosition = SeltaTro.Controls.TextAlignment.Center;
+            this.label3D3.TextStyle = SeltaTro.Controls.TextStyle.Shadow;
             // 
             // listBoxEmailTo
             // 

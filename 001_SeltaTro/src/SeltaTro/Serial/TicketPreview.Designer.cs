@@ -1,3 +1,5 @@
+using SeltaTro.Controls;
+
 namespace SeltaTro.Serial
 {
     partial class TicketPreview

@@ -45,7 +45,7 @@ namespace zendalia.Panels
             this.headerControl1.Size = new System.Drawing.Size(648, 67);
             this.headerControl1.TabIndex = 2;
             this.headerControl1.Text = "Please Confirm";
-            this.headerControl1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.headerControl1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             // 
             // buttonBar1
             // 
@@ -70,7 +70,7 @@ namespace zendalia.Panels
             this.buttonBar1.TabIndex = 3;
             this.buttonBar1.Text = "buttonBar1";
             this.buttonBar1.TextColorPressed = System.Drawing.Color.Black;
-            this.buttonBar1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.buttonBar1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             this.buttonBar1.ButtonClick += new SeltaTro.Controls.ButtonBar.ButtonClickEventHandler(this.buttonBar1_ButtonClick);
             // 
             // dataGrid1

@@ -725,11 +725,11 @@ namespace zendalia.Panels
             this.editBox1.BorderColor = System.Drawing.Color.Black;
             this.editBox1.BorderWidth = 0;
             this.editBox1.Caption = null;
-            this.editBox1.CursorStyle = SeltaTro.CursorStyle.None;
-            this.editBox1.DataType = SeltaTro.EditValueType.String;
+            this.editBox1.CursorStyle = SeltaTro.Controls.CursorStyle.None;
+            this.editBox1.DataType = SeltaTro.Controls.EditBox.EditValueType.String;
             this.editBox1.Dock = System.Windows.Forms.DockStyle.Top;
             this.editBox1.Font = new System.Drawing.Font("Arial", 18F);
-            this.editBox1.Keyboard = SeltaTro.KeypoardType.None;
+            this.editBox1.Keyboard = SeltaTro.Controls.EditBox.KeypoardType.None;
             this.editBox1.Location = new System.Drawing.Point(0, 62);
             this.editBox1.Name = "editBox1";
             this.editBox1.PasswordChar = '\0';
@@ -761,7 +761,7 @@ namespace zendalia.Panels
             this.headerControl1.Size = new System.Drawing.Size(547, 62);
             this.headerControl1.TabIndex = 0;
             this.headerControl1.Text = "headerControl1";
-            this.headerControl1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.headerControl1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             // 
             // ucKeyboard
             // 

@@ -9,7 +9,6 @@ namespace zendalia.Panels
     using Aurora.Properties;
 
     using SeltaTro;
-    using SeltaTro.Classes;
     using SeltaTro.Controls;
     
     public partial class ucMainMenu : UserControl

@@ -56,7 +56,7 @@ namespace zendalia.Panels {
             this.headerControl1.Size = new System.Drawing.Size( 677, 62 );
             this.headerControl1.TabIndex = 1;
             this.headerControl1.Text = "headerControl1";
-            this.headerControl1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.headerControl1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             this.headerControl1.OnIconClicked += new SeltaTro.Controls.HeaderControl.IconClickedEventHandler( this.headerControl1_OnIconClicked );
             // 
             // buttonBar1
@@ -82,7 +82,7 @@ namespace zendalia.Panels {
             this.buttonBar1.TabIndex = 2;
             this.buttonBar1.Text = "buttonBar1";
             this.buttonBar1.TextColorPressed = System.Drawing.Color.Black;
-            this.buttonBar1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.buttonBar1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             this.buttonBar1.ButtonClick += new SeltaTro.Controls.ButtonBar.ButtonClickEventHandler( this.buttonBar1_ButtonClick );
             // 
             // label3D1
@@ -102,8 +102,8 @@ namespace zendalia.Panels {
             this.label3D1.Size = new System.Drawing.Size( 677, 274 );
             this.label3D1.TabIndex = 3;
             this.label3D1.Text = "label3D1";
-            this.label3D1.TextPosition = SeltaTro.TextAlignment.TopLeft;
-            this.label3D1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.label3D1.TextPosition = SeltaTro.Controls.TextAlignment.TopLeft;
+            this.label3D1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             // 
             // ucMessageBox
             // 

@@ -7,7 +7,6 @@ namespace zendalia.Panels
     using System.Windows.Forms;
 
     using SeltaTro;
-    using SeltaTro.Classes;
     using SeltaTro.Controls;
     
 

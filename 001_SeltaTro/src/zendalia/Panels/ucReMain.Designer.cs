@@ -86,8 +86,8 @@ namespace zendalia.Panels
             this.label3D1.ShadowColor = System.Drawing.Color.DarkGray;
             this.label3D1.Size = new System.Drawing.Size(711, 64);
             this.label3D1.TabIndex = 3;
-            this.label3D1.TextPosition = SeltaTro.TextAlignment.Center;
-            this.label3D1.TextStyle = SeltaTro.TextStyle.Flat;
+            this.label3D1.TextPosition = SeltaTro.Controls.TextAlignment.Center;
+            this.label3D1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             // 
             // logoButton1
             // 

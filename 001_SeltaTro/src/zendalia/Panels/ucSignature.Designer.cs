@@ -57,7 +57,7 @@ namespace zendalia.Panels
             this.headerControl1.Size = new System.Drawing.Size(724, 67);
             this.headerControl1.TabIndex = 1;
             this.headerControl1.Text = "Please Sign Below";
-            this.headerControl1.TextStyle = SeltaTro.TextStyle.Shadow;
+            this.headerControl1.TextStyle = SeltaTro.Controls.TextStyle.Shadow;
             // 
             // panel1
             // 

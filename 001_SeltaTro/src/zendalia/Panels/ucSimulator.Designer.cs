@@ -57,8 +57,8 @@ namespace zendalia.Panels
             this.label3D1.Size = new System.Drawing.Size(286, 180);
             this.label3D1.TabIndex = 6;
             this.label3D1.Text = "00 lb";
-            this.label3D1.TextPosition = SeltaTro.TextAlignment.Center;
-            this.label3D1.TextStyle = SeltaTro.TextStyle.Shadow;
+            this.label3D1.TextPosition = SeltaTro.Controls.TextAlignment.Center;
+            this.label3D1.TextStyle = SeltaTro.Controls.TextStyle.Shadow;
             // 
             // trafficLight1
             // 

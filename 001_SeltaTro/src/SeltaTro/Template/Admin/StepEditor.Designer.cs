@@ -101,7 +101,7 @@ namespace SeltaTro.Template.Admin
             label3D3.Size = new System.Drawing.Size(101, 30);
             label3D3.TabIndex = 18;
             label3D3.Text = "Caption";
-            label3D3.TextPosition = Common.TextAlignment.CenterLeft;
+            label3D3.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             label3D3.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // label3D2
@@ -120,7 +120,7 @@ namespace SeltaTro.Template.Admin
             label3D2.Size = new System.Drawing.Size(101, 30);
             label3D2.TabIndex = 17;
             label3D2.Text = "Variable";
-            label3D2.TextPosition = Common.TextAlignment.CenterLeft;
+            label3D2.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             label3D2.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // label3D1
@@ -139,7 +139,7 @@ namespace SeltaTro.Template.Admin
             label3D1.Size = new System.Drawing.Size(101, 30);
             label3D1.TabIndex = 16;
             label3D1.Text = "Step";
-            label3D1.TextPosition = Common.TextAlignment.CenterLeft;
+            label3D1.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             label3D1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // button3
@@ -227,7 +227,7 @@ namespace SeltaTro.Template.Admin
             lblOption4.Size = new System.Drawing.Size(294, 30);
             lblOption4.TabIndex = 36;
             lblOption4.Text = "Database Name";
-            lblOption4.TextPosition = Common.TextAlignment.CenterLeft;
+            lblOption4.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             lblOption4.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // lblOption3
@@ -246,7 +246,7 @@ namespace SeltaTro.Template.Admin
             lblOption3.Size = new System.Drawing.Size(294, 30);
             lblOption3.TabIndex = 35;
             lblOption3.Text = "Data Source (Server)";
-            lblOption3.TextPosition = Common.TextAlignment.CenterLeft;
+            lblOption3.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             lblOption3.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // Option1
@@ -286,7 +286,7 @@ namespace SeltaTro.Template.Admin
             lblOption2.Size = new System.Drawing.Size(294, 30);
             lblOption2.TabIndex = 32;
             lblOption2.Text = "Database Name";
-            lblOption2.TextPosition = Common.TextAlignment.CenterLeft;
+            lblOption2.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             lblOption2.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // lblOption1
@@ -305,7 +305,7 @@ namespace SeltaTro.Template.Admin
             lblOption1.Size = new System.Drawing.Size(294, 30);
             lblOption1.TabIndex = 31;
             lblOption1.Text = "Data Source (Server)";
-            lblOption1.TextPosition = Common.TextAlignment.CenterLeft;
+            lblOption1.TextPosition = SeltaTro.Controls.TextAlignment.CenterLeft;
             lblOption1.TextStyle = SeltaTro.Controls.TextStyle.Flat;
             //
             // StepEditor
