@@ -21,6 +21,7 @@ using SeltaTro.Forms;
 using SeltaTro.Serial;
 using SeltaTro.Controls;
 using Unattended;
+using GalleryItem = SeltaTro.Controls.GalleryItem;
 
 namespace zendalia.Panels
 {
