@@ -147,6 +147,8 @@ namespace SeltaTro.Controls
         {
             holdTimer.Enabled = false;
             IsPressed = false;
+            // The finger is still down: let go of the mouse so the password dialog gets the taps.
+            Capture = false;
             ShowAdmin();
         }
 
