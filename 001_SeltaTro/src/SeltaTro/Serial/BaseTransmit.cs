@@ -66,6 +66,9 @@ namespace SeltaTro.Serial
                 Connection.Parity = Parity;
                 Connection.Port = Port;
                 Connection.ServerPort = ServerPort;
+                // Replies from the device reach DoCharacterReceived (subscribed once).
+                Connection.OnCharacterReceived -= DoCharacterReceived;
+                Connection.OnCharacterReceived += DoCharacterReceived;
                 Connection.Open();
             }
         }

@@ -305,10 +305,10 @@ namespace SeltaTro.Serial
                 {
                     b1 |= 8;
                 }
-                // A negative weight sets the same bit as motion, bit 3 of byte 2.
+                // A negative weight sets the sign, bit 3 of byte 3.
                 if (Weight < 0)
                 {
-                    b1 |= 8;
+                    b2 |= 8;
                 }
                 if (UOM == "KG")
                 {

@@ -19,7 +19,7 @@ namespace SeltaTro.Serial
         private int cursor_X;
         private int cursor_Y;
         private const int margin = 4;
-        public PreviewDriver(Template.Device.Printer.Printer printer)
+        public PreviewDriver(Printer printer)
             : base(printer)
         {
             Ticket = new Bitmap(300, 300);

@@ -57,11 +57,11 @@ namespace SeltaTro.Serial
             
             switch (DriverName)
             {
-                case "D347": _Driver = new Printers.D347(this); break;
-                case "EpsonTM295": _Driver = new Printers.EpsonTM295(this); break;
-                case "Generic": _Driver = new Printers.Generic(this); break;
-                case "StarTUP542": _Driver = new Printers.StarTUP542(this); break;
-                case "VKP80II": _Driver = new Printers.VKP80II(this); break;
+                case "D347": _Driver = new D347(this); break;
+                case "EpsonTM295": _Driver = new EpsonTM295(this); break;
+                case "Generic": _Driver = new Generic(this); break;
+                case "StarTUP542": _Driver = new StarTUP542(this); break;
+                case "VKP80II": _Driver = new VKP80II(this); break;
                 default:
                     throw new Exception("Unsupported printer driver");
             }
@@ -132,7 +132,7 @@ namespace SeltaTro.Serial
             return PreviewDialog.ShowPreview(this, Copies, Format, Variables);
         }
 
-        public void ShowPreview(Libraries.TicketPreview preview, int copies, string Format, Dictionary<string, object> Variables)
+        public void ShowPreview(TicketPreview preview, int copies, string Format, Dictionary<string, object> Variables)
         {
             if (preview != null)
             {
@@ -152,7 +152,7 @@ namespace SeltaTro.Serial
             if (String.IsNullOrEmpty(Format))
                 return new Bitmap(100, 400);
             
-            using (var driver = new Printers.PreviewDriver(this))
+            using (var driver = new PreviewDriver(this))
             {
                 // Line feeds are dropped and only carriage returns split lines, so both "\r\n" and
                 // "\r" templates work, but a bare "\n" joins two lines into one.
@@ -183,7 +183,7 @@ namespace SeltaTro.Serial
         /// replaced by ParseCommand's result. A "{" as the last character is drawn as-is. Example:
         /// "Net {{kg}: {W}" draws "Net {kg}: " followed by the value of W.
         /// </summary>
-        public void PreviewLine(Printers.PreviewDriver preview, string data, Dictionary<string, object> variables)
+        public void PreviewLine(PreviewDriver preview, string data, Dictionary<string, object> variables)
         {
             System.Diagnostics.Trace.WriteLine("PrintLine: " + data);
             
@@ -386,17 +386,19 @@ namespace SeltaTro.Serial
             try
             {
                 IsPrinting = true;
+                ShowStatus("Printing...");
                 
                 if (this.IsOpen)
                 {
-                    // Paper out sends one email (mail failures ignored), then blocks this thread
-                    // polling the driver until the paper is reloaded; there is no timeout. Paper
-                    // low only emails and carries on.
+                    // Paper out sends one email when switched on (mail failures ignored), then
+                    // blocks this thread polling the driver until the paper is reloaded; there is
+                    // no timeout. Paper low only emails, when switched on, and carries on.
                     if (Driver.IsPaperOut)
                     {
                         try
                         {
-                            ScaleManager.SendMail(PrinterStatusEmail.EmailList, "Paper Out", string.Format("The paper is Out at: {0}", PrinterStatusEmail.DeviceName), null);
+                            if (PrinterStatusEmail.EmailPaperOut)
+                                ScaleManager.SendMail(PrinterStatusEmail.EmailList, "Paper Out", string.Format("The paper is Out at: {0}", PrinterStatusEmail.DeviceName), null);
                         }
                         catch {}
                         
@@ -406,7 +408,7 @@ namespace SeltaTro.Serial
                         }
                     }
                     else
-                    if (Driver.IsPaperLow)
+                    if (Driver.IsPaperLow && PrinterStatusEmail.EmailPaperLow)
                     {
                         ScaleManager.SendMail(PrinterStatusEmail.EmailList, "Paper Low", string.Format("The paper is Low at: {0}", PrinterStatusEmail.DeviceName), null);
                     }
@@ -433,6 +435,7 @@ namespace SeltaTro.Serial
             finally
             {
                 IsPrinting = false;
+                HideStatus();
                 Close();
             }
         }

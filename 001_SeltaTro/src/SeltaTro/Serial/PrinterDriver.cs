@@ -14,6 +14,8 @@ namespace SeltaTro.Serial
     /// </summary>
     public class PrinterDriver : IDisposable
     {
+        protected const string ESC = "\x1B";
+
         private Printer _Printer;
 
         public PrinterDriver(Printer printer)

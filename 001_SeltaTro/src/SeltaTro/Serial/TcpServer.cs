@@ -141,8 +141,11 @@ namespace SeltaTro.Serial
             if (this.ListenPort <= 0)
                 throw new Exception("Please specify the listen port");
 
-            // Active is set before the thread starts because DoWork and the receive loops run only
-            // while it is true.
+            // The listener is up before Start returns, so a client may connect at once. Active is
+            // set before the thread starts because DoWork and the receive loops run only while it
+            // is true.
+            this.listener = new TcpListener(IPAddress.Any, this.ListenPort);
+            this.listener.Start();
             this.Active = true;
             worker = new Thread(DoWork);
             worker.Start();
@@ -192,8 +195,6 @@ namespace SeltaTro.Serial
             ConnectionEventArgs args = new ConnectionEventArgs();
             try
             {
-                this.listener = new TcpListener(IPAddress.Any, this.ListenPort);
-                this.listener.Start();
                 while (this.Active)
                 {
                     Socket client = this.listener.AcceptSocket();

@@ -98,10 +98,10 @@ namespace SeltaTro.Serial
             if (this.Printer != null)
             {
                 this.Printer.Print(this.Copies, this.Format, this.Variables);
-                // After printing, OnCloseClicked is raised so the host can close the preview.
-                if (this.OnCloseClicked != null)
+                // After printing, OnPrintClicked is raised so the host can close the preview.
+                if (this.OnPrintClicked != null)
                 {
-                    this.OnCloseClicked(this);
+                    this.OnPrintClicked(this);
                 }
             }
 

@@ -22,6 +22,7 @@ namespace SeltaTro.Serial
             // 
             this.backgroundWorker1.InvokeThrough = null;
             this.backgroundWorker1.DoWork += new SeltaTro.Utility.BackgroundWorker.ThreadEventHandler(this.backgroundWorker1_DoWork);
+            this.server.OnDataReceived += new SeltaTro.Serial.TcpServer.DataReceivedHandler(this.server_OnDataReceived);
 
         }
 

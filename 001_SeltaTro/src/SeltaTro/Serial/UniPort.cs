@@ -172,18 +172,21 @@ namespace SeltaTro.Serial
         }
 
         /// <summary>
-        /// Being async void, this returns before the connection is made and callers cannot await
-        /// it. Check IsOpen afterwards. Failures are only traced.
+        /// Returns once the connection is made, so the first Send after Open goes out. Check
+        /// IsOpen afterwards. Failures are only traced.
         /// </summary>
-        public virtual async void Open()
+        public virtual void Open()
         {
 
             if (IsOpen) return;
 
-
+            // A reader left from the last Close ends on its next pass, now that the port is closed;
+            // until then RunWorkerAsync would ignore the new reader.
+            while (this.backgroundWorker1.IsBusy)
+                System.Threading.Thread.Sleep(5);
 
             //background thread since it is blocking
-            await Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {
@@ -208,7 +211,7 @@ namespace SeltaTro.Serial
                     System.Diagnostics.Trace.WriteLine(t.ToString());
                 }
 
-            });
+            }).Wait();
 
         }
 
@@ -225,15 +228,12 @@ namespace SeltaTro.Serial
             }
         }
 
-        /// <summary>
-        /// In COM mode this is always 0.
-        /// </summary>
         public long BytesAvailable
         {
             get
             {
                 if (this.Mode == PortMode.COM)
-                    return 0;
+                    return this.com_port != null ? this.com_port.BytesToRead : 0;
 
                 if (this.datastream != null && this.client != null)
                 {
@@ -322,24 +322,26 @@ namespace SeltaTro.Serial
                 else if (Parity == SeltaTro.Serial.Parity.odd)
                     com_port.Parity = System.IO.Ports.Parity.Odd;
                 else if (Parity == SeltaTro.Serial.Parity.mark)
-                    com_port.Parity = System.IO.Ports.Parity.Even;
+                    com_port.Parity = System.IO.Ports.Parity.Mark;
                 else if (Parity == SeltaTro.Serial.Parity.space)
-                    com_port.Parity = System.IO.Ports.Parity.Even;
+                    com_port.Parity = System.IO.Ports.Parity.Space;
                 else
-                    com_port.Parity = System.IO.Ports.Parity.Even;
+                    com_port.Parity = System.IO.Ports.Parity.None;
 
-                com_port.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(Com_port_DataReceived);
+                // Received bytes are polled by the reader (Mono never raises DataReceived).
                 this.com_port.Open();
+                this.backgroundWorker1.RunWorkerAsync();
 
             }
         }
 
-        private void Com_port_DataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
-        {
-        }
-
         public virtual void Send(byte[] data)
         {
+
+            if (Mode == PortMode.COM && com_port != null)
+            {
+                this.com_port.Write(data, 0, data.Length);
+            }
 
             if (Mode == PortMode.TCP)
             {
@@ -360,6 +362,11 @@ namespace SeltaTro.Serial
             byte[] b = new byte[1];
             // Convert.ToByte throws OverflowException for characters above 255.
             b[0] = Convert.ToByte(c);
+
+            if (Mode == PortMode.COM && com_port != null)
+            {
+                this.com_port.Write(b, 0, 1);
+            }
 
             if (Mode == PortMode.TCP)
             {
@@ -385,9 +392,14 @@ namespace SeltaTro.Serial
                 return;
 
 
-            // ASCII encoding turns every character above 127 into '?'. These bytes go only to the
-            // TCP client; the server receives the string itself.
+            // ASCII encoding turns every character above 127 into '?'. These bytes go to the COM
+            // port and the TCP client; the server receives the string itself.
             byte[] b = System.Text.Encoding.ASCII.GetBytes(Data);
+
+            if (Mode == PortMode.COM && com_port != null)
+            {
+                this.com_port.Write(b, 0, b.Length);
+            }
 
             if (Mode == PortMode.TCP)
             {
@@ -424,8 +436,8 @@ namespace SeltaTro.Serial
             }
         }
         /// <summary>
-        /// This polls every 25 ms and stops once IsOpen turns false, for example after Close clears
-        /// the client.
+        /// This polls the TCP client or the COM port every 25 ms and stops once IsOpen turns
+        /// false, for example after Close clears the client.
         /// </summary>
         private void backgroundWorker1_DoWork()
         {
@@ -438,35 +450,16 @@ namespace SeltaTro.Serial
 
                     if (!this.backgroundWorker1.CancellationPending)
                     {
-                        if (this.datastream != null)
+                        // Only the bytes counted at this moment are read; anything that
+                        // arrives later is handled on the next pass.
+                        long nSize = this.BytesAvailable;
+
+                        for (long i = 0; i < nSize; i++)
                         {
-                            if (this.datastream.DataAvailable)
-                            {
-
-                                // Only the bytes counted at this moment are read; anything that
-                                // arrives later is handled on the next pass.
-                                Int32 nSize = client.Client.Available;
-
-                                for (long i = 0; i < nSize; i++)
-                                {
-                                    // Each byte becomes the char with the same value (0 to 255)
-                                    // without decoding, so multi-byte text arrives as separate
-                                    // characters.
-                                    char c = Convert.ToChar(datastream.ReadByte());
-
-                                    // Invoke is synchronous, so the reader waits for the UI thread
-                                    // on each character and the order is preserved.
-                                    if (InvokeThrough != null && InvokeThrough.InvokeRequired)
-                                    {
-                                        InvokeThrough.Invoke(new CharacterReceivedHandler(this.DoCharacterReceived), c);
-
-                                    }
-                                    else
-                                    {
-                                        this.DoCharacterReceived(c);
-                                    }
-                                }
-                            }
+                            // Each byte becomes the char with the same value (0 to 255)
+                            // without decoding, so multi-byte text arrives as separate
+                            // characters.
+                            HandOn(Convert.ToChar(this.ReadByte()));
                         }
                     }
                 }
@@ -479,15 +472,39 @@ namespace SeltaTro.Serial
         }
 
         /// <summary>
-        /// This throws when no TCP data is waiting, which is always the case in COM mode. Check
-        /// BytesAvailable before calling it.
+        /// Invoke is synchronous, so the reader waits for the UI thread on each character and the
+        /// order is preserved.
+        /// </summary>
+        private void HandOn(char c)
+        {
+            if (InvokeThrough != null && InvokeThrough.InvokeRequired)
+            {
+                InvokeThrough.Invoke(new CharacterReceivedHandler(this.DoCharacterReceived), c);
+            }
+            else
+            {
+                this.DoCharacterReceived(c);
+            }
+        }
+
+        /// <summary>
+        /// Text from any TCP-server client is handed on character by character.
+        /// </summary>
+        private void server_OnDataReceived(object Sender, System.Net.Sockets.Socket Client, string Data)
+        {
+            foreach (char c in Data)
+                HandOn(c);
+        }
+
+        /// <summary>
+        /// This throws when no data is waiting. Check BytesAvailable before calling it.
         /// </summary>
         public int ReadByte()
         {
             if (this.BytesAvailable > 0)
             {
                 if (Mode == PortMode.COM)
-                    return 0;
+                    return this.com_port.ReadByte();
 
                 if (this.datastream != null)
                 {

@@ -63,7 +63,8 @@ namespace SeltaTro.Serial
 
           DateTime timeout = DateTime.Now.AddSeconds(2);
           index = 0;
-          Printer.Send("");
+          // DLE EOT 20: the printer answers with its 6 status bytes.
+          Printer.Send("\x10\x04\x14");
 
           while (DateTime.Now <= timeout) {
             if (index == 6) {
