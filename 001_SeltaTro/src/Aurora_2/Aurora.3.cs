@@ -11,18 +11,6 @@ namespace Aurora_2
 {
     public partial class Aurora : Game
     {
-        //booleans
-        bool colorBlindMode = false;
-        //non-static members for use in main game loop
-        float scoreDisplayAlpha;
-        int currentLevel;
-        //static members for read from functions
-        static public Faction player;
-        static public Random rand;
-        static public StatData scoreData;
-        static public long frame;
-        static public List<Faction> factions;//list storing data on all factions
-        static public List<Seed> seeds;//list storing data on all seed stars
         /// <summary>
         /// Rebuilds every static match field from scratch, so anything holding the previous match's
         /// factions, seeds or player loses them when a map loads. The load order is: create

@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -859,6 +858,8 @@ namespace Aurora_2
                     backgroundFlashAlpha = 0.075f;
                 if (backgroundFlashAlpha < 0)
                     backgroundFlashAlpha = 0;
+                // Next frame's hotkey checks compare against this frame's keys, in the menus too.
+                keyboardState = Keyboard.GetState();
                 base.Update(gameTime);
 
         }
