@@ -14,6 +14,9 @@ namespace SeltaTro.Tests.Controls
         [Fact]
         public void ShowsTheModesItemsAGroupAPageAndRunsATappedCallback()
         {
+            // Only this test's items: the registry is shared with the application's own pages.
+            var registered = AdminDialog.RegisteredPanels.ToList();
+            AdminDialog.RegisteredPanels.Clear();
             var called = new List<string>();
             AdminPageItem.CallbackHandler callback = item => called.Add(item.Caption);
             AdminDialog.RegisterCallback("Tests B", "Three", AdminGroup.Technician, null, callback);
@@ -49,6 +52,8 @@ namespace SeltaTro.Tests.Controls
                 timer.Start();
                 dialog.ShowSettings(AdminGroup.Technician);
             }
+            AdminDialog.RegisteredPanels.Clear();
+            AdminDialog.RegisteredPanels.AddRange(registered);
 
             Assert.Null(failure);
             // 2 rows of 3: group A fills its page with spacers, so group B starts the next one.
