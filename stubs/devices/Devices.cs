@@ -53,7 +53,7 @@ namespace Devices
 
     /// <summary>
     /// Scale indicator: sends its weight line every Interval ms (Model 0 ZM305, 1 Extended, 2 Toledo,
-    /// the kiosk's own weight lines), CR LF after each; "Z" CR zeroes it. Commands keeps what it was sent.
+    /// the kiosk's own weight lines), CR LF after each; "Z" CR zeroes it, "U" CR switches between lb and kg. Commands keeps what it was sent.
     /// </summary>
     public class Indicator : Device
     {
@@ -95,6 +95,7 @@ namespace Devices
                     if (c != '\r') { command.Append(c); continue; }
                     lock (Commands) Commands.Add(command.ToString());
                     if (command.ToString() == "Z") zero = Weight;
+                    if (command.ToString() == "U") { double f = Units == "lb" ? 0.45359237 : 1 / 0.45359237; Weight *= f; zero *= f; Units = Units == "lb" ? "kg" : "lb"; }
                     command.Clear();
                 }
                 byte[] b = Encoding.ASCII.GetBytes(Line() + "\r\n");

@@ -63,6 +63,15 @@ namespace SeltaTro.Garvevo
                 port.Send("Z\r");
         }
 
+        /// <summary>
+        /// The indicator switches its units on "U" CR; its next lines carry them.
+        /// </summary>
+        public void ChangeUnits()
+        {
+            if (port != null && port.IsOpen)
+                port.Send("U\r");
+        }
+
         public void AutoTare()
         {
             _Tare = Gross;

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
-
+using System.Net;
+using System.Net.Mail;
 using System.Threading;
 
 namespace SeltaTro.Garvevo
@@ -40,8 +41,8 @@ namespace SeltaTro.Garvevo
             set;
         }
 
-        static Dictionary<string, bool> InputList;
-        static Dictionary<string, bool> OutputList;
+        static Dictionary<string, bool> InputList = new Dictionary<string, bool>();
+        static Dictionary<string, bool> OutputList = new Dictionary<string, bool>();
         public static string RootFolder
         {
             get { return @"\NAND_FLASH\"; }
@@ -92,7 +93,11 @@ namespace SeltaTro.Garvevo
         }
         public static void AutoTare(string ScaleName)
         {
-
+            if (IsValidName(ScaleName))
+            {
+                Transmitter.Scales[ScaleName].AutoTare();
+                LogEvent(ScaleName, "Auto tare");
+            }
         }
         public static void DeactivateSetpoint(string Setpoint)
         {
@@ -226,24 +231,41 @@ namespace SeltaTro.Garvevo
 
         public static void ChangeUnits(string ScaleName)
         {
-
+            if (IsValidName(ScaleName))
+            {
+                Transmitter.Scales[ScaleName].ChangeUnits();
+                LogEvent(ScaleName, "Change units");
+            }
         }
         public static bool CheckForTare(string ScaleName)
         {
-            return false;
+            return Tare(ScaleName) != 0;
         }
         public static void ClearTare(string ScaleName)
         {
+            if (IsValidName(ScaleName))
+            {
+                Transmitter.Scales[ScaleName].ClearTare();
+                LogEvent(ScaleName, "Clear tare");
+            }
         }
 
+        /// <summary>
+        /// The mail server settings page (section "Email" of the local settings).
+        /// </summary>
         public static void ConfigureEmail()
         {
+            SeltaTro.Forms.PopupDlg.ShowPanel(typeof(SeltaTro.Admin.EmailSettings));
         }
         public static Dictionary<string, bool> GetInputs()
         {
-            return new Dictionary<string, bool>();
+            lock (InputList)
+                return new Dictionary<string, bool>(InputList);
         }
 
+        /// <summary>
+        /// The indicators send no capacity, so none is known.
+        /// </summary>
         public static double GetMaxLoad(string ScaleName)
         {
             return 0;
@@ -251,10 +273,13 @@ namespace SeltaTro.Garvevo
 
         public static Dictionary<string, bool> GetOutputs()
         {
-            return new Dictionary<string, bool>();
+            lock (OutputList)
+                return new Dictionary<string, bool>(OutputList);
         }
         public static string GetUnits(string ScaleName)
         {
+            if (IsValidName(ScaleName))
+                return Transmitter.Scales[ScaleName].Units;
             return "lb";
         }
 
@@ -283,14 +308,19 @@ namespace SeltaTro.Garvevo
                 return Transmitter.Scales[ScaleName].Gross;
             return 0.0;
         }
+        /// <summary>
+        /// The indicators send the weight at display resolution only, so this is the net weight.
+        /// </summary>
         public static double HiResNet(string ScaleName)
         {
+            if (IsValidName(ScaleName))
+                return Transmitter.Scales[ScaleName].Net;
             return 0;
         }
 
         public static bool IsStable(string ScaleName)
         {
-            return true;
+            return IsValidName(ScaleName) && Transmitter.Scales[ScaleName].IsStable;
         }
 
         public static bool IsValidName(string ScaleName)
@@ -301,11 +331,13 @@ namespace SeltaTro.Garvevo
         }
         public static bool IsValidWeight(string ScaleName)
         {
-            return true;
+            return IsValidName(ScaleName) && Transmitter.Scales[ScaleName].IsValid;
         }
 
         public static float Net(string ScaleName)
         {
+            if (IsValidName(ScaleName))
+                return (float)Transmitter.Scales[ScaleName].Net;
             return 0;
         }
 
@@ -327,12 +359,18 @@ namespace SeltaTro.Garvevo
             Gosub((Guid)Setpoint["InactiveMacro"]);
         }
 
+        /// <summary>
+        /// No input device can be had, so an input is off until the list holds it as on.
+        /// </summary>
         public static bool ReadInput(string Input)
         {
-            return false;
+            bool state;
+            lock (InputList)
+                return InputList.TryGetValue(Input, out state) && state;
         }
         public static void Register()
         {
+            SeltaTro.Forms.AdminDialog.RegisterPanel(typeof(SeltaTro.Serial.PrinterStatusEmail));
         }
 
 
@@ -369,21 +407,54 @@ namespace SeltaTro.Garvevo
             return obj.ToString();
         }
 
+        /// <summary>
+        /// Sends through the SMTP server of the "Email" settings. With no recipient nothing is sent
+        /// and the result is false; a failed send throws.
+        /// </summary>
         public static bool SendMail(List<string> msgTo, string msgSubject, string msgText, List<string> Attachements)
         {
+            if (msgTo == null || msgTo.Count < 1)
+                return false;
+            using (MailMessage message = new MailMessage())
+            using (SmtpClient client = new SmtpClient(SeltaTro.Admin.EmailSettings.Host, SeltaTro.Admin.EmailSettings.Port))
+            {
+                message.From = new MailAddress(SeltaTro.Admin.EmailSettings.From);
+                foreach (string to in msgTo)
+                    message.To.Add(to);
+                message.Subject = msgSubject;
+                message.Body = msgText;
+                if (Attachements != null)
+                    foreach (string file in Attachements)
+                        message.Attachments.Add(new Attachment(file));
+                client.EnableSsl = SeltaTro.Admin.EmailSettings.Ssl;
+                if (!string.IsNullOrEmpty(SeltaTro.Admin.EmailSettings.User))
+                    client.Credentials = new NetworkCredential(SeltaTro.Admin.EmailSettings.User, SeltaTro.Admin.EmailSettings.Password);
+                client.Send(message);
+            }
             return true;
         }
+        /// <summary>
+        /// A comma-separated list names several recipients.
+        /// </summary>
         public static bool SendMail(string msgTo, string msgSubject, string msgText, List<string> Attachements)
         {
-            return true;
+            List<string> list = new List<string>();
+            if (!string.IsNullOrEmpty(msgTo))
+                list.Add(msgTo);
+            return SendMail(list, msgSubject, msgText, Attachements);
         }
         public static bool SendMail(string msgTo, string msgSubject, string msgText)
         {
             return SendMail(msgTo, msgSubject, msgText, null);
         }
+        /// <summary>
+        /// No output device can be had: the state is kept here and logged.
+        /// </summary>
         public static void SetOutput(string Output, bool State)
         {
-
+            lock (OutputList)
+                OutputList[Output] = State;
+            LogEvent(null, string.Format("Output {0} {1}", Output, State ? "ON" : "OFF"));
         }
         /// <summary>
         /// Only positive numbers reach the string overload, and any exception it raises is
@@ -404,28 +475,71 @@ namespace SeltaTro.Garvevo
         }
         public static void SetTareWeight(string ScaleName, double value)
         {
-
+            if (IsValidName(ScaleName))
+            {
+                Transmitter.Scales[ScaleName].SetTare(value);
+                LogEvent(ScaleName, string.Format("Manual tare {0}", value));
+            }
         }
 
+        /// <summary>
+        /// What the indicator's last line told: weights, units, stability and whether it could be
+        /// read.
+        /// </summary>
         public static void ShowDiagnostic(string ScaleName)
         {
-
+            string text = string.Format("Scale '{0}' is not connected", ScaleName);
+            if (IsValidName(ScaleName))
+            {
+                RemoteScale scale = Transmitter.Scales[ScaleName];
+                text = string.Format("Port: {0}\nGross: {1} {4}\nTare: {2} {4}\nNet: {3} {4}\nStable: {5}\nValid: {6}",
+                    scale.port == null ? "none" : string.Format("{0}:{1} {2}", scale.port.Host, scale.port.Port, scale.port.IsOpen ? "open" : "closed"),
+                    scale.Gross, scale.Tare, scale.Net, scale.Units, scale.IsStable, scale.IsValid);
+            }
+            SeltaTro.Template.Forms.frmDialog.Instance.ShowMessage("Diagnostics", text);
         }
 
         public static void ShowEmailSettings()
         {
+            ConfigureEmail();
         }
+
+        /// <summary>
+        /// The zero, tare, unit and output commands given since the start, newest last.
+        /// </summary>
         public static void ShowEventLogger()
         {
-
+            lock (events)
+                SeltaTro.Template.Forms.frmDialog.Instance.ShowMessage("Event Logger", string.Join("\n", events.ToArray()));
         }
 
         public static void ShowEvents()
         {
+            ShowEventLogger();
         }
 
+        /// <summary>
+        /// Each scale with its indicator model and units.
+        /// </summary>
         public static void ShowMetroInfo()
         {
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, RemoteScale> scale in Transmitter.Scales)
+                lines.Add(string.Format("{0}: model {1}, {2}", scale.Key, scale.Value.Model, scale.Value.Units));
+            SeltaTro.Template.Forms.frmDialog.Instance.ShowMessage("Metrological Info", string.Join("\n", lines.ToArray()));
+        }
+
+        static List<string> events = new List<string>();
+        static void LogEvent(string ScaleName, string Event)
+        {
+            string line = string.Format("{0:G} {1} {2}", DateTime.Now, ScaleName, Event);
+            Trace.WriteLine(line);
+            lock (events)
+            {
+                events.Add(line);
+                if (events.Count > 100)
+                    events.RemoveAt(0);
+            }
         }
         /// <summary>
         /// _LightState is forced to Off first so the Red assignment always counts as a change and
@@ -467,6 +581,8 @@ namespace SeltaTro.Garvevo
         }
         public static float Tare(string ScaleName)
         {
+            if (IsValidName(ScaleName))
+                return (float)Transmitter.Scales[ScaleName].Tare;
             return (float)0.0;
         }
 
@@ -474,7 +590,7 @@ namespace SeltaTro.Garvevo
         {
             List<string> list = new List<string>();
             if (Transmitter.Scales.ContainsKey(ScaleName))
-                list.Add("lb");
+                list.Add(Transmitter.Scales[ScaleName].Units);
             else
                 list.Add("lb");
             return list.ToArray();
@@ -529,8 +645,12 @@ namespace SeltaTro.Garvevo
             }
         }
 
+        /// <summary>
+        /// No light device can be had: the state is kept in LightState and logged.
+        /// </summary>
         static void UpdateLights()
         {
+            LogEvent(null, string.Format("Lights {0}", _LightState));
         }
         /// <summary>
         /// An unknown scale name is ignored.
@@ -538,7 +658,10 @@ namespace SeltaTro.Garvevo
         public static void Zero(string ScaleName)
         {
             if (IsValidName(ScaleName) && Transmitter.Scales.ContainsKey(ScaleName))
+            {
                 Transmitter.Scales[ScaleName].ZeroScale();
+                LogEvent(ScaleName, "Zero");
+            }
         }
 
     }

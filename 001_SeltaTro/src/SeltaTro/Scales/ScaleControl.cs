@@ -291,8 +291,8 @@ namespace SeltaTro.Scales
             try
             {
                 // Polls the selected scale, which may differ from this control's ScaleName.
-                ScaleManager.Gross(ScaleManager.Selected);
-                ScaleManager.GetUnits(ScaleManager.Selected);
+                label3D1.Text = string.Format("{0:00} {1}", ScaleManager.Gross(ScaleManager.Selected), ScaleManager.GetUnits(ScaleManager.Selected));
+                trafficLight1.State = LightState;
             }
             catch (Exception ex)
             {

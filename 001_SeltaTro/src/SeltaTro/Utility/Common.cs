@@ -210,7 +210,10 @@ namespace SeltaTro.Utility
             if (!String.IsNullOrEmpty(strFolderName) && !Directory.Exists(strFolderName)) Directory.CreateDirectory(strFolderName);
             if (File.Exists(FileName))
             {
-                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(FileName))
+                // Read through a stream: as a URI, a '\' in the folder name (the extern folder on
+                // Mono) would become a '/'.
+                using (FileStream stream = File.OpenRead(FileName))
+                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(stream))
                 {
                     xmlDoc.Load(reader);
                 }
@@ -634,7 +637,26 @@ namespace SeltaTro.Template.Tasks
     public class Report : Task
     {
         public Guid Oid { get; set; }
+        public Guid Schedule { get; set; }
         public string SendTo { get; set; }
+
+        /// <summary>
+        /// Exports the report to ExternFolder\Reports and mails it to SendTo, as the "Send" admin
+        /// item does. The run is stamped and written back first, so a report with no data is not
+        /// tried again that day.
+        /// </summary>
+        public override void Execute()
+        {
+            base.Execute();
+            var session = SeltaTro.Template.Application.ZendaliaApplication.Session;
+            session.ExecSQL("UPDATE [Schedule] SET [LastExecuted]=@Param1 WHERE [Oid]=@Param2", LastExecuted, Schedule);
+            DataRow report = session.FindRecord("Reports", "Oid", Oid);
+            string dest = Path.Combine(ScaleManager.ExternFolder, "Reports");
+            Directory.CreateDirectory(dest);
+            dest = Path.Combine(dest, Path.ChangeExtension(report["Name"].ToString(), ".csv"));
+            SeltaTro.Template.Reports.Exporter.SilentExport(report, dest);
+            ScaleManager.SendMail(SendTo, report["Name"].ToString(), "See attached.", new List<string> { dest });
+        }
     }
     #endregion
 
@@ -720,9 +742,10 @@ namespace SeltaTro.Template.Tasks
             {
                 Report item = new Report();
                 item.Oid = (Guid)Schedule["Report"];
-                // A DBNull LastExecuted converts to DateTime.MinValue, so the task is due on its
-                // first matching minute.
-                item.LastExecuted = Convert.ToDateTime(Schedule["LastExecuted"]);
+                item.Schedule = (Guid)Schedule["Oid"];
+                // A DBNull LastExecuted leaves DateTime.MinValue, so the task is due on its first
+                // matching minute.
+                if (!Schedule.IsNull("LastExecuted")) item.LastExecuted = Convert.ToDateTime(Schedule["LastExecuted"]);
                 item.SendTo = Schedule["SendTo"].ToString();
                 item.Time = Convert.ToDateTime(Schedule["Time"]);
                 Tasks.Add(item);

@@ -122,6 +122,8 @@ namespace zendalia.Panels
                 StartUnattended();
             }
 
+            ucMain.StartCardReader(cardReader1);
+
             // Main is started only after the mode has been chosen and its first screen set up.
             Main.Start();
         }
@@ -138,6 +140,7 @@ namespace zendalia.Panels
 
             // Order is Main, then the application, then the server link.
             Main.Stop();
+            cardReader1.Close();
             ZendaliaApplication.StopApplicatiion();
             StopUnattended();
         }
@@ -492,6 +495,10 @@ namespace zendalia.Panels
             this.Blocker.Visible = true;
 
 
+            //Card reader, set up by Start as ucMain does
+            cardReader1 = new SeltaTro.Serial.CardReader();
+            cardReader1.OnCardScanned += cardReader1_OnCardScanned;
+
             //Main Menu
             Main = new ucReMain();
             this.Controls.Add(Main);
@@ -504,6 +511,32 @@ namespace zendalia.Panels
             // Controls.Add appends, which puts later controls further back. Main is added last, so
             // it must be brought to the front to be the first screen.
             Main.BringToFront();
+        }
+        /// <summary>
+        /// As in ucMain, a scan starts the "Card Scanned" macro with SiteCode and AccessCode set,
+        /// but only while no macro is running.
+        /// </summary>
+        private void cardReader1_OnCardScanned(object sender)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new SeltaTro.Serial.CardReader.CardScanned(cardReader1_OnCardScanned), sender);
+                return;
+            }
+            try
+            {
+                if (Runner.Current == null)
+                {
+                    ZendaliaApplication.ClearVariables();
+                    ZendaliaApplication.SetValue("SiteCode", cardReader1.SiteCode);
+                    ZendaliaApplication.SetValue("AccessCode", cardReader1.AccessCode);
+                    Runner.ExecuteMacro("Card Scanned");
+                }
+            }
+            catch (Exception exc)
+            {
+                SeltaTro.Forms.ErrorDialog.ShowException(exc);
+            }
         }
         private void Main_ItemClicked(SeltaTro.Controls.GalleryItem item)
         {

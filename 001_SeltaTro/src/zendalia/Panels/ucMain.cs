@@ -439,7 +439,7 @@ namespace zendalia.Panels
                     StartUnattended();
                 }
 
-                StartCardReader();
+                StartCardReader(cardReader1);
 
                 SelectScale(ScaleName);
                 Started = true;
@@ -780,7 +780,7 @@ namespace zendalia.Panels
         /// other mode TCP, Bits 0 gives 8 data bits and any other value 7, Parity 1 is odd, 2 is
         /// even and anything else is none.
         /// </summary>
-        private void StartCardReader()
+        internal static void StartCardReader(CardReader cardReader1)
         {
             try
             {

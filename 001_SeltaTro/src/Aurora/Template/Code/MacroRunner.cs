@@ -725,6 +725,8 @@ namespace Aurora.Template.Code
                         GotoLine();
                         break;
                     case Actions.GoRed:
+                        SeltaTro.Garvevo.ScaleManager.LightState = SeltaTro.Controls.TrafficLight.LightState.Red;
+                        break;
                     case Actions.GoGreen:
                         GreenLight();
                         break;
@@ -751,6 +753,9 @@ namespace Aurora.Template.Code
                         break;
                     case Actions.ManualTare:
                         ManualTare(Current.Value, Current.Variable);
+                        break;
+                    case Actions.Print:
+                        Print(Current.Value);
                         break;
                     case Actions.Abs:
                     case Actions.Add:
@@ -1439,7 +1444,7 @@ namespace Aurora.Template.Code
         }
         private void GreenLight()
         {
-            System.Diagnostics.Trace.WriteLine("Traffic lights not implemented");
+            SeltaTro.Garvevo.ScaleManager.LightState = SeltaTro.Controls.TrafficLight.LightState.Green;
         }
         /// <summary>
         /// Stores the gross weight of the resolved scale in Variable; a step with no scale or no
@@ -1707,6 +1712,22 @@ namespace Aurora.Template.Code
             }
             else
                 SeltaTro.Template.Application.ZendaliaApplication.SetValue(Current.Variable, tmp);
+        }
+        /// <summary>
+        /// Prints the named template as a text ticket, on the aux printer first (its errors are
+        /// ignored) and then on the main printer, as Sequence's print step does.
+        /// </summary>
+        private void Print(string Name)
+        {
+            DataRow template = SeltaTro.Template.Application.ZendaliaApplication.Session.FindRecord("Templates", "Name", Name);
+            if (template == null || template.IsNull("Template"))
+                return;
+            try
+            {
+                AuxPrintTemplate(template);
+            }
+            catch { }
+            PrintTemplate(template);
         }
         /// <summary>
         /// Resumes the caller after the Gosub step that started this sub-sequence.

@@ -91,9 +91,9 @@ namespace SeltaTro.Controls.Scales
                         ZeroScale ();
                         break;
 
-                    // Auto tare, clear tare, zero and a confirmed manual tare all close the popup
-                    // once the scale command returns. If the command throws, the popup stays open
-                    // and the error is shown.
+                    // Auto tare, clear tare and a confirmed manual tare close the popup once the
+                    // scale command returns, zero after its countdown. If the command throws, the
+                    // popup stays open and the error is shown.
                     case 4:
                         ScaleManager.AutoTare(ScaleName);
                         Close();
@@ -133,10 +133,14 @@ namespace SeltaTro.Controls.Scales
                 }
             }
 
+        /// <summary>
+        /// Counts down 3 seconds on the message window; tmrZero then zeroes and closes.
+        /// </summary>
         private void ZeroScale()
             {
-            ScaleManager.Zero(ScaleName);
-            Close ();
+            ZeroTimer = 3;
+            MsgDlg.Instance.ShowMessage ( ZeroTimer.ToString () );
+            tmrZero.Enabled = true;
             }
 
         private void tmrZero_Tick ( object sender, EventArgs e )
