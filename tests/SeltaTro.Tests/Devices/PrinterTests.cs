@@ -19,7 +19,7 @@ namespace SeltaTro.Tests.Devices
             {
                 printer.SelectPrinter("VKP80II");
                 var variables = new Dictionary<string, object> { { "PLATE", "AB123" }, { "GROSS", 1250 } };
-                printer.Print(2, "Plate {VAR(PLATE)}\r\n{VAR(GROSS,00000)} kg", variables);
+                KioskThread.Run(() => printer.Print(2, "Plate {VAR(PLATE)}\r\n{VAR(GROSS,00000)} kg", variables));
 
                 // Between copies the VKP80II cuts and waits for the printer's status answer.
                 string copy = "Plate AB123\n01250 kg\n", cut = "\x1Bi\u001De\x03\x0C";
