@@ -42,6 +42,7 @@ namespace SeltaTro.Tests.Scale
         {
             process.Kill();
             process.WaitForExit();
+            if (Directory.Exists(folder)) Directory.Delete(folder, true);
         }
     }
 }
