@@ -35,6 +35,19 @@ namespace Aurora.Desktop
         }
 
         /// <summary>
+        /// Only user edits are saved, so the values written by LoadStep are not stored back.
+        /// </summary>
+        private void cbCompare_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (cbCompare.Focused) { Step["Value"] = cbCompare.SelectedIndex.ToString(); }
+        }
+
+        private void tbCompareTo_TextChanged(object sender, EventArgs e)
+        {
+            if (tbCompareTo.Focused) { Step["ValueMember"] = tbCompareTo.Text; }
+        }
+
+        /// <summary>
         /// Title text for the branch editors. It is empty when the step has no sequence or that
         /// sequence has no name.
         /// </summary>
@@ -143,6 +156,7 @@ namespace Aurora.Desktop
             this.cbCompare.Name = "cbCompare";
             this.cbCompare.Size = new Size(113, 24);
             this.cbCompare.TabIndex = 2;
+            this.cbCompare.SelectedIndexChanged += new EventHandler(this.cbCompare_SelectedIndexChanged);
             // 
             // btnSuccess
             // 
@@ -179,6 +193,7 @@ namespace Aurora.Desktop
             this.tbCompareTo.Name = "tbCompareTo";
             this.tbCompareTo.Size = new Size(303, 22);
             this.tbCompareTo.TabIndex = 26;
+            this.tbCompareTo.TextChanged += new EventHandler(this.tbCompareTo_TextChanged);
             // 
             // CompareEditorControl
             // 
