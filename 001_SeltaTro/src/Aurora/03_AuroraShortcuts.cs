@@ -1,5 +1,5 @@
 #nullable enable
-namespace Aurora
+namespace Aurora.Utilities
 {
     using System;
     using System.Linq;

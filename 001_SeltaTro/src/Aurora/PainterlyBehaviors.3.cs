@@ -6,7 +6,6 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using GH_IO.Serialization;
 using Grasshopper.Kernel.Geometry;
-using static Aurora.PixelUtils;
 using ghgl.External;
 
 namespace Aurora

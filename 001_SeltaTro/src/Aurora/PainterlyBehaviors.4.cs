@@ -461,7 +461,7 @@ namespace Aurora
                                 _diagnostics = painterlyMesh.diagnosticTitles;
                                 _timing = painterlyMesh.timing;
 
-                                if (_diagnosticsMode >= AuroraDiagnosticsMode.Stats && painterlyMesh.diagnosticTitles != null && painterlyMesh.timing != null)
+                                if (_diagnosticsMode >= DiagnosticsMode.Detailed && painterlyMesh.diagnosticTitles != null && painterlyMesh.timing != null)
                                 {
                                     // Titles and timings are paired by index. Taking the shorter
                                     // count avoids an index error if the two lists differ in
@@ -481,14 +481,14 @@ namespace Aurora
                                 // The solve time is taken before the diagnostics text is built, so
                                 // it does not count that work.
                                 overallTime.Stop();
-                                if (_diagnosticsMode != AuroraDiagnosticsMode.Off)
+                                if (_diagnosticsMode != DiagnosticsMode.Off)
                                 {
                                     var dsb = new StringBuilder(2048);
                                     dsb.Append("Expansion Processing");
-                                    if (_diagnosticsMode >= AuroraDiagnosticsMode.Stats && !
+                                    if (_diagnosticsMode >= DiagnosticsMode.Detailed && !
                                         string.IsNullOrEmpty(_ResetTimer)) dsb.Append(' ').Append(_ResetTimer);
                                     dsb.Append("\nIteration ").Append(iteration);
-                                    if (_diagnosticsMode >= AuroraDiagnosticsMode.Stats)
+                                    if (_diagnosticsMode >= DiagnosticsMode.Detailed)
                                     {
                                         dsb.Append("\nKeydown: ").Append(keydown).Append("\n").Append(keycode);
                                         dsb.Append("\nKeyboard Count: ").Append(keycount);
@@ -498,7 +498,7 @@ namespace Aurora
                                         dsb.Append("\nMouseSample: ").Append(mSampleTime).Append("ms");
                                         if (!string.IsNullOrEmpty(titles)) dsb.Append(titles);
                                         if (!string.IsNullOrEmpty(eM)) dsb.Append("\n\n").Append(eM);
-                                        if (_diagnosticsMode >= AuroraDiagnosticsMode.Verbose)
+                                        if (_diagnosticsMode >= DiagnosticsMode.Extended)
                                         {
                                             string verbose = DiagVerboseSnapshot();
                                             if (!string.IsNullOrEmpty(verbose)) dsb.Append("\n\n").Append(verbose);
@@ -1007,7 +1007,7 @@ namespace Aurora
                             }
                             else
                             {
-                               UpdateMeshVertices(intersectMesh, inputMesh);
+                               UpdateMeshVerticesUnsafe(intersectMesh, inputMesh);
                             }
                         }
 

@@ -369,6 +369,46 @@ namespace Aurora
                     Parallel.For(0, vIndices.Length, i => { ProcessNormal(i); });
                 else
                     for (int i = 0; i < vIndices.Length; i++) ProcessNormal(i);
+
+                // Copies one vertex into the Rhino buffer; each k writes only its own slot.
+                void Process(int k)
+                {
+                    int vertexIndex = vIndices[k];
+                    // The unsigned compare rejects negative indices and indices at or past maxV in one test.
+                    if ((uint)vertexIndex >= (uint)maxV)
+                    {
+                        return;
+                    }
+
+                    Point3f source = pMesh.Vertices[vertexIndex];
+                    Point3f* target = vp + vertexIndex;
+                    (*target).X = source.X;
+                    (*target).Y = source.Y;
+                    (*target).Z = source.Z;
+                }
+
+                void ProcessFace(int k)
+                {
+                    int faceIndex = activeFaces[k];
+                    if ((uint)faceIndex >= (uint)rhinoMesh.Faces.Count)
+                    {
+                        return;
+                    }
+
+                    // Assumes pMesh.FaceNormals is filled and indexed the same way as rhinoMesh faces.
+                    fn[faceIndex] = pMesh.FaceNormals[faceIndex];
+                }
+
+                void ProcessNormal(int k)
+                {
+                    int vertexIndex = vIndices[k];
+                    if ((uint)vertexIndex >= (uint)vCountRhino)
+                    {
+                        return;
+                    }
+
+                    vn[vertexIndex] = pMesh.Normals[vertexIndex];
+                }
             }
         }
         public static unsafe void UpdateMeshVerticesUnsafe(Mesh pMesh, Mesh rhinoMesh, IReadOnlyList<int> activeVertices)
@@ -393,6 +433,20 @@ namespace Aurora
                     else
                         for (int i = 0; i < vIndices.Length; i++) Process(i);
 
+                    void Process(int k)
+                    {
+                        int vertexIndex = vIndices[k];
+                        if ((uint)vertexIndex >= (uint)maxV)
+                        {
+                            return;
+                        }
+
+                        Point3f source = pMesh.Vertices[vertexIndex];
+                        Point3f* target = vp + vertexIndex;
+                        (*target).X = source.X;
+                        (*target).Y = source.Y;
+                        (*target).Z = source.Z;
+                    }
                 }
             }
 
@@ -415,6 +469,21 @@ namespace Aurora
                     else
                         for (int i = 0; i < vCountRhino; i++) Process(i);
 
+                    // Copies vertex k by its own index, for a full sweep over 0..maxV-1.
+                    void Process(int k)
+                    {
+                        int vertexIndex = k;
+                        if ((uint)vertexIndex >= (uint)maxV)
+                        {
+                            return;
+                        }
+
+                        Point3f source = pMesh.Vertices[vertexIndex];
+                        Point3f* target = vp + vertexIndex;
+                        (*target).X = source.X;
+                        (*target).Y = source.Y;
+                        (*target).Z = source.Z;
+                    }
                 }
             }
 

@@ -45,7 +45,6 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using System.Text;
 
-using static Aurora.Utilities;
 
 
 #endregion

@@ -5,6 +5,7 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using ILGPU;
 using ILGPU.Algorithms;
+using ILGPU.Runtime;
 using ILGPU.Runtime.CPU;
 using ILGPU.Runtime.Cuda;
 using ILGPU.Runtime.OpenCL;

@@ -58,7 +58,7 @@ namespace Aurora
                 // fall inside the hash grid. For example, a box from 0 to 10 becomes one from -0.5
                 // to 10.5.
                 bbox.Transform(Transform.Scale(bbox.Center, 1.1));
-                var vecMin = new PainterlyTypes.Vector3(bbox.Min);
+                var vecMin = new PainterlyExpansion.PainterlyTypes.Vector3(bbox.Min);
                 // minBounds[0] is set before the hash is built because the search below takes the
                 // same origin; if the two disagree, cells are looked up at the wrong offsets.
                 minBounds[0] = vecMin;
@@ -76,7 +76,7 @@ namespace Aurora
                 // no lock.
                 Parallel.For(0, searchList.Count, i =>
                 {
-                    collisionIndices[i].AddRange(PainterlyTypes.SpatialHash.SearchHashGrid(Mesh, gpuHash, new PainterlyTypes.Vector3(Mesh.Vertices[searchList[i]].ToPoint3d()),
+                    collisionIndices[i].AddRange(PainterlyExpansion.PainterlyTypes.SpatialHash.SearchHashGrid(Mesh, gpuHash, new PainterlyExpansion.PainterlyTypes.Vector3(Mesh.Vertices[searchList[i]].ToPoint3d()),
                                                                                            searchList[i], minBounds[0], (float)CollisionDistance, Mesh.Vertices.Count, offsets3D));
                 });
 
@@ -534,7 +534,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 /// Same write-back as the other overload, using this mesh's normals. It always writes face normals
 /// and then re-welds every face that touches an active vertex.
 /// </summary>
-public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhinoMesh, IReadOnlyList<int> activeVertices, int[] activeFaces, PainterlyTypes.VertexFaceTopology vertexFaceTopology)
+public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhinoMesh, IReadOnlyList<int> activeVertices, int[] activeFaces, PainterlyExpansion.PainterlyTypes.VertexFaceTopology vertexFaceTopology)
 {
     rhinoMesh.Vertices.UseDoublePrecisionVertices = false;
 
@@ -565,7 +565,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 
 				// write into Rhino topology-order arrays
 				vp[vi] = pt;
-				var ptNormal = new Vector3f(painterlyMesh.Normals.hostVertexNormals[vi].X, painterlyMesh.Normals.hostVertexNormals[vi].Y, painterlyMesh.Normals.hostVertexNormals[vi].Z);
+				var ptNormal = new Vector3f(pCompute.painterlyMesh.Normals.hostVertexNormals[vi].X, pCompute.painterlyMesh.Normals.hostVertexNormals[vi].Y, pCompute.painterlyMesh.Normals.hostVertexNormals[vi].Z);
 
 				if (ptNormal.IsValid && !ptNormal.IsZero) vn[vi] = ptNormal;
 			});
@@ -577,7 +577,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 				var pt = pMesh.Vertices[vi].ToPoint3f();
 
 				vp[vi] = pt;
-				var ptNormal = new Vector3f(painterlyMesh.Normals.hostVertexNormals[vi].X, painterlyMesh.Normals.hostVertexNormals[vi].Y, painterlyMesh.Normals.hostVertexNormals[vi].Z);
+				var ptNormal = new Vector3f(pCompute.painterlyMesh.Normals.hostVertexNormals[vi].X, pCompute.painterlyMesh.Normals.hostVertexNormals[vi].Y, pCompute.painterlyMesh.Normals.hostVertexNormals[vi].Z);
 
 				if (ptNormal.IsValid && !ptNormal.IsZero) vn[vi] = ptNormal;
 			};
@@ -592,7 +592,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 
 				MeshFace f = rhinoMesh.Faces[fi];
 
-				var ptNormal = new Vector3f(painterlyMesh.FaceNormals.hostFaceNormals[fi].X, painterlyMesh.FaceNormals.hostFaceNormals[fi].Y, painterlyMesh.FaceNormals.hostFaceNormals[fi].Z);
+				var ptNormal = new Vector3f(pCompute.painterlyMesh.FaceNormals.hostFaceNormals[fi].X, pCompute.painterlyMesh.FaceNormals.hostFaceNormals[fi].Y, pCompute.painterlyMesh.FaceNormals.hostFaceNormals[fi].Z);
 				if (ptNormal.IsValid && !ptNormal.IsZero) fn[fi] = ptNormal;
 			});
 		} else {
@@ -601,7 +601,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
                 if ((uint)fi >= (uint)rhinoMesh.Faces.Count) continue;
 
                 MeshFace f = rhinoMesh.Faces[fi];
-                var ptNormal = new Vector3f(painterlyMesh.FaceNormals.hostFaceNormals[fi].X, painterlyMesh.FaceNormals.hostFaceNormals[fi].Y, painterlyMesh.FaceNormals.hostFaceNormals[fi].Z);
+                var ptNormal = new Vector3f(pCompute.painterlyMesh.FaceNormals.hostFaceNormals[fi].X, pCompute.painterlyMesh.FaceNormals.hostFaceNormals[fi].Y, pCompute.painterlyMesh.FaceNormals.hostFaceNormals[fi].Z);
                 if (ptNormal.IsValid && !ptNormal.IsZero) fn[fi] = ptNormal;
             };
 		}
@@ -614,7 +614,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 				int vi = vIndices[k];
 				if ((uint)vi >= (uint)maxV) return;
 
-				for (int j = 0; j < vertCount; j++) {
+				for (int j = 0; j < vertCount[vi]; j++) {
                     int fi = vertToFaces[vi, j];
                     if (fi == -1) break;
                     // Weld location continuity only; tagging (normals) can differ per face.
@@ -629,7 +629,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 				int vi = vIndices[k];
 				if ((uint)vi >= (uint)maxV) continue;
 
-				for (int j = 0; j < vertCount; j++) {
+				for (int j = 0; j < vertCount[vi]; j++) {
                     int fi = vertToFaces[vi, j];
                     if (fi == -1) break;
                     // Weld location continuity only; tagging (normals) can differ per face.
@@ -749,7 +749,7 @@ private int NextFaceStamp()
 /// Collects the distinct faces incident to the searchList vertices. A shared stamp array stands in
 /// for a hash set, so it needs no per-call clearing.
 /// </summary>
-private int[] BuildActiveFacesFast(IReadOnlyList<int> searchList, PainterlyTypes.VertexFaceTopology vFT, int faceCount)
+private int[] BuildActiveFacesFast(IReadOnlyList<int> searchList, PainterlyExpansion.PainterlyTypes.VertexFaceTopology vFT, int faceCount)
 {
     // The stamp array is reallocated when the face count changes, so face indices always fall
     // inside it.

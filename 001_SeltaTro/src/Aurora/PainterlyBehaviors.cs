@@ -103,8 +103,8 @@ namespace Aurora
         public static bool updatePreviewColor;
         public static PainterlyExpansionMesh painterlyMesh;
         public static PainterlyExpansion.PainterlyGPU.PGPU _lastContext = default;
-        public static PainterlyTypes.Vector3[] _lastVecs;
-        public static PainterlyTypes.Vector3[] _AsynclastVecs;
+        public static PainterlyExpansion.PainterlyTypes.Vector3[] _lastVecs;
+        public static PainterlyExpansion.PainterlyTypes.Vector3[] _AsynclastVecs;
         public static bool activeMouse;
         public static Point3d mouseSample;
         public static double mRad;
@@ -116,7 +116,7 @@ namespace Aurora
         public static bool asyncTest;
 
         public static bool meshUpdated;
-        List<PainterlyTypes.GuideCurve> guideCurves;
+        List<PainterlyExpansion.PainterlyTypes.GuideCurve> guideCurves;
 
         int frameCount;
         List<int> frameSpan;

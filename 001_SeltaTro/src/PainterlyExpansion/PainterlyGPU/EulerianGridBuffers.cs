@@ -9,7 +9,6 @@ using ILGPU.Runtime.Cuda.API;
 using PainterlyExpansion;
 using Plankton;
 using System.Collections.Immutable;
-using ILGPU.Algorithms.RandomGeneration;
 
 namespace PainterlyExpansion.PainterlyGPU
 {

@@ -180,13 +180,13 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
                 int bwd = e * 2 + 1;
 
                 var forward = new PainterlyExpansion.PainterlyTypes.HalfEdgeGPU(
-                    adjacentHalfEdge: -1,
+                    prevHalfEdge: -1,
                     adjacentFace: -1,
                     startVertex: topoFrom,
                     nextHalfEdge: -1);
 
                 var backward = new PainterlyExpansion.PainterlyTypes.HalfEdgeGPU(
-                    adjacentHalfEdge: -1,
+                    prevHalfEdge: -1,
                     adjacentFace: -1,
                     startVertex: topoTo,
                     nextHalfEdge: -1);
