@@ -12,7 +12,6 @@ namespace Grasshopper
         readonly List<List<T>> _branches = new List<List<T>>();
 
         public int BranchCount => _branches.Count;
-        public IList<GH_Path> Paths => _paths;
 
         public List<T> Branch(int index) => _branches[index];
 

@@ -19,10 +19,6 @@ namespace Grasshopper.Kernel
         readonly List<(long due, GH_ScheduleDelegate callback)> _scheduled = new List<(long, GH_ScheduleDelegate)>();
         bool _solutionRequested;
 
-        public IReadOnlyList<GH_DocumentObject> Objects => _objects;
-        /// <summary>How many solutions have run.</summary>
-        public int SolutionCount { get; private set; }
-
         public bool AddObject(GH_DocumentObject obj, bool update)
         {
             obj.Document = this;
@@ -71,7 +67,6 @@ namespace Grasshopper.Kernel
                 if (obj is GH_Component component) component.ComputeData();
                 else obj.Expired = false;
             }
-            SolutionCount++;
         }
 
         /// <summary>

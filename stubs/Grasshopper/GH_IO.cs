@@ -21,7 +21,6 @@ namespace GH_IO.Serialization
         public GH_Chunk(string name) { Name = name; }
 
         public string Name { get; }
-        public int ItemCount => _items.Count;
 
         public void SetInt32(string itemName, int itemValue) => _items[itemName] = itemValue;
 

@@ -16,9 +16,6 @@ namespace ghgl
         {
         }
 
-        /// <summary>The model whose shaders, uniforms and streams this component draws with.</summary>
-        public GLSLViewModel Model => _model;
-
         /// <summary>Makes the viewport's GL context current; there is none here.</summary>
         public static bool ActivateGlContext() => false;
 
@@ -42,7 +39,6 @@ namespace ghgl
         {
             foreach (var stream in _model.GetUniformsAndAttributes(0).StreamMeshes)
                 stream.PositionsDirty = stream.NormalsDirty = stream.ColorsDirty = false;
-            _model.FramesDrawn++;
         }
     }
 
@@ -97,7 +93,6 @@ namespace ghgl
         public uint DrawMode { get; set; }
         public bool DepthTestingEnabled { get; set; }
         public bool DepthWritingEnabled { get; set; }
-        public int FramesDrawn { get; internal set; }
 
         public UniformsAndAttributes GetUniformsAndAttributes(int iteration)
         {

@@ -697,6 +697,7 @@ namespace Aurora
                         vk_bools = new List<bool>();
                         vk_bools.AddRange(boolarr);
                         vk_Combos = new List<int>();
+                        frameSpan = new List<int>();
                         guideCurves = new List<GuideCurve>();
 
                         // Cancellation is checked between stages, so a newer reset can stop this

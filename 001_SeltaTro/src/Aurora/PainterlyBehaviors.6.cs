@@ -487,6 +487,7 @@ namespace Aurora
                     // replaced at once.
                     _rTree = InitRTree();
                     cols = new List<System.Drawing.Color>();
+                    cols.AddRange(Enumerable.Repeat(System.Drawing.Color.White, Mesh.Vertices.Count));
 
 
                     normals = new List<Vector3>();

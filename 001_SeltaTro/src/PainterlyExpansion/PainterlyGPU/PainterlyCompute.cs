@@ -237,6 +237,7 @@ namespace PainterlyExpansion.PainterlyGPU
             timer.Restart();
             painterlyMesh.Normals.hostVertexNormalFlags = gpuVertFlags.GetAsArray1D();
             dFlags = painterlyMesh.Normals.hostVertexNormalFlags;
+            PainterlyBehaviors.painterlyMesh.activeRange = painterlyMesh.ActiveRange.deviceActiveRange.GetAsArray1D().ToList();
             timer.Stop();
             PainterlyBehaviors.timingDiagnostics += "\nUser Input Flags/ActiveRange Retrieval Time: " + Math.Round(timer.Elapsed.TotalMilliseconds, 2).ToString() + "ms";
 
