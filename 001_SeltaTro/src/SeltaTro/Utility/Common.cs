@@ -165,7 +165,7 @@ namespace SeltaTro.Utility
                 if (File.Exists(FileName))
                 {
                     xmlDoc = new System.Xml.XmlDocument();
-                    using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(FileName))
+                    using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(File.OpenRead(FileName), new System.Xml.XmlReaderSettings { CloseInput = true }))
                     {
                         xmlDoc.Load(reader);
                     }
@@ -210,7 +210,9 @@ namespace SeltaTro.Utility
             if (!String.IsNullOrEmpty(strFolderName) && !Directory.Exists(strFolderName)) Directory.CreateDirectory(strFolderName);
             if (File.Exists(FileName))
             {
-                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(FileName))
+                // Read from a stream: a path string is taken as a URI, which turns the backslash
+                // in the folder's name into a separator on Mono.
+                using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(File.OpenRead(FileName), new System.Xml.XmlReaderSettings { CloseInput = true }))
                 {
                     xmlDoc.Load(reader);
                 }

@@ -44,6 +44,8 @@ namespace SeltaTro.Template.Forms
             FormBorderStyle = FormBorderStyle.None;
             StartPosition = FormStartPosition.Manual;
             ShowInTaskbar = false;
+            // Made at start, its window would otherwise stay under every window made later.
+            TopMost = true;
             KeyPreview = true;
             KeyPress += frmDialog_KeyPress;
 
@@ -95,7 +97,13 @@ namespace SeltaTro.Template.Forms
             Pressed = string.Empty;
             panel.BringToFront();
             Bounds = Screen.PrimaryScreen.Bounds;
-            return ShowDialog();
+            DialogResult result = ShowDialog();
+            // Mono drops the window of a closed modal form; workers still marshal through it.
+            if (!IsHandleCreated)
+            {
+                CreateHandle();
+            }
+            return result;
         }
 
         #region Keypad
