@@ -1,5 +1,8 @@
 using System;
 using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -34,7 +37,14 @@ namespace SeltaTro.Tests.Kiosk
                 string[] confirmed = { "WEIGHT", "TRUCK", "LOAD", "CHOICE" };
                 for (int i = 0; i < confirmed.Length; i++)
                     app.Insert("Items", "Step", weigh[6], "Index", i, "Caption", confirmed[i]);
-                app.Insert("Menu", "Caption", "Weigh", "Sequence", weigh[0], "Index", 1, "IsEnabled", true);
+                byte[] icon;
+                using (var bitmap = new Bitmap(4, 4))
+                using (var png = new MemoryStream())
+                {
+                    bitmap.Save(png, ImageFormat.Png);
+                    icon = png.ToArray();
+                }
+                app.Insert("Menu", "Caption", "Weigh", "Sequence", weigh[0], "Index", 1, "IsEnabled", true, "Icon", icon);
                 app.Insert("Menu", "Caption", "Hidden", "Sequence", light, "Index", 2, "IsEnabled", false);
 
                 ucMacroRunner runner;
@@ -42,6 +52,8 @@ namespace SeltaTro.Tests.Kiosk
                 try
                 {
                     Assert.True(Ui.Until(() => KioskApp.Menu(runner).SequenceEqual(new[] { "Weigh" })));
+                    // The tile's icon is still whole once the start has finished.
+                    Ui.Run(() => Assert.Equal(4, Panels.Find<SeltaTro.Controls.GalleryControl>(runner).Items[0].Image.Width));
                     // The user table exists once the application has started.
                     foreach (string plate in new[] { "AB123", "CD456" })
                         app.Insert("TRUCKS", "IsActive", true, "PLATE", plate);

@@ -343,7 +343,6 @@ namespace zendalia.Panels
         /// </summary>
         public void Start()
         {
-            ClearItems();
             SelectScale(ScaleName);
         }
 
