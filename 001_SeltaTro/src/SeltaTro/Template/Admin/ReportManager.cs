@@ -58,9 +58,8 @@ namespace SeltaTro.Template.Admin
                 using (ReportEditor editor = new ReportEditor( ))
                     {
                     editor.Report = listBox1.Text;
-                    // The Table column must hold a non-null Guid here; otherwise the cast throws
-                    // and the catch below reports it.
-                    editor.TableId = (Guid)dataRow[ "Table" ];
+                    // A NULL Table (a copied report has none) means no table.
+                    editor.TableId = dataRow.IsNull( "Table" ) ? Guid.Empty : (Guid)dataRow[ "Table" ];
                     // NULL Filter and SQL columns become empty strings, so the editor never
                     // receives null.
                     if (dataRow.IsNull( "Filter" ))
@@ -278,7 +277,8 @@ namespace SeltaTro.Template.Admin
             foreach (DataRow row in reports.Rows)
                 listBox1.Items.Add( row[ "Name" ].ToString( ) );
 
-            listBox1.SelectedIndex = listBox1.Items.IndexOf( Selected );
+            if (!string.IsNullOrEmpty( Selected ))
+                listBox1.SelectedIndex = listBox1.Items.IndexOf( Selected );
             }
 
         #endregion

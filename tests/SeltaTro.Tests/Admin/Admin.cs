@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using SeltaTro.Controls;
+using SeltaTro.Forms;
+using SeltaTro.Template.Admin;
+using SeltaTro.Template.Application;
+using SeltaTro.Template.Forms;
+using SeltaTro.Tests.Kiosk;
+using SeltaTro.Utility;
+using zendalia.Panels;
+using Xunit;
+
+namespace SeltaTro.Tests.Admin
+{
+    /// <summary>
+    /// The settings menu as a technician uses it: it opens in a mode, a tile is tapped, and each
+    /// full-screen form (the menu, the popup editors) gets the next step when it comes to the top:
+    /// when it opens, or when the form above it closes. frmDialog's prompts go to Ui.Answer.
+    /// </summary>
+    static class Settings
+    {
+        static Exception failure;
+
+        /// <summary>Opens the settings menu in the mode and taps the group's tile; the steps follow.</summary>
+        public static void Open(AdminGroup mode, string group, string tile, params Action<Form>[] steps)
+        {
+            Show(() => { using (var admin = new AdminDialog()) admin.ShowSettings(mode); },
+                new Action<Form>[] { f =>
+                {
+                    var gallery = Panels.Find<GalleryControl>(f);
+                    var item = gallery.Items.First(i => i.Caption == tile && ((AdminPageItem)i.Value).GroupName == group);
+                    ((Delegate)typeof(GalleryControl).GetField("ItemClicked", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gallery)).DynamicInvoke(gallery, item);
+                    f.Close();
+                } }.Concat(steps).ToArray());
+        }
+
+        public static void Show(Action show, params Action<Form>[] steps)
+        {
+            failure = null;
+            Ui.Run(() => { Forms(steps); show(); });
+            if (failure != null)
+                throw new Exception(failure.Message, failure);
+        }
+
+        /// <summary>Gives each form that comes to the top the next step; a failed step closes them all.</summary>
+        public static void Forms(params Action<Form>[] steps)
+        {
+            var queue = new Queue<Action<Form>>(steps);
+            Form top = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                Form now = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != frmDialog.Instance);
+                if (now == null || now == top) return;
+                top = now;
+                var step = queue.Dequeue();
+                if (queue.Count == 0) timer.Dispose();
+                now.BeginInvoke((MethodInvoker)(() =>
+                {
+                    try { step(now); }
+                    catch (Exception ex)
+                    {
+                        failure = failure ?? ex;
+                        timer.Dispose();
+                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).Reverse().ToArray())
+                            form.DialogResult = DialogResult.Cancel;
+                    }
+                }));
+            };
+            timer.Start();
+        }
+
+        /// <summary>The page a popup shows.</summary>
+        public static T Page<T>(Form popup) where T : Control
+        {
+            var page = Panels.Find<SeltaTro.Controls.PopupPanel>(popup);
+            // Anything else that came up, such as an error, is told by its texts.
+            Assert.True(page != null, popup.GetType().Name + ": " + Texts(popup));
+            return Assert.IsAssignableFrom<T>(page);
+        }
+
+        static string Texts(Control control)
+        {
+            return string.Join(" ", new[] { control.Text }.Concat(control.Controls.Cast<Control>().Select(Texts)).Where(t => t != ""));
+        }
+
+        /// <summary>A tap on the page's button of that name.</summary>
+        public static void Tap(Control page, string name)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(page.Controls.Find(name, true).Single(), new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Selects the list's entry, then taps the button.</summary>
+        public static void Choose(Form popup, string entry, string button = null)
+        {
+            var list = (ListBox)popup.Controls.Find("listBox1", true).Single();
+            list.SelectedIndex = list.Items.IndexOf(entry);
+            if (button != null)
+                Tap(Page<Control>(popup), button);
+        }
+
+        /// <summary>Makes the grid's row the current one, then taps the button.</summary>
+        public static void Row(Form popup, int row, string button)
+        {
+            ((DataGrid)popup.Controls.Find("dataGrid1", true).Single()).CurrentRowIndex = row;
+            Tap(Page<Control>(popup), button);
+        }
+
+        public static void Ok(Form popup)
+        {
+            Panels.Press(popup, "OK");
+        }
+
+        /// <summary>Answers a keypad prompt with a new entry.</summary>
+        public static Action<frmDialog> Enter(string text)
+        {
+            return d =>
+            {
+                var keypad = Panels.Front<ucKeyboard>(d);
+                keypad.Entry = string.Empty;
+                Panels.Type(keypad, text);
+            };
+        }
+
+        public static Action<frmDialog> Tile(string caption)
+        {
+            return d => Panels.Pick(d.Controls[0], caption);
+        }
+
+        public static Action<frmDialog> Button(string caption)
+        {
+            return d => Panels.Press(d.Controls[0], caption);
+        }
+    }
+
+    /// <summary>An application of the editor tests' own, started as the program starts it.</summary>
+    class EditorApp : IDisposable
+    {
+        public readonly string Name = "EditorTest " + Guid.NewGuid().ToString("N");
+
+        public EditorApp()
+        {
+            LocalSettings.FileName = Path.Combine(Path.GetTempPath(), Name + ".config");
+            AppPicker.StartApplication = Name;
+            LocalSettings.WriteString("Database", "Catalog", Name + ".sdf");
+            ZendaliaApplication.StartApplication(Name);
+        }
+
+        /// <summary>Inserts a row given as column/value pairs and returns its Oid.</summary>
+        public Guid Insert(string table, params object[] pairs)
+        {
+            Guid oid = Guid.NewGuid();
+            var values = new List<object> { oid };
+            for (int i = 1; i < pairs.Length; i += 2)
+                values.Add(pairs[i]);
+            string columns = string.Concat(Enumerable.Range(0, pairs.Length / 2).Select(i => ",[" + pairs[2 * i] + "]"));
+            string names = string.Concat(Enumerable.Range(2, pairs.Length / 2).Select(i => ",@Param" + i));
+            ZendaliaApplication.Session.ExecSQL(string.Format("INSERT INTO [{0}] ([Oid]{1}) VALUES (@Param1{2})", table, columns, names), values.ToArray());
+            return oid;
+        }
+
+        /// <summary>The rows as "column/column" entries, in the order given.</summary>
+        public static string Rows(string sql, params string[] columns)
+        {
+            return string.Join(",", ZendaliaApplication.Session.GetRecords(sql).Rows.Cast<DataRow>()
+                .Select(r => string.Join("/", columns.Select(c => r[c].ToString()))));
+        }
+
+        public void Dispose()
+        {
+            ZendaliaApplication.StopApplicatiion();
+            ZendaliaApplication.CloseApplication();
+            ZendaliaApplication.DeleteApplication(Name);
+            File.Delete(LocalSettings.FileName);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using SeltaTro.Forms;
+using SeltaTro.Template.Admin;
+using SeltaTro.Tests.Kiosk;
+using Xunit;
+using static SeltaTro.Tests.Admin.EditorApp;
+using static SeltaTro.Tests.Admin.Settings;
+
+namespace SeltaTro.Tests.Admin
+{
+    public class MenuManagerTests
+    {
+        [Fact]
+        public void TheApplicationsMenuIsAddedOrderedDisabledAndDeleted()
+        {
+            using (var app = new EditorApp())
+            {
+                app.Insert("Sequences", "Name", "WEIGH");
+                app.Insert("Sequences", "Name", "TARE");
+                const string menu = "SELECT [Menu].*, [Sequences].[Name] FROM [Menu] LEFT JOIN [Sequences] ON [Menu].[Sequence]=[Sequences].[Oid] ORDER BY [Index]";
+                var seen = new List<string>();
+                Ui.Answer(Enter("Weigh"), Enter("Tare"), Enter("0"), Button("Yes"));
+                Show(() => { using (var editor = new AppEditor { AppName = app.Name }) PopupDlg.ShowPanel(editor); },
+                    f => Panels.Pick(f, "Menu"),
+                    f => Tap(Page<MenuManager>(f), "imageBox1"),
+                    f => { Tap(Page<MenuEditor>(f), "button3"); Tap(Page<MenuEditor>(f), "button2"); },
+                    f => { Choose(f, "WEIGH"); Ok(f); },
+                    f => Ok(f),
+                    f => Tap(Page<MenuManager>(f), "imageBox1"),
+                    f => { Tap(Page<MenuEditor>(f), "button3"); Tap(Page<MenuEditor>(f), "button2"); },
+                    f => { Choose(f, "TARE"); Ok(f); },
+                    f => Ok(f),
+                    // Tare moves in front of Weigh and is taken off the menu.
+                    f => { seen.Add(Rows(menu, "Index", "Caption", "Name", "IsEnabled")); Row(f, 1, "imageBox4"); },
+                    f => { Tap(Page<MenuEditor>(f), "button1"); Tap(Page<MenuEditor>(f), "button4"); Ok(f); },
+                    f => { seen.Add(Rows(menu, "Index", "Caption", "IsEnabled")); Row(f, 1, "imageBox2"); seen.Add(Rows(menu, "Caption")); Ok(f); },
+                    f => Ok(f));
+                Assert.Equal(new[] { "1/Weigh/WEIGH/True,2/Tare/TARE/True", "0/Tare/False,1/Weigh/True", "Tare" }, seen);
+            }
+        }
+    }
+}
