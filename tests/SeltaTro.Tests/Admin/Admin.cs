@@ -51,11 +51,18 @@ namespace SeltaTro.Tests.Admin
         public static void Forms(params Action<Form>[] steps)
         {
             var queue = new Queue<Action<Form>>(steps);
-            Form top = null;
+            Form top = null, seen = null;
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 Form now = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f != frmDialog.Instance);
+                // A form counts once it is still on top at the next tick: one that is closing
+                // can show the form below it for a moment.
+                if (now != seen)
+                {
+                    seen = now;
+                    return;
+                }
                 if (now == null || now == top) return;
                 top = now;
                 var step = queue.Dequeue();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SeltaTro.Forms;
 using SeltaTro.Template.Admin;
 using SeltaTro.Tests.Kiosk;
 using Xunit;
@@ -20,7 +19,11 @@ namespace SeltaTro.Tests.Admin
                 const string menu = "SELECT [Menu].*, [Sequences].[Name] FROM [Menu] LEFT JOIN [Sequences] ON [Menu].[Sequence]=[Sequences].[Oid] ORDER BY [Index]";
                 var seen = new List<string>();
                 Ui.Answer(Enter("Weigh"), Enter("Tare"), Enter("0"), Button("Yes"));
-                Show(() => { using (var editor = new AppEditor { AppName = app.Name }) PopupDlg.ShowPanel(editor); },
+                // The main screen registers the application pages; the manager is the secret mode's.
+                Ui.Run(() => new zendalia.Panels.ucReMain().Dispose());
+                Open(AdminGroup.Secret, "Application", "Manager",
+                    f => Choose(f, app.Name, "imageBox4"),
+                    f => f.DialogResult = System.Windows.Forms.DialogResult.No, // "Use the new builder?"
                     f => Panels.Pick(f, "Menu"),
                     f => Tap(Page<MenuManager>(f), "imageBox1"),
                     f => { Tap(Page<MenuEditor>(f), "button3"); Tap(Page<MenuEditor>(f), "button2"); },
@@ -34,6 +37,7 @@ namespace SeltaTro.Tests.Admin
                     f => { seen.Add(Rows(menu, "Index", "Caption", "Name", "IsEnabled")); Row(f, 1, "imageBox4"); },
                     f => { Tap(Page<MenuEditor>(f), "button1"); Tap(Page<MenuEditor>(f), "button4"); Ok(f); },
                     f => { seen.Add(Rows(menu, "Index", "Caption", "IsEnabled")); Row(f, 1, "imageBox2"); seen.Add(Rows(menu, "Caption")); Ok(f); },
+                    f => Ok(f),
                     f => Ok(f));
                 Assert.Equal(new[] { "1/Weigh/WEIGH/True,2/Tare/TARE/True", "0/Tare/False,1/Weigh/True", "Tare" }, seen);
             }
