@@ -42,7 +42,13 @@ namespace SeltaTro.Tests.Admin
         public static void Show(Action show, params Action<Form>[] steps)
         {
             failure = null;
-            Ui.Run(() => { Forms(steps); show(); });
+            try { Ui.Run(() => { Forms(steps); show(); }); }
+            catch
+            {
+                // A form left waiting is closed, so the next test finds the UI free.
+                Ui.Run(CloseAll);
+                throw;
+            }
             if (failure != null)
                 throw new Exception(failure.Message, failure);
         }
@@ -74,12 +80,17 @@ namespace SeltaTro.Tests.Admin
                     {
                         failure = failure ?? ex;
                         timer.Dispose();
-                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).Reverse().ToArray())
-                            form.DialogResult = DialogResult.Cancel;
+                        CloseAll();
                     }
                 }));
             };
             timer.Start();
+        }
+
+        static void CloseAll()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible).Reverse().ToArray())
+                form.DialogResult = DialogResult.Cancel;
         }
 
         /// <summary>The page a popup shows.</summary>
