@@ -492,6 +492,7 @@ namespace Aurora
                             }
 
                             MoveVertices(samples, searchIndices, keys, camDir, kDown, paint, enableGPU, moveForce, borderDist, mVal);
+                            activeCount = activeRange.Count(a => a > 0);
                         }
 
                         swA.Stop();

@@ -27,7 +27,7 @@ namespace Aurora
                 timingDiagnostics = "";
                 Stopwatch preprocessSW = Stopwatch.StartNew();
                 List<int> rebuildIndices = new List<int>();
-                Vector3[] sculptVecs = new Vector3[1];
+                Vector3[] sculptVecs = new Vector3[Mesh.Vertices.Count];
                 preprocessSW.Stop();
                 timingDiagnostics += "\nPreprocessing Time: " + preprocessSW.ElapsedMilliseconds + "ms";
 
@@ -126,14 +126,7 @@ namespace Aurora
                     }
                     else
                     {
-                        Parallel.For(0, samples.Count, i =>
-                        {
-                            for (int m = 0; m < Mesh.Vertices.Count; m++)
-                            {
-                                mouseIndices[i].Add(m);
-                            }
-                        });
-
+                        if (_rTree.Count == 0) _rTree = InitRTree();
                         SpatialHash spatialHash = new();
                         if (enableGPU)
                         {
@@ -403,7 +396,7 @@ namespace Aurora
                                     // mForce scaled by the active range.
                                     Vector3d vec = totalWeightedMoves[index] / totalWeights[index];
                                     vec.Unitize();
-                                    vec *= mForce * activeRange[searchList[i]]; 
+                                    vec *= mForce * activeRange[index]; 
                                     if (mouseForce)
                                     {
                                         if (activeRange[index] > 0 && index < paintVecs.Count)

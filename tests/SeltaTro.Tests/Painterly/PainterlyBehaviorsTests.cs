@@ -63,11 +63,16 @@ namespace SeltaTro.Tests.Painterly
                 Assert.Empty(Moved(before, output).Except(painted));
                 // The GPU brush paints activity only; the output keeps its colours.
                 Assert.All(Enumerable.Range(0, output.VertexColors.Count), i => Assert.Equal(Color.White.ToArgb(), output.VertexColors[i].ToArgb()));
+                // The CPU brush finds its vertices again in the R-tree that the GPU pass dropped.
+                host.Click("GPU Acceleration");
+                host.Click("Paint Only");
+                host.Step(Ctrl, new Point3d(40, 40, 0));
+                Assert.Contains(108, Painted());
             }
         }
 
         [SkippableFact]
-        public void CpuPass_GpuAccelerationOff_PaintsActivityAndColour()
+        public void CpuPass_GpuAccelerationOff_PaintsActivityAndColourThenGrows()
         {
             Mesh grid = Grid(10, 10, 0.4);
             using (var host = new PainterlyHost(grid))
@@ -78,8 +83,31 @@ namespace SeltaTro.Tests.Painterly
                 int[] painted = Painted();
                 Mesh output = host.Output();
                 Assert.NotEmpty(painted);
-                // The CPU brush darkens green as activity rises.
+                // One sample adds at most 0.125; the CPU brush darkens green as activity rises.
+                Assert.All(painted, i => Assert.InRange(Expansion.activeRange[i], 0f, 0.125f));
                 Assert.All(painted, i => Assert.True(output.VertexColors[i].G < 255));
+                // The painted region grows once the key is let go.
+                for (int i = 0; i < 3; i++) host.Step();
+                Assert.NotEmpty(Moved(Points(output), host.Output()).Intersect(painted));
+            }
+        }
+
+        [SkippableFact]
+        public void CpuPush_MovesThePaintedVerticesAlongTheCameraRay()
+        {
+            using (var host = new PainterlyHost(Grid(10, 10)))
+            {
+                host.Click("GPU Acceleration");
+                host.Set(3, 12.0);
+                host.Step(Ctrl, Centre);
+                int[] painted = Painted();
+                host.Set(3, 25.0);
+                host.Step(Push, Centre);
+                Point3d[] after = Points(host.Output());
+                // The camera looks down -Z; a vertex under the brush centre goes (1/6) * (edge length 12 / 2.5) * (strength 1 / 10) down it.
+                Assert.Equal(5, painted.Length);
+                Assert.Equal(-0.08, after[60].Z, 3);
+                Assert.All(Enumerable.Range(0, after.Length), i => Assert.True(after[i].DistanceTo(Centre) < 25 == after[i].Z < -1e-6, $"{i}: {after[i]}"));
             }
         }
 

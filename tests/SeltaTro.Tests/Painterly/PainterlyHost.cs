@@ -20,7 +20,7 @@ namespace SeltaTro.Tests.Painterly
     {
         public const string NoNative = "Rhino3dm's native library does not load here (its arm64 build needs glibc 2.38); these tests run on x86-64.";
         public static readonly bool NativeLoads = Probe();
-        public const int Ctrl = 0x11, Alt = 0x12;
+        public const int Ctrl = 0x11, Alt = 0x12, Push = 0x32;
 
         public readonly PainterlyBehaviors Component = new PainterlyBehaviors();
         public readonly GH_Document Doc = new GH_Document();
