@@ -5,6 +5,7 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using ILGPU;
 using ILGPU.Algorithms;
+using ILGPU.Runtime;
 using ILGPU.Runtime.CPU;
 using ILGPU.Runtime.Cuda;
 using ILGPU.Runtime.OpenCL;
@@ -491,6 +492,7 @@ namespace Aurora
                             }
 
                             MoveVertices(samples, searchIndices, keys, camDir, kDown, paint, enableGPU, moveForce, borderDist, mVal);
+                            activeCount = activeRange.Count(a => a > 0);
                         }
 
                         swA.Stop();

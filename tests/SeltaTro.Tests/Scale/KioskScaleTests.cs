@@ -9,13 +9,14 @@ using SeltaTro.Template.Admin;
 using SeltaTro.Template.Application;
 using SeltaTro.Template.Code;
 using SeltaTro.Tests.Devices;
+using SeltaTro.Tests.Kiosk;
 using SeltaTro.Utility;
 using Xunit;
 using zendalia.Panels;
 
 namespace SeltaTro.Tests.Scale
 {
-    // The kiosk's main window (Form1 with its ucMacroRunner) on the kiosk's UI thread, on an
+    // The kiosk's main window (Form1 with its ucMacroRunner) on the tests' kiosk UI thread, on an
     // application of its own with a scale on a loopback indicator.
     public class KioskScaleTests : IDisposable
     {
@@ -37,14 +38,18 @@ namespace SeltaTro.Tests.Scale
             LocalSettings.WriteInt("Printer", "Port", printer.Port);
             LocalSettings.WriteString("Printer", "Model", "Generic");
             LocalSettings.WriteInt("AuxPrinter", "Port", 0);
+            // Settings stay in memory from test to test.
+            LocalSettings.WriteInt("Ticket", "Copies", 1);
+            LocalSettings.WriteInt("CardReader", "Port", 0);
+            LocalSettings.WriteString("Unattended", "Server", string.Empty);
             // The first start creates the application file; each test adds its rows, then starts.
-            KioskThread.Run(() => { ZendaliaApplication.StartApplication(name); ZendaliaApplication.StopApplicatiion(); });
+            Ui.Run(() => { ZendaliaApplication.StartApplication(name); ZendaliaApplication.StopApplicatiion(); });
             Exec("INSERT INTO [Scales] ([Oid],[Name],[Port],[Model]) VALUES (@Param1,@Param2,@Param3,0)", Guid.NewGuid(), scale, Port(indicator.Port));
         }
 
         public void Dispose()
         {
-            KioskThread.Run(() =>
+            Ui.Run(() =>
             {
                 if (form != null) form.Close(); else ZendaliaApplication.StopApplicatiion();
                 form?.Dispose();
@@ -59,7 +64,7 @@ namespace SeltaTro.Tests.Scale
         // Shown, the window starts the kiosk.
         void Start()
         {
-            KioskThread.Run(() => { form = new Aurora.Form1(); form.Show(); });
+            Ui.Run(() => { form = new Aurora.Form1(); form.Show(); });
             Assert.True(Wait.Until(() => Transmitter.Scales.ContainsKey(scale)));
         }
 
@@ -87,14 +92,11 @@ namespace SeltaTro.Tests.Scale
 
         string Printed => Encoding.ASCII.GetString(printer.Received);
 
-        static T Find<T>(Control parent) where T : Control =>
-            parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(c => c != null);
-
         [Fact]
         public void TheWeightOnScreenFollowsTheIndicator()
         {
             Start();
-            Label3D weight = KioskThread.Run(() => Find<ucSimulator>(form).Controls.OfType<Label3D>().Single());
+            Label3D weight = Ui.Run(() => Panels.Find<ucSimulator>(form).Controls.OfType<Label3D>().Single());
             Assert.True(Wait.Until(() => weight.Text == "1250 kg"), weight.Text);
             indicator.Weight = 2000;
             Assert.True(Wait.Until(() => weight.Text == "2000 kg"), weight.Text);
@@ -110,7 +112,7 @@ namespace SeltaTro.Tests.Scale
             Start();
             Assert.True(Wait.Until(() => Transmitter.Scales[scale].Gross == 1250));
 
-            KioskThread.Run(() => ucMacroRunner.Instance.Runner.ExecuteMacro(weigh));
+            Ui.Run(() => ucMacroRunner.Instance.Runner.ExecuteMacro(weigh));
 
             Assert.True(Wait.Until(() => Printed == "G 1250 T 250 N 1000\n"), Printed);
             Assert.True(Wait.Until(() => Transmitter.Scales[scale].Gross == 0));
@@ -171,7 +173,7 @@ namespace SeltaTro.Tests.Scale
             {
                 LocalSettings.WriteString("Email", "Host", "127.0.0.1");
                 LocalSettings.WriteInt("Email", "Port", smtp.Port);
-                KioskThread.Run(() => ZendaliaApplication.StartApplication(name));
+                Ui.Run(() => ZendaliaApplication.StartApplication(name));
                 try
                 {
                     Assert.True(Wait.Until(() => smtp.Messages.Length == 1));
