@@ -44,7 +44,7 @@ namespace SeltaTro.Tests.Scale
             LocalSettings.WriteString("Unattended", "Server", string.Empty);
             // The first start creates the application file; each test adds its rows, then starts.
             Ui.Run(() => { ZendaliaApplication.StartApplication(name); ZendaliaApplication.StopApplicatiion(); });
-            Exec("INSERT INTO [Scales] ([Oid],[Name],[Port],[Model]) VALUES (@Param1,@Param2,@Param3,0)", Guid.NewGuid(), scale, Port(indicator.Port));
+            Exec("INSERT INTO [Scales] ([Oid],[Name],[Port],[Model]) VALUES (@Param1,@Param2,@Param3,@Param4)", Guid.NewGuid(), scale, Port(indicator.Port), 0);
         }
 
         public void Dispose()
@@ -73,7 +73,8 @@ namespace SeltaTro.Tests.Scale
         static Guid Port(int port)
         {
             Guid oid = Guid.NewGuid();
-            Exec("INSERT INTO [Ports] ([Oid],[Port],[Host],[Mode],[Baud],[DataBits],[Parity],[Ignore]) VALUES (@Param1,@Param2,'127.0.0.1',1,5,0,0,0)", oid, port);
+            Exec("INSERT INTO [Ports] ([Oid],[Port],[Host],[Mode],[Baud],[DataBits],[Parity],[Ignore]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7,@Param8)",
+                oid, port, "127.0.0.1", 1, 5, 0, 0, false);
             return oid;
         }
 
@@ -144,8 +145,8 @@ namespace SeltaTro.Tests.Scale
             using (var terminal = new global::Devices.CardReader(0, "noise\u0002AB123,3\r"))
             using (var smtp = new SmtpSink())
             {
-                Exec("INSERT INTO [Interpreters] ([Oid],[Port],[Name],[Preamble],[Postamble],[Format],[Macro]) VALUES (@Param1,@Param2,'Plate','\\x02','\\r','{PLATE},{AXLES}',@Param3)",
-                    Guid.NewGuid(), Port(terminal.Port), plate);
+                Exec("INSERT INTO [Interpreters] ([Oid],[Port],[Name],[Preamble],[Postamble],[Format],[Macro]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7)",
+                    Guid.NewGuid(), Port(terminal.Port), "Plate", "\\x02", "\\r", "{PLATE},{AXLES}", plate);
                 LocalSettings.WriteString("Email", "Host", "127.0.0.1");
                 LocalSettings.WriteInt("Email", "Port", smtp.Port);
                 Start();
@@ -164,11 +165,11 @@ namespace SeltaTro.Tests.Scale
         {
             string report = "Report " + Guid.NewGuid().ToString("N").Substring(0, 8);
             Guid oid = Guid.NewGuid();
-            Exec("INSERT INTO [Reports] ([Oid],[Name],[SQL]) VALUES (@Param1,@Param2,'SELECT [Name],[Value] FROM [Variables]')", oid, report);
-            Exec("INSERT INTO [Variables] ([Oid],[Name],[Value]) VALUES (@Param1,'Shift','Day')", Guid.NewGuid());
+            Exec("INSERT INTO [Reports] ([Oid],[Name],[SQL]) VALUES (@Param1,@Param2,@Param3)", oid, report, "SELECT [Name],[Value] FROM [Variables]");
+            Exec("INSERT INTO [Variables] ([Oid],[Name],[Value]) VALUES (@Param1,@Param2,@Param3)", Guid.NewGuid(), "Shift", "Day");
             // Due this minute; near its end the next one is waited for.
             if (DateTime.Now.Second > 55) Thread.Sleep(6000);
-            Exec("INSERT INTO [Schedule] ([Oid],[Report],[Time],[SendTo]) VALUES (@Param1,@Param2,@Param3,'office@example.com')", Guid.NewGuid(), oid, DateTime.Now);
+            Exec("INSERT INTO [Schedule] ([Oid],[Report],[Time],[SendTo]) VALUES (@Param1,@Param2,@Param3,@Param4)", Guid.NewGuid(), oid, DateTime.Now, "office@example.com");
             using (var smtp = new SmtpSink())
             {
                 LocalSettings.WriteString("Email", "Host", "127.0.0.1");
@@ -193,8 +194,8 @@ namespace SeltaTro.Tests.Scale
         {
             using (var display = new global::Devices.Printer(0))
             {
-                Exec("INSERT INTO [Transmits] ([Oid],[Name],[Port],[Mode],[Preamble],[Postamble],[Model],[Scale],[Interval]) VALUES (@Param1,'Display',@Param2,1,0,3,1,@Param3,100)",
-                    Guid.NewGuid(), Port(display.Port), scale);
+                Exec("INSERT INTO [Transmits] ([Oid],[Name],[Port],[Mode],[Preamble],[Postamble],[Model],[Scale],[Interval]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7,@Param8,@Param9)",
+                    Guid.NewGuid(), "Display", Port(display.Port), 1, 0, 3, 1, scale, 100);
                 Start();
                 Assert.True(Wait.Until(() => Encoding.ASCII.GetString(display.Received).Contains("     1250 Kg G\r")));
             }

@@ -48,7 +48,7 @@ namespace Aurora.Desktop
                 macroStepEditor1.Builder = this;
                 macroStepEditor1.Session = Session;
                 this.Text = string.Format("Application Builder - {0}", Name);
-                Macros = Session.GetRecords("SELECT * FROM [Sequences] WHERE [Name]>'' ORDER BY [Name]");
+                Macros = Session.GetRecords("SELECT * FROM [Sequences] WHERE [Name]>@Param1 ORDER BY [Name]", string.Empty);
                 lbMacros.DisplayMember = "Name";
                 lbMacros.DataSource = Macros;
             }
