@@ -12,7 +12,6 @@ using Xunit;
 
 namespace SeltaTro.Tests.Controls
 {
-    // Needs PasswordDialog, LocalSettings and Administration, which compile with the whole kiosk.
     public class LogoButtonTests
     {
         [Fact]

@@ -7,8 +7,6 @@ using Xunit;
 
 namespace SeltaTro.Tests.Devices
 {
-    // Out of the test build until the kiosk compiles whole (Printer and CustomTransmit need
-    // LocalSettings, ScaleManager, the controls and the designer resources).
     public class PrinterTests
     {
         [Fact]
