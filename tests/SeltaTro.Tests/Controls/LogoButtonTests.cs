@@ -27,8 +27,13 @@ namespace SeltaTro.Tests.Controls
                 logo.BeforePassword += () => before = true;
                 logo.AfterPassword += () => after = true;
                 form.Controls.Add(logo);
+                var clock = new Stopwatch();
                 poll.Tick += (s, e) =>
                 {
+                    // A dialog still waiting after 30 s is closed, so the test ends instead of hanging.
+                    if (clock.Elapsed.TotalSeconds > 30)
+                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Visible && (f is PasswordDialog || f is AdminDialog)).ToArray())
+                            dialog.Close();
                     var admin = Application.OpenForms.OfType<AdminDialog>().FirstOrDefault(f => f.Visible);
                     var password = Application.OpenForms.OfType<PasswordDialog>().FirstOrDefault(f => f.Visible);
                     if (admin != null)
@@ -47,7 +52,7 @@ namespace SeltaTro.Tests.Controls
                 form.Show();
                 poll.Start();
                 Touch.Press(logo, "OnMouseDown", new Point(10, 10));
-                var clock = Stopwatch.StartNew();
+                clock.Start();
                 while (!after && clock.Elapsed.TotalSeconds < 30)
                 {
                     Application.DoEvents();

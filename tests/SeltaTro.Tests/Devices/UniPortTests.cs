@@ -97,8 +97,10 @@ namespace SeltaTro.Tests.Devices
 
                     port.Send("Z\r");
                     var buffer = new byte[2];
-                    int n = 0;
-                    while (n < 2) n += fromPort.Read(buffer, n, 2 - n);
+                    // Read off the test's thread, so a port that sends nothing fails the test instead of hanging it.
+                    var reader = new Thread(() => { int n = 0, r; while (n < 2 && (r = fromPort.Read(buffer, n, 2 - n)) > 0) n += r; }) { IsBackground = true };
+                    reader.Start();
+                    Assert.True(reader.Join(3000));
                     Assert.Equal("Z\r", Encoding.ASCII.GetString(buffer));
 
                     toPort.Write(Encoding.ASCII.GetBytes("12 lb\r"), 0, 6);
