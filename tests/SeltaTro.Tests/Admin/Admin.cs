@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using SeltaTro.Controls;
 using SeltaTro.Forms;
-using SeltaTro.Template.Admin;
 using SeltaTro.Template.Application;
 using SeltaTro.Template.Forms;
 using SeltaTro.Tests.Kiosk;
-using SeltaTro.Utility;
 using zendalia.Panels;
 using Xunit;
 
@@ -157,45 +154,14 @@ namespace SeltaTro.Tests.Admin
         }
     }
 
-    /// <summary>An application of the editor tests' own, started as the program starts it.</summary>
-    class EditorApp : IDisposable
+    /// <summary>An application of the editor tests' own (see KioskApp), whose rows they read back.</summary>
+    class EditorApp : KioskApp
     {
-        public readonly string Name = "EditorTest " + Guid.NewGuid().ToString("N");
-
-        public EditorApp()
-        {
-            LocalSettings.FileName = Path.Combine(Path.GetTempPath(), Name + ".config");
-            AppPicker.StartApplication = Name;
-            LocalSettings.WriteString("Database", "Catalog", Name + ".sdf");
-            ZendaliaApplication.StartApplication(Name);
-        }
-
-        /// <summary>Inserts a row given as column/value pairs and returns its Oid.</summary>
-        public Guid Insert(string table, params object[] pairs)
-        {
-            Guid oid = Guid.NewGuid();
-            var values = new List<object> { oid };
-            for (int i = 1; i < pairs.Length; i += 2)
-                values.Add(pairs[i]);
-            string columns = string.Concat(Enumerable.Range(0, pairs.Length / 2).Select(i => ",[" + pairs[2 * i] + "]"));
-            string names = string.Concat(Enumerable.Range(2, pairs.Length / 2).Select(i => ",@Param" + i));
-            ZendaliaApplication.Session.ExecSQL(string.Format("INSERT INTO [{0}] ([Oid]{1}) VALUES (@Param1{2})", table, columns, names), values.ToArray());
-            return oid;
-        }
-
         /// <summary>The rows as "column/column" entries, in the order given.</summary>
         public static string Rows(string sql, params string[] columns)
         {
             return string.Join(",", ZendaliaApplication.Session.GetRecords(sql).Rows.Cast<DataRow>()
                 .Select(r => string.Join("/", columns.Select(c => r[c].ToString()))));
-        }
-
-        public void Dispose()
-        {
-            ZendaliaApplication.StopApplicatiion();
-            ZendaliaApplication.CloseApplication();
-            ZendaliaApplication.DeleteApplication(Name);
-            File.Delete(LocalSettings.FileName);
         }
     }
 }
