@@ -60,6 +60,7 @@ namespace SeltaTro.Tests.Controls
                 }
                 Touch.Press(logo, "OnMouseUp", new Point(10, 10));
             }
+            File.Delete(LocalSettings.FileName);
 
             Assert.True(before);
             Assert.True(after);

@@ -28,6 +28,7 @@ namespace SeltaTro.Tests.Data
 			ZendaliaApplication.StopApplicatiion();
 			ZendaliaApplication.CloseApplication();
 			ZendaliaApplication.DeleteApplication(name);
+			File.Delete(LocalSettings.FileName);
 		}
 
 		[Fact]

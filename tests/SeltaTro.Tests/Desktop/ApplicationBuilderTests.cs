@@ -39,6 +39,7 @@ namespace SeltaTro.Tests.Desktop
 		public void Dispose()
 		{
 			ZendaliaApplication.DeleteApplication(name);
+			File.Delete(LocalSettings.FileName);
 		}
 
 		[Fact]

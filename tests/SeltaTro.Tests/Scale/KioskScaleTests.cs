@@ -57,6 +57,7 @@ namespace SeltaTro.Tests.Scale
                 ZendaliaApplication.CloseApplication();
                 ZendaliaApplication.DeleteApplication(name);
             });
+            File.Delete(LocalSettings.FileName);
             indicator.Dispose();
             printer.Dispose();
         }
