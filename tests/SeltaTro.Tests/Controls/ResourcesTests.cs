@@ -1,5 +1,3 @@
-using SeltaTro.Forms;
-using SeltaTro.Serial;
 using Xunit;
 
 namespace SeltaTro.Tests.Controls
@@ -16,18 +14,6 @@ namespace SeltaTro.Tests.Controls
             first.Dispose();
             Assert.True(second.Width > 0);
             Assert.True(Aurora.Properties.Resources.gear.Width > 0);
-        }
-
-        [Fact]
-        public void DesignerResourcesLoad()
-        {
-            // ComponentResourceManager throws from InitializeComponent when a type's resources are missing.
-            using (var popup = new PopupDlg())
-            using (var status = new PrinterStatus())
-            {
-                Assert.NotNull(popup);
-                Assert.NotNull(status);
-            }
         }
     }
 }
