@@ -18,14 +18,10 @@ namespace Grasshopper.Kernel
     {
         protected GH_DocumentObject(string name, string nickname, string description, string category, string subCategory)
         {
-            Name = name; NickName = nickname; Description = description; Category = category; SubCategory = subCategory;
+            Name = name;
         }
 
         public string Name { get; set; }
-        public string NickName { get; set; }
-        public string Description { get; set; }
-        public string Category { get; set; }
-        public string SubCategory { get; set; }
         public abstract Guid ComponentGuid { get; }
         protected virtual Bitmap Icon => null;
         /// <summary>Set when the object needs solving in the next solution.</summary>
@@ -61,8 +57,6 @@ namespace Grasshopper.Kernel
     public interface IGH_Param
     {
         string Name { get; }
-        string NickName { get; }
-        GH_ParamAccess Access { get; }
         /// <summary>The objects wired into this parameter.</summary>
         IList<IGH_Param> Sources { get; }
         /// <summary>The parameters this one feeds.</summary>
@@ -75,14 +69,11 @@ namespace Grasshopper.Kernel
     {
         public GH_Param(GH_Component owner, string name, string nickname, string description, GH_ParamAccess access)
         {
-            Owner = owner; Name = name; NickName = nickname; Description = description; Access = access;
+            Owner = owner; Name = name;
         }
 
         public GH_Component Owner { get; }
         public string Name { get; }
-        public string NickName { get; }
-        public string Description { get; }
-        public GH_ParamAccess Access { get; }
         public IList<IGH_Param> Sources { get; } = new List<IGH_Param>();
         public IList<IGH_Param> Recipients { get; } = new List<IGH_Param>();
         /// <summary>The value typed into the parameter itself, used when nothing is wired in.</summary>

@@ -19,7 +19,6 @@ namespace Grasshopper.Kernel.Special
         public decimal CurrentValue => Slider.Value;
         public override Guid ComponentGuid => new Guid("57da07bd-ecab-415d-9d86-af36d7073abc");
 
-        public GH_ParamAccess Access => GH_ParamAccess.item;
         public IList<IGH_Param> Sources { get; } = new List<IGH_Param>();
         public IList<IGH_Param> Recipients { get; } = new List<IGH_Param>();
         public object VolatileData => (double)CurrentValue;

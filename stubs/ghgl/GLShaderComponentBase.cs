@@ -1,6 +1,5 @@
 // Stand-in for ghgl's GLSL shader component base. There is no OpenGL here: the shader code, draw state,
 // uniforms and streamed meshes are kept in the model, and drawing only takes the streamed buffers as uploaded.
-using System;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -56,27 +55,13 @@ namespace ghgl
         }
     }
 
-    /// <summary>Reads the depth the component drew in the previous frame; only a depth the host has set is there.</summary>
+    /// <summary>Reads the depth the component drew in the previous frame; nothing is drawn here, so there is none.</summary>
     public static class DepthReadbackHelper
     {
-        static float[] _depth;
-        static int _width, _height;
-
-        /// <summary>The previous frame's depth, row by row from the bottom (GL order), values 0..1.</summary>
-        public static void SetPreviousDepth(float[] depth, int width, int height)
-        {
-            _depth = depth; _width = width; _height = height;
-        }
-
-        /// <summary>The nearest depth within radius pixels of (x, y); false where nothing was drawn.</summary>
         public static bool TryReadPreviousDepthAtPixel(GLShaderComponentBase component, int x, int y, int width, int height, out float depth01, int radius)
         {
             depth01 = 1f;
-            if (_depth == null || width != _width || height != _height) return false;
-            for (int j = Math.Max(0, y - radius); j <= Math.Min(height - 1, y + radius); j++)
-                for (int i = Math.Max(0, x - radius); i <= Math.Min(width - 1, x + radius); i++)
-                    depth01 = Math.Min(depth01, _depth[j * width + i]);
-            return depth01 < 1f;
+            return false;
         }
     }
 
