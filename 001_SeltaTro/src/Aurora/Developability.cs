@@ -11,12 +11,11 @@ namespace Aurora
     /// "Polish Behaviour": pulls the painted faces toward developable, piecewise-flat patches.
     /// CalculateEnergy gives each active face a target normal, the mean of its own normal and those
     /// of the neighbouring faces within the crease angle (weighted by how closely they agree, so
-    /// creases stay sharp), and an energy, how far its normal is from that target. PlanarizeMesh then
-    /// moves each painted vertex toward the planes through its faces' centres with the target normals.
+    /// creases stay sharp). PlanarizeMesh then moves each painted vertex toward the planes through its
+    /// faces' centres with the target normals.
     /// </summary>
     public class Developability
     {
-        public float[] Energy;
         public Vector3d[] TargetNormals;
         Point3d[] centres;
         bool[] measured;
@@ -32,7 +31,6 @@ namespace Aurora
         {
             int faceCount = faceNormals.Length;
             strength = weight;
-            Energy = new float[faceCount];
             centres = new Point3d[faceCount];
             measured = new bool[faceCount];
             var targets = new Vector3d[faceCount];
@@ -64,8 +62,6 @@ namespace Aurora
                 });
                 targets = next;
             }
-            foreach (int f in activeFaces)
-                Energy[f] = (float)(1.0 - (Vector3d)faceNormals[f] * targets[f]);
             TargetNormals = targets;
         }
 
