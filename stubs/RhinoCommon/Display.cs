@@ -1,5 +1,5 @@
 // Stand-in for RhinoCommon's Rhino.Display: a view with a perspective camera, and a display pipeline
-// that records what it is asked to draw (there is no renderer here).
+// that draws nothing (there is no renderer here).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -114,7 +114,7 @@ namespace Rhino.Display
         public bool ShadeVertexColors { get; set; }
     }
 
-    /// <summary>One frame's drawing context; drawn curves and lines are kept so a host can inspect them.</summary>
+    /// <summary>One frame's drawing context; there is no renderer, so curves and lines are not drawn.</summary>
     public class DisplayPipeline
     {
         public DisplayPipeline(RhinoViewport viewport)
@@ -124,14 +124,12 @@ namespace Rhino.Display
 
         public RhinoViewport Viewport { get; }
         public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
-        public List<Curve> DrawnCurves { get; } = new List<Curve>();
-        public List<Line> DrawnLines { get; } = new List<Line>();
 
         public float[] GetOpenGLWorldToClip(bool includeModelTransform) => Viewport.WorldToClip();
 
-        public void DrawCurve(Curve curve, Color color, int thickness) => DrawnCurves.Add(curve);
+        public void DrawCurve(Curve curve, Color color, int thickness) { }
 
-        public void DrawLines(IEnumerable<Line> lines, Color color, int thickness) => DrawnLines.AddRange(lines);
+        public void DrawLines(IEnumerable<Line> lines, Color color, int thickness) { }
     }
 
     public class DisplayMaterial
