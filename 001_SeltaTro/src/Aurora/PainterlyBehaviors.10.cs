@@ -317,6 +317,118 @@ namespace Aurora
             }
         }
 
+        /// <summary>
+        /// Same layout as PlanktonNormalUpdate, but copies normals already computed on a Rhino mesh
+        /// instead of recomputing them.
+        /// </summary>
+        private sealed class MeshNormalCopy
+        {
+            public int[] vIndices;
+            public int maxV;
+            public Mesh pMesh;
+            public int[] activeFaces;
+            public Mesh rhinoMesh;
+            public int vCountRhino;
+            public unsafe Point3f* vp;
+            public unsafe Vector3f* fn;
+            public unsafe Vector3f* vn;
+            public MeshNormalCopy()
+            {
+            }
+
+            internal unsafe void CopyVertex(int k)
+            {
+                int vertexIndex = vIndices[k];
+                if ((uint)vertexIndex >= (uint)maxV)
+                {
+                    return;
+                }
+
+                Point3f source = pMesh.Vertices[vertexIndex];
+                Point3f* target = vp + vertexIndex;
+                (*target).X = source.X;
+                (*target).Y = source.Y;
+                (*target).Z = source.Z;
+            }
+
+            internal unsafe void CopyFaceNormal(int k)
+            {
+                int faceIndex = activeFaces[k];
+                if ((uint)faceIndex >= (uint)rhinoMesh.Faces.Count)
+                {
+                    return;
+                }
+
+                // Assumes pMesh.FaceNormals is filled and indexed the same way as rhinoMesh faces.
+                fn[faceIndex] = pMesh.FaceNormals[faceIndex];
+            }
+
+            internal unsafe void CopyVertexNormal(int k)
+            {
+                int vertexIndex = vIndices[k];
+                if ((uint)vertexIndex >= (uint)vCountRhino)
+                {
+                    return;
+                }
+
+                vn[vertexIndex] = pMesh.Normals[vertexIndex];
+            }
+        }
+
+        private sealed class IndexedVertexCopy
+        {
+            public int[] vIndices;
+            public int maxV;
+            public Mesh pMesh;
+            public unsafe Point3f* vp;
+            public IndexedVertexCopy()
+            {
+            }
+
+            internal unsafe void CopyVertex(int k)
+            {
+                int vertexIndex = vIndices[k];
+                if ((uint)vertexIndex >= (uint)maxV)
+                {
+                    return;
+                }
+
+                Point3f source = pMesh.Vertices[vertexIndex];
+                Point3f* target = vp + vertexIndex;
+                (*target).X = source.X;
+                (*target).Y = source.Y;
+                (*target).Z = source.Z;
+            }
+        }
+
+        /// <summary>
+        /// Copies vertex k by its own index, for a full sweep over 0..maxV-1.
+        /// </summary>
+        private sealed class VertexCopy
+        {
+            public int maxV;
+            public Mesh pMesh;
+            public unsafe Point3f* vp;
+            public VertexCopy()
+            {
+            }
+
+            internal unsafe void CopyVertex(int k)
+            {
+                int vertexIndex = k;
+                if ((uint)vertexIndex >= (uint)maxV)
+                {
+                    return;
+                }
+
+                Point3f source = pMesh.Vertices[vertexIndex];
+                Point3f* target = vp + vertexIndex;
+                (*target).X = source.X;
+                (*target).Y = source.Y;
+                (*target).Z = source.Z;
+            }
+        }
+
         private enum DiagnosticsMode
         {
             Off,
