@@ -111,6 +111,33 @@ namespace SeltaTro.Tests.Kiosk
         }
 
         [Fact]
+        public void AMenuMacroSavesTheTimeIntoItsTableAndTheTableReadsBack()
+        {
+            using (var app = new KioskApp())
+            {
+                Guid loads = app.Insert("Tables", "Name", "LOADS", "DisplayField", "WHEN");
+                app.Insert("Columns", "Table", loads, "Name", "WHEN", "DataType", 5, "MaxLength", 0);
+                Guid save = app.Insert("Sequences", "Name", "SAVE", "Table", loads);
+                app.Insert("Steps", "Sequence", save, "StepId", 10, "Action", Actions.Assign, "Value", "[NOW]", "Variable", "WHEN");
+
+                ucMacroRunner runner;
+                var form = KioskApp.Start(out runner);
+                try
+                {
+                    // The date is saved as its text, which holds whole seconds.
+                    DateTime before = DateTime.Now.AddSeconds(-1);
+                    Ui.Run(() => runner.Runner.ExecuteMacro(save));
+                    DataRow row = ZendaliaApplication.Session.GetAllRecords("LOADS").Rows.Cast<DataRow>().Single();
+                    Assert.InRange((DateTime)row["WHEN"], before, DateTime.Now);
+                }
+                finally
+                {
+                    KioskApp.Close(form);
+                }
+            }
+        }
+
+        [Fact]
         public void AnAdminItemRunsItsSequenceWithModalPrompts()
         {
             using (var app = new KioskApp())
