@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
 using SeltaTro.Template.Admin;
 using SeltaTro.Tests.Kiosk;
 using SeltaTro.Utility;
@@ -14,12 +16,12 @@ namespace SeltaTro.Tests.Admin
         const string templates = "SELECT * FROM [Templates] ORDER BY [Name]";
 
         [Fact]
-        public void TemplatesAreAddedRenamedInTheTextEditorAndDeleted()
+        public void TemplatesAreAddedRenamedInTheTextEditorCopiedAndDeleted()
         {
             using (new EditorApp())
             {
                 var seen = new List<string>();
-                Ui.Answer(Enter("Ticket"), Enter("Load"), Button("Yes"));
+                Ui.Answer(Enter("Ticket"), Enter("Load"), Enter("Copy"), Button("Yes"));
                 Open(AdminGroup.Technician, "Ticket", "Templates",
                     f => Tap(Page<TemplateManager>(f), "imageBox1"),
                     f => { Page<TextEditor>(f).Template = "{GROSS}"; Ok(f); },
@@ -31,8 +33,16 @@ namespace SeltaTro.Tests.Admin
                         Page<TextEditor>(f).Template = "{NET}";
                         Ok(f);
                     },
-                    f => { seen.Add(Rows(templates, "Name", "Template")); Choose(f, "Load", "imageBox2"); seen.Add(Rows(templates, "Name")); Ok(f); });
-                Assert.Equal(new[] { "Ticket/{GROSS}/False", "Load/{NET}", "" }, seen);
+                    f =>
+                    {
+                        seen.Add(Rows(templates, "Name", "Template"));
+                        Choose(f, "Load", "imageBox3");
+                        seen.Add(string.Join(",", ((ListBox)f.Controls.Find("listBox1", true).Single()).Items.Cast<string>()));
+                        Choose(f, "Load", "imageBox2");
+                        seen.Add(Rows(templates, "Name"));
+                        Ok(f);
+                    });
+                Assert.Equal(new[] { "Ticket/{GROSS}/False", "Load/{NET}", "Copy,Load", "Copy" }, seen);
             }
         }
 
