@@ -148,8 +148,8 @@ namespace SeltaTro.Template.Admin
                 if (!Record.IsNull("Template")) 
                     Template = Record["Template"].ToString();
 
-                // The copy is not hidden, as a new template is.
-                string SQL = "INSERT INTO [Templates] ([Oid], [Name], [Template], [Hidden]) VALUES (@Param1, @Param2, @Param3, 0)";
+                // Hidden is not supplied, so the copy takes the column's default value.
+                string SQL = "INSERT INTO [Templates] ([Oid], [Name], [Template]) VALUES (@Param1, @Param2, @Param3)";
                 ZendaliaApplication.Session.ExecSQL(SQL, Guid.NewGuid(), Filename, Template);
 
                 RefreshTemplates();

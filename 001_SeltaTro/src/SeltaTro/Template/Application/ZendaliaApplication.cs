@@ -550,7 +550,7 @@ namespace SeltaTro.Template.Application
 			DataTable templates = CreateTable(Result, "Templates");
 			AddStringField(templates, "Name", 50);
 			AddStringField(templates, "Template", -1);
-			AddBooleanField(templates, "Hidden");
+			AddBooleanField(templates, "Hidden", false);
 
 			DataTable reports = CreateTable(Result, "Reports");
 			AddStringField(reports, "Name", 50);
