@@ -20,18 +20,16 @@ namespace SeltaTro.Tests.Scale
     // application of its own with a scale on a loopback indicator.
     public class KioskScaleTests : IDisposable
     {
-        readonly string name = "ScaleTest " + Guid.NewGuid().ToString("N");
         readonly string scale = "S" + Guid.NewGuid().ToString("N").Substring(0, 8);
         readonly global::Devices.Indicator indicator = new global::Devices.Indicator(0, 0) { Weight = 1250, Units = "kg" };
         readonly global::Devices.Printer printer = new global::Devices.Printer(0);
+        readonly KioskApp app;
         Aurora.Form1 form;
-        int stepId;
 
         public KioskScaleTests()
         {
-            LocalSettings.FileName = Path.Combine(Path.GetTempPath(), name + ".config");
-            AppPicker.StartApplication = name;
-            LocalSettings.WriteString("Database", "Catalog", name + ".sdf");
+            // The first start creates the application file; each test adds its rows, then starts.
+            app = Ui.Run(() => { var a = new KioskApp(); ZendaliaApplication.StopApplicatiion(); return a; });
             LocalSettings.WriteString("Scale", "Selected", scale);
             LocalSettings.WriteInt("Printer", "Mode", 1);
             LocalSettings.WriteString("Printer", "Host", "127.0.0.1");
@@ -41,23 +39,18 @@ namespace SeltaTro.Tests.Scale
             // Settings stay in memory from test to test.
             LocalSettings.WriteInt("Ticket", "Copies", 1);
             LocalSettings.WriteInt("CardReader", "Port", 0);
-            LocalSettings.WriteString("Unattended", "Server", string.Empty);
-            // The first start creates the application file; each test adds its rows, then starts.
-            Ui.Run(() => { ZendaliaApplication.StartApplication(name); ZendaliaApplication.StopApplicatiion(); });
-            Exec("INSERT INTO [Scales] ([Oid],[Name],[Port],[Model]) VALUES (@Param1,@Param2,@Param3,@Param4)", Guid.NewGuid(), scale, Port(indicator.Port), 0);
+            app.Insert("Scales", "Name", scale, "Port", Port(indicator.Port), "Model", 0);
         }
 
         public void Dispose()
         {
             Ui.Run(() =>
             {
-                if (form != null) form.Close(); else ZendaliaApplication.StopApplicatiion();
+                if (form != null) form.Close();
                 form?.Dispose();
                 Transmitter.Scales.Remove(scale);
-                ZendaliaApplication.CloseApplication();
-                ZendaliaApplication.DeleteApplication(name);
+                app.Dispose();
             });
-            File.Delete(LocalSettings.FileName);
             indicator.Dispose();
             printer.Dispose();
         }
@@ -69,28 +62,9 @@ namespace SeltaTro.Tests.Scale
             Assert.True(Wait.Until(() => Transmitter.Scales.ContainsKey(scale)));
         }
 
-        static void Exec(string sql, params object[] args) => ZendaliaApplication.Session.ExecSQL(sql, args);
+        Guid Port(int port) => app.Insert("Ports", "Port", port, "Host", "127.0.0.1", "Mode", 1, "Baud", 5, "DataBits", 0, "Parity", 0, "Ignore", false);
 
-        static Guid Port(int port)
-        {
-            Guid oid = Guid.NewGuid();
-            Exec("INSERT INTO [Ports] ([Oid],[Port],[Host],[Mode],[Baud],[DataBits],[Parity],[Ignore]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7,@Param8)",
-                oid, port, "127.0.0.1", 1, 5, 0, 0, false);
-            return oid;
-        }
-
-        // Steps: action, value, variable, filter (mail recipient), value member (mail subject).
-        Guid Sequence(string sequence, params object[][] steps)
-        {
-            Guid oid = Guid.NewGuid();
-            Exec("INSERT INTO [Sequences] ([Oid],[Name]) VALUES (@Param1,@Param2)", oid, sequence);
-            foreach (object[] s in steps)
-                Exec("INSERT INTO [Steps] ([Oid],[Sequence],[Action],[StepId],[Value],[Variable],[Filter],[ValueMember]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7,@Param8)",
-                    Guid.NewGuid(), oid, s[0], stepId += 10, s[1], s.Length > 2 ? s[2] : null, s.Length > 3 ? s[3] : null, s.Length > 4 ? s[4] : null);
-            return oid;
-        }
-
-        static void Template(string template, string text) => Exec("INSERT INTO [Templates] ([Oid],[Name],[Template]) VALUES (@Param1,@Param2,@Param3)", Guid.NewGuid(), template, text);
+        void Template(string template, string text) => app.Insert("Templates", "Name", template, "Template", text);
 
         string Printed => Encoding.ASCII.GetString(printer.Received);
 
@@ -107,9 +81,10 @@ namespace SeltaTro.Tests.Scale
         [Fact]
         public void AMenuMacroTaresReadsTheWeightsPrintsAndZeroes()
         {
-            Guid weigh = Sequence("Weigh", new object[] { Actions.Assign, "250", "PRESET" }, new object[] { Actions.ManualTare, scale, "PRESET" },
-                new object[] { Actions.Gross, scale, "GROSS" }, new object[] { Actions.Tare, scale, "TARE" }, new object[] { Actions.Net, scale, "NET" },
-                new object[] { Actions.Print, "Ticket" }, new object[] { Actions.Zero, scale });
+            Guid weigh = app.Sequence("Weigh", new object[] { "Action", Actions.Assign, "Value", "250", "Variable", "PRESET" },
+                new object[] { "Action", Actions.ManualTare, "Value", scale, "Variable", "PRESET" }, new object[] { "Action", Actions.Gross, "Value", scale, "Variable", "GROSS" },
+                new object[] { "Action", Actions.Tare, "Value", scale, "Variable", "TARE" }, new object[] { "Action", Actions.Net, "Value", scale, "Variable", "NET" },
+                new object[] { "Action", Actions.Print, "Value", "Ticket" }, new object[] { "Action", Actions.Zero, "Value", scale })[0];
             Template("Ticket", "G {VAR(GROSS)} T {VAR(TARE)} N {VAR(NET)}");
             Start();
             Assert.True(Wait.Until(() => Transmitter.Scales[scale].Gross == 1250));
@@ -123,7 +98,7 @@ namespace SeltaTro.Tests.Scale
         [Fact]
         public void ACardFrameRunsTheCardScannedMacro()
         {
-            Sequence("Card Scanned", new object[] { Actions.Print, "Card" });
+            app.Sequence("Card Scanned", new object[] { "Action", Actions.Print, "Value", "Card" });
             Template("Card", "CARD {VAR(ACCESSCODE)}");
             using (var reader = new global::Devices.CardReader(0, "\n4321\r"))
             {
@@ -138,16 +113,17 @@ namespace SeltaTro.Tests.Scale
         [Fact]
         public void AnInterpreterFillsVariablesAndItsSequenceWeighsPrintsAndMails()
         {
-            Guid plate = Sequence("Plate", new object[] { Actions.AutoTare, scale }, new object[] { Actions.Gross, scale, "GROSS" },
-                new object[] { Actions.Net, scale, "NET" }, new object[] { Actions.Print, "Ticket" },
-                new object[] { Actions.SendMail, "Mail", null, "ops@example.com", "Truck" });
+            // A mail step's Filter is the recipient and its ValueMember the subject.
+            Guid plate = app.Sequence("Plate", new object[] { "Action", Actions.AutoTare, "Value", scale },
+                new object[] { "Action", Actions.Gross, "Value", scale, "Variable", "GROSS" }, new object[] { "Action", Actions.Net, "Value", scale, "Variable", "NET" },
+                new object[] { "Action", Actions.Print, "Value", "Ticket" },
+                new object[] { "Action", Actions.SendMail, "Value", "Mail", "Filter", "ops@example.com", "ValueMember", "Truck" })[0];
             Template("Ticket", "PLATE {VAR(PLATE)}");
             Template("Mail", "Plate {VAR(PLATE)} axles {VAR(AXLES)} gross {VAR(GROSS)} net {VAR(NET)}");
             using (var terminal = new global::Devices.CardReader(0, "noise\u0002AB123,3\r"))
             using (var smtp = new SmtpSink())
             {
-                Exec("INSERT INTO [Interpreters] ([Oid],[Port],[Name],[Preamble],[Postamble],[Format],[Macro]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7)",
-                    Guid.NewGuid(), Port(terminal.Port), "Plate", "\\x02", "\\r", "{PLATE},{AXLES}", plate);
+                app.Insert("Interpreters", "Port", Port(terminal.Port), "Name", "Plate", "Preamble", "\\x02", "Postamble", "\\r", "Format", "{PLATE},{AXLES}", "Macro", plate);
                 LocalSettings.WriteString("Email", "Host", "127.0.0.1");
                 LocalSettings.WriteInt("Email", "Port", smtp.Port);
                 Start();
@@ -165,17 +141,16 @@ namespace SeltaTro.Tests.Scale
         public void ADueScheduledReportIsMailedAndStamped()
         {
             string report = "Report " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Guid oid = Guid.NewGuid();
-            Exec("INSERT INTO [Reports] ([Oid],[Name],[SQL]) VALUES (@Param1,@Param2,@Param3)", oid, report, "SELECT [Name],[Value] FROM [Variables]");
-            Exec("INSERT INTO [Variables] ([Oid],[Name],[Value]) VALUES (@Param1,@Param2,@Param3)", Guid.NewGuid(), "Shift", "Day");
+            Guid oid = app.Insert("Reports", "Name", report, "SQL", "SELECT [Name],[Value] FROM [Variables]");
+            app.Insert("Variables", "Name", "Shift", "Value", "Day");
             // Due this minute; near its end the next one is waited for.
             if (DateTime.Now.Second > 55) Thread.Sleep(6000);
-            Exec("INSERT INTO [Schedule] ([Oid],[Report],[Time],[SendTo]) VALUES (@Param1,@Param2,@Param3,@Param4)", Guid.NewGuid(), oid, DateTime.Now, "office@example.com");
+            app.Insert("Schedule", "Report", oid, "Time", DateTime.Now, "SendTo", "office@example.com");
             using (var smtp = new SmtpSink())
             {
                 LocalSettings.WriteString("Email", "Host", "127.0.0.1");
                 LocalSettings.WriteInt("Email", "Port", smtp.Port);
-                Ui.Run(() => ZendaliaApplication.StartApplication(name));
+                Ui.Run(() => ZendaliaApplication.StartApplication(app.Name));
                 try
                 {
                     Assert.True(Wait.Until(() => smtp.Messages.Length == 1));
@@ -195,8 +170,7 @@ namespace SeltaTro.Tests.Scale
         {
             using (var display = new global::Devices.Printer(0))
             {
-                Exec("INSERT INTO [Transmits] ([Oid],[Name],[Port],[Mode],[Preamble],[Postamble],[Model],[Scale],[Interval]) VALUES (@Param1,@Param2,@Param3,@Param4,@Param5,@Param6,@Param7,@Param8,@Param9)",
-                    Guid.NewGuid(), "Display", Port(display.Port), 1, 0, 3, 1, scale, 100);
+                app.Insert("Transmits", "Name", "Display", "Port", Port(display.Port), "Mode", 1, "Preamble", 0, "Postamble", 3, "Model", 1, "Scale", scale, "Interval", 100);
                 Start();
                 Assert.True(Wait.Until(() => Encoding.ASCII.GetString(display.Received).Contains("     1250 Kg G\r")));
             }
