@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Drawing;
 using System.Windows.Forms;
 using SeltaTro.Controls;
 using SeltaTro.Template.Forms;
@@ -40,33 +39,11 @@ namespace SeltaTro.Template.Admin
         {
             Caption = "Unattended";
             GroupName = "Unattended";
-            btnServer = AddSetting("Server", 0, btnServer_Click);
-            btnPort = AddSetting("Port", 1, btnPort_Click);
+            btnServer = AddSetting("Server", 0, TextSetting_Click);
+            btnPort = AddSetting("Port", 1, IntegerSetting_Click);
             btnStation = AddSetting("Station", 2, btnStation_Click);
             OnShown += UnattendedSettings_OnShown;
             OnSave += UnattendedSettings_OnSave;
-        }
-
-        private Button AddSetting(string Caption, int Row, EventHandler Click)
-        {
-            Label3D label = new Label3D();
-            label.Font = new Font("Arial", 12F, FontStyle.Bold);
-            label.Location = new Point(3, 3 + Row * 80);
-            label.Size = new Size(183, 30);
-            label.Text = Caption;
-            label.TextPosition = TextAlignment.CenterLeft;
-            label.TextStyle = TextStyle.Flat;
-
-            Button button = new Button();
-            button.BackColor = Color.Silver;
-            button.Font = new Font("Arial", 12F, FontStyle.Bold);
-            button.Location = new Point(3, 36 + Row * 80);
-            button.Size = new Size(300, 42);
-            button.Click += Click;
-
-            Controls.Add(label);
-            Controls.Add(button);
-            return button;
         }
 
         private void UnattendedSettings_OnShown()
@@ -81,24 +58,6 @@ namespace SeltaTro.Template.Admin
             LocalSettings.WriteString("Unattended", "Server", btnServer.Text);
             Port = Convert.ToInt32(btnPort.Text);
             Station = btnStation.Text;
-        }
-
-        private void btnServer_Click(object sender, EventArgs e)
-        {
-            string value = btnServer.Text;
-            if (frmDialog.Instance.GetStringValue("Server", ref value) == DialogResult.OK)
-            {
-                btnServer.Text = value;
-            }
-        }
-
-        private void btnPort_Click(object sender, EventArgs e)
-        {
-            double value = Convert.ToDouble(btnPort.Text);
-            if (frmDialog.Instance.GetNumericValue("Port", ref value) == DialogResult.OK)
-            {
-                btnPort.Text = ((int)value).ToString();
-            }
         }
 
         /// <summary>
