@@ -650,10 +650,7 @@ namespace SeltaTro.Template.Tasks
             var session = SeltaTro.Template.Application.ZendaliaApplication.Session;
             session.ExecSQL("UPDATE [Schedule] SET [LastExecuted]=@Param1 WHERE [Oid]=@Param2", LastExecuted, Schedule);
             DataRow report = session.FindRecord("Reports", "Oid", Oid);
-            string dest = Path.Combine(ScaleManager.ExternFolder, "Reports");
-            Directory.CreateDirectory(dest);
-            dest = Path.Combine(dest, Path.ChangeExtension(report["Name"].ToString(), ".csv"));
-            SeltaTro.Template.Reports.Exporter.SilentExport(report, dest);
+            string dest = SeltaTro.Template.Application.ZendaliaApplication.ExportReportForMail(report);
             ScaleManager.SendMail(SendTo, report["Name"].ToString(), "See attached.", new List<string> { dest });
         }
     }

@@ -404,6 +404,23 @@ namespace SeltaTro.Template.Application
 			Exporter.Export(r, dest);
 		}
 
+		/// <summary>
+		/// Exports the report with no prompts to ExternFolder\Reports as its name with the extension
+		/// .csv, the attachment that Send and scheduled reports mail; returns the file's path.
+		/// </summary>
+		static internal String ExportReportForMail(DataRow r)
+		{
+			String Name = r["Name"].ToString();
+			String dest = Path.Combine(ScaleManager.ExternFolder, "Reports");
+			if (!Directory.Exists(dest))
+			{
+				Directory.CreateDirectory(dest);
+			}
+			dest = Path.Combine(dest, Path.ChangeExtension(Name, ".csv"));
+			Exporter.SilentExport(r, dest);
+			return dest;
+		}
+
 		/// <summary>Send a report by e-mail</summary>
 		static private void SendReport()
 		{
@@ -425,13 +442,7 @@ namespace SeltaTro.Template.Application
 			// The address is saved before exporting, so it is kept even if sending later fails.
 			LocalSettings.WriteString("Email", "SendTo", to);
 			String Name = r["Name"].ToString();
-			String dest = Path.Combine(ScaleManager.ExternFolder, "Reports");
-			if (!Directory.Exists(dest))
-			{
-				Directory.CreateDirectory(dest);
-			}
-			dest = Path.Combine(dest, Path.ChangeExtension(Name, ".csv"));
-			Exporter.SilentExport(r, dest);
+			String dest = ExportReportForMail(r);
 			// The mail is only sent if the silent export actually produced the file.
 			if (File.Exists(dest))
 			{
