@@ -12,7 +12,7 @@ namespace SeltaTro.Tests.Devices
 {
     public class UniPortTests
     {
-        static int FreePort()
+        internal static int FreePort()
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -18,10 +17,7 @@ namespace SeltaTro.Tests.Scale
 
         public SmtpSink()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = Devices.UniPortTests.FreePort();
             process = Process.Start(new ProcessStartInfo("/usr/bin/python3",
                 string.Format("-m aiosmtpd -n -l 127.0.0.1:{0} -c aiosmtpd.handlers.Mailbox \"{1}\"", Port, folder)) { UseShellExecute = false });
             for (int i = 0; i < 100; i++, Thread.Sleep(100))
