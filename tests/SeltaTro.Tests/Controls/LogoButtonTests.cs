@@ -20,46 +20,50 @@ namespace SeltaTro.Tests.Controls
             LocalSettings.FileName = Path.Combine(Path.GetTempPath(), "controls-logo-" + Guid.NewGuid() + ".config");
             string[] tiles = null;
             bool before = false, after = false, typed = false;
-            using (var form = new Form { ClientSize = new Size(300, 100) })
-            using (var poll = new System.Windows.Forms.Timer { Interval = 300 })
+            // On the kiosk's UI thread, as the logo is held on the kiosk's screen.
+            Kiosk.Ui.Run(() =>
             {
-                var logo = new LogoButton { Dock = DockStyle.Fill, TimerDuration = 1, TechPassword = "4321", UserPassword = "1111" };
-                logo.BeforePassword += () => before = true;
-                logo.AfterPassword += () => after = true;
-                form.Controls.Add(logo);
-                var clock = new Stopwatch();
-                poll.Tick += (s, e) =>
+                using (var form = new Form { ClientSize = new Size(300, 100) })
+                using (var poll = new System.Windows.Forms.Timer { Interval = 300 })
                 {
-                    // A dialog still waiting after 30 s is closed, so the test ends instead of hanging.
-                    if (clock.Elapsed.TotalSeconds > 30)
-                        foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Visible && (f is PasswordDialog || f is AdminDialog)).ToArray())
-                            dialog.Close();
-                    var admin = Application.OpenForms.OfType<AdminDialog>().FirstOrDefault(f => f.Visible);
-                    var password = Application.OpenForms.OfType<PasswordDialog>().FirstOrDefault(f => f.Visible);
-                    if (admin != null)
+                    var logo = new LogoButton { Dock = DockStyle.Fill, TimerDuration = 1, TechPassword = "4321", UserPassword = "1111" };
+                    logo.BeforePassword += () => before = true;
+                    logo.AfterPassword += () => after = true;
+                    form.Controls.Add(logo);
+                    var clock = new Stopwatch();
+                    poll.Tick += (s, e) =>
                     {
-                        tiles = admin.Controls.OfType<GalleryControl>().Single().Items.Where(i => !i.IsSpacer).Select(i => i.Caption).ToArray();
-                        admin.Close();
-                    }
-                    else if (password != null && !typed && password.ActiveControl is EditBox)
+                        // A dialog still waiting after 30 s is closed, so the test ends instead of hanging.
+                        if (clock.Elapsed.TotalSeconds > 30)
+                            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Visible && (f is PasswordDialog || f is AdminDialog)).ToArray())
+                                dialog.Close();
+                        var admin = Application.OpenForms.OfType<AdminDialog>().FirstOrDefault(f => f.Visible);
+                        var password = Application.OpenForms.OfType<PasswordDialog>().FirstOrDefault(f => f.Visible);
+                        if (admin != null)
+                        {
+                            tiles = admin.Controls.OfType<GalleryControl>().Single().Items.Where(i => !i.IsSpacer).Select(i => i.Caption).ToArray();
+                            admin.Close();
+                        }
+                        else if (password != null && !typed && password.ActiveControl is EditBox)
+                        {
+                            typed = true;
+                            var keyboard = password.Controls.OfType<CustomKeyboard>().Single();
+                            foreach (string key in new[] { "4", "3", "2", "1", "ENTER" })
+                                Touch.Tap(keyboard, KeyCentre(keyboard, key));
+                        }
+                    };
+                    form.Show();
+                    poll.Start();
+                    Touch.Press(logo, "OnMouseDown", new Point(10, 10));
+                    clock.Start();
+                    while (!after && clock.Elapsed.TotalSeconds < 30)
                     {
-                        typed = true;
-                        var keyboard = password.Controls.OfType<CustomKeyboard>().Single();
-                        foreach (string key in new[] { "4", "3", "2", "1", "ENTER" })
-                            Touch.Tap(keyboard, KeyCentre(keyboard, key));
+                        Application.DoEvents();
+                        Thread.Sleep(20);
                     }
-                };
-                form.Show();
-                poll.Start();
-                Touch.Press(logo, "OnMouseDown", new Point(10, 10));
-                clock.Start();
-                while (!after && clock.Elapsed.TotalSeconds < 30)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
+                    Touch.Press(logo, "OnMouseUp", new Point(10, 10));
                 }
-                Touch.Press(logo, "OnMouseUp", new Point(10, 10));
-            }
+            }, 40000);
             File.Delete(LocalSettings.FileName);
 
             Assert.True(before);
