@@ -59,6 +59,8 @@ namespace Aurora.Desktop
           // The new row is saved at once and marked unchanged, so saving on close does not insert
           // it again.
           t.AcceptChanges();
+          if (AdminItem.IsNull("Macro"))
+            AdminItem["Macro"] = id;
         }
         Macro = t.Rows[0];
         Steps = session.GetRecords("SELECT * FROM [Steps] WHERE [Sequence]=@Param1", id);
