@@ -42,7 +42,9 @@ namespace Aurora.Desktop
 
         private void DiagnosticPanel_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Closing only hides the form, so the same instance can be shown again.
+            // A user close only hides the form, so the same instance can be shown again.
+            if (e.CloseReason != CloseReason.UserClosing)
+                return;
             e.Cancel = true;
             this.Hide();
         }
