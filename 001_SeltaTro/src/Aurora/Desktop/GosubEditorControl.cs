@@ -77,8 +77,17 @@ namespace Aurora.Desktop
                 {
                     // The step stores the Oid, not the name, so the name is looked up on every
                     // change. Failures show as a message.
-                    Guid oOid = (Guid)this.Session.FindRecord("Sequences", "Name", cbMacro.Text)["Oid"];
-                    if (oOid != MacroId) { Step["OnSuccess"] = oOid; }
+                    var oRecord = this.Session.FindRecord("Sequences", "Name", cbMacro.Text);
+                    if (oRecord == null)
+                    {
+                        // A name that matches no sequence unlinks the macro.
+                        if (MacroId != Guid.Empty) { Step["OnSuccess"] = DBNull.Value; }
+                    }
+                    else
+                    {
+                        Guid oOid = (Guid)oRecord["Oid"];
+                        if (oOid != MacroId) { Step["OnSuccess"] = oOid; }
+                    }
                 }
             }
             catch (Exception ex)
