@@ -235,12 +235,12 @@ vec3 DraftAngleColor(float deg, float angleMax, float angleMin)
 
   if (deg > angleMin)
   {
-    float num2 = angleMax / 4.0;
+    float num2 = (angleMax - angleMin) / 4.0;
     if (num2 < 1e-6) return colBlue;
 
-    float b1 = angleMin + (angleMax - num2 * 3.0);
-    float b2 = angleMin + (angleMax - num2 * 2.0);
-    float b3 = angleMin + (angleMax - num2 * 1.0);
+    float b1 = angleMax - num2 * 3.0;
+    float b2 = angleMax - num2 * 2.0;
+    float b3 = angleMax - num2 * 1.0;
 
     if (deg > angleMin && deg < b1)
     {
@@ -1111,7 +1111,7 @@ if (_streamPass == 2)
   // Wirebox pass: use vertex color directly.
   // Apply a cheap camera-depth fade to reduce clutter in the distance.
   float z = gl_FragCoord.z; // 0..1
-  float depthFade = mix(0.55, 0.20, smoothstep(1, 0.2, z));
+  float depthFade = mix(0.55, 0.20, smoothstep(0.2, 1.0, z));
 
   float a = clamp(vCol.a * depthFade, 0.0, 1.0);
   vec3 c = vCol.rgb * (0.65 + 0.35 * a);
