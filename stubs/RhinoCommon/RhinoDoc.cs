@@ -1,4 +1,4 @@
-// Stand-in for RhinoCommon's host parts: the active document with one view, and the application's Idle event.
+// Stand-in for RhinoCommon's host parts: the active document with one view, and the application's Idle event and InvokeOnUiThread.
 // There is no Rhino here; the program that plays the host drives them.
 using System;
 using Rhino.Display;
@@ -27,6 +27,10 @@ namespace Rhino
 
         /// <summary>Raised by the host loop whenever it has nothing else to do, as Rhino's message loop does.</summary>
         public static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
+
+        /// <summary>Rhino runs the method on its UI thread. The stand-in has no UI thread of its own (the host's
+        /// loop is GH_Document.ProcessSolutions), so it runs the method at once on the calling thread.</summary>
+        public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
     }
 }
 

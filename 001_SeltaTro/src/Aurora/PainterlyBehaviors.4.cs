@@ -824,9 +824,12 @@ namespace Aurora
 
                         _resetStatus = "Geometry Processed";
 
-                        Message = _resetStatus;
-                        // trigger next solve to draw mesh
-                        ExpireSolution(true);
+                        // trigger next solve to draw mesh, on the UI thread
+                        RhinoApp.InvokeOnUiThread((Action)(() =>
+                        {
+                            Message = _resetStatus;
+                            ExpireSolution(true);
+                        }));
                     }
                 }
                 catch (OperationCanceledException)
