@@ -73,7 +73,8 @@ namespace Aurora
             if(_pts.Branch(i).Count() > 0)
             {
                 Curve run1 = Curve.CreateInterpolatedCurve( _pts.Branch(i), 3);
-                mousePaths.Add(run1);
+                if (run1 != null)
+                    mousePaths.Add(run1);
             }
         }
         }  
