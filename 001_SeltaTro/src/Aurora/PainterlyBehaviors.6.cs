@@ -405,11 +405,11 @@ namespace Aurora
                     pF = new List<MeshFace>();
                     // The lists are pre-sized so the Parallel.For loops can assign by index. Each
                     // iteration writes only its own slot.
-                    pV.AddRange(new Point3f[startingMesh.Vertices.Count]);
+                    pV.AddRange(new Point3f[Mesh.Vertices.Count]);
                     stage = "Topology Start2";
-                    // This loop runs over startingMesh.Vertices.Count but reads Mesh.Vertices. The
-                    // cleanup above is what keeps the two counts equal.
-                    Parallel.For(0, startingMesh.Vertices.Count, i =>
+                    // This loop runs over Mesh.Vertices.Count and reads Mesh.Vertices, so its
+                    // indices follow the Plankton vertex set.
+                    Parallel.For(0, Mesh.Vertices.Count, i =>
                     {
                         pV[i] = Mesh.Vertices[i].ToPoint3f();
                     });
@@ -516,8 +516,10 @@ namespace Aurora
                     gpuVerts = new Vector3[startingMesh.Vertices.Count];
                     stage = "Hash Start2";
                     gpuTopology = new();
-                    // Normals are read by index from startingMesh. This assumes the mesh carries
-                    // one normal per vertex, in the same order as its vertices.
+                    // Normals are read by index from startingMesh. They are computed first when the
+                    // mesh does not carry one normal per vertex.
+                    if (startingMesh.Normals.Count != startingMesh.Vertices.Count)
+                        startingMesh.Normals.ComputeNormals();
                     for (int i = 0; i < startingMesh.Vertices.Count; i++)
                     {
                         normals[i] = new(startingMesh.Normals[i]);
