@@ -908,14 +908,17 @@ namespace Aurora
                         }
                         catch (Exception ex)
                         {
-
+                            eM = "Error in Mesh Refresh: \n" + ex.ToString();
+                            error = true;
                         }
                     }
                     catch (Exception e)
                     {
+                        eM = "Error in Update: \n" + e.ToString();
+                        error = true;
                     }
                     // The total time and the snapshot are recorded even when a stage threw,
-                    // because both catch blocks above swallow the exception.
+                    // because both catch blocks above record the exception without rethrowing it.
                     swTest.Stop();
 
                     timing[7] = (int)swTest.ElapsedMilliseconds;
