@@ -96,13 +96,16 @@ namespace Aurora
 
                         // Both ends of a pair get equal and opposite moves, and both get the
                         // weight, so dividing moves by weights later gives an averaged
-                        // displacement. Threads with different i can hit the same vertex here
-                        // without a lock, because these += operations are not atomic.
-                        totalWeightedMoves[searchList[i]] += distVec;
-                        totalWeightedMoves[collindex] -= distVec;
+                        // displacement. Threads with different i can hit the same vertex here,
+                        // so these += operations, which are not atomic, run under a lock.
+                        lock (collisionIndices)
+                        {
+                            totalWeightedMoves[searchList[i]] += distVec;
+                            totalWeightedMoves[collindex] -= distVec;
 
-                        totalWeights[searchList[i]] += CollisionWeight;
-                        totalWeights[collindex] += CollisionWeight;
+                            totalWeights[searchList[i]] += CollisionWeight;
+                            totalWeights[collindex] += CollisionWeight;
+                        }
                     }
                 });
                 return searchList;
@@ -127,10 +130,11 @@ namespace Aurora
                 {
                     this._rTree.Search(new Sphere(Mesh.Vertices[searchList[i]].ToPoint3d(), CollisionDistance), (sender, args) =>
                     {
-                        // Only pairs with a higher neighbour id are kept, so each pair is handled
-                        // once and a vertex never collides with itself. Pairs in which both
+                        // Only pairs with a higher neighbour id, or with an inactive neighbour
+                        // that never searches, are kept, so each pair is handled once and a
+                        // vertex never collides with itself. Pairs in which both
                         // vertices are inactive are never visited.
-                        if (searchList[i] < args.Id) collisionIndices[i].Add(args.Id);
+                        if (searchList[i] < args.Id || activeRange[args.Id] <= 0) collisionIndices[i].Add(args.Id);
                     });
                 });
 
@@ -144,11 +148,14 @@ namespace Aurora
 
                         distVec *= CollisionWeight * 0.5 * (dist - CollisionDistance) / dist;
 
-                        totalWeightedMoves[searchList[i]] += distVec;
-                        totalWeightedMoves[collindex] -= distVec;
+                        lock (collisionIndices)
+                        {
+                            totalWeightedMoves[searchList[i]] += distVec;
+                            totalWeightedMoves[collindex] -= distVec;
 
-                        totalWeights[searchList[i]] += CollisionWeight;
-                        totalWeights[collindex] += CollisionWeight;
+                            totalWeights[searchList[i]] += CollisionWeight;
+                            totalWeights[collindex] += CollisionWeight;
+                        }
                     }
                 });
                 return searchList;
@@ -178,7 +185,7 @@ namespace Aurora
                 {
                     rTree.Search(new Sphere(Mesh.Vertices[searchList[i]].ToPoint3d(), CollisionDistance), (sender, args) =>
                     {
-                        if (searchList[i] < args.Id) collisionIndices[i].Add(args.Id);
+                        if (searchList[i] < args.Id || activeRange[args.Id] <= 0) collisionIndices[i].Add(args.Id);
                     });
                 });
 
@@ -209,11 +216,14 @@ namespace Aurora
 
                         distVec *= CollisionWeight * 0.5 * (dist - CollisionDistance) / dist;
 
-                        totalWeightedMoves[searchList[i]] += distVec;
-                        totalWeightedMoves[collindex] -= distVec;
+                        lock (collisionIndices)
+                        {
+                            totalWeightedMoves[searchList[i]] += distVec;
+                            totalWeightedMoves[collindex] -= distVec;
 
-                        totalWeights[searchList[i]] += CollisionWeight;
-                        totalWeights[collindex] += CollisionWeight;
+                            totalWeights[searchList[i]] += CollisionWeight;
+                            totalWeights[collindex] += CollisionWeight;
+                        }
                     }
                 });
                 return searchList;
