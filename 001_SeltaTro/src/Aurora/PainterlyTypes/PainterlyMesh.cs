@@ -20,7 +20,7 @@ namespace Aurora.PainterlyTypes
     public class PainterlyMesh
     {
         /// <summary>
-        /// Per-mesh buffers, each owning its own device memory. Only some of them are released by
+        /// Per-mesh buffers, each owning its own device memory. All of them are released by
         /// Dispose.
         /// </summary>
         public PainterlyHalfEdgeList HalfEdges;
@@ -38,7 +38,7 @@ namespace Aurora.PainterlyTypes
 
         public PainterlyMesh() { }
         /// <summary>
-        /// Builds a vertex-only mesh. Every other list stays null, so Dispose would throw here.
+        /// Builds a vertex-only mesh. Every other list stays null.
         /// </summary>
         public PainterlyMesh(Vector3[] verts, Accelerator accelerator)
         {
@@ -73,22 +73,44 @@ namespace Aurora.PainterlyTypes
 
         public void updateMeshData(PlanktonMesh planktonMesh, Accelerator accelerator)
         {
-            // Only the half edges and vertices are rebuilt. Faces, normals and the other lists
-            // keep their old sizes, so a mesh with a different count leaves them mismatched.
+            // All per-vertex and per-face lists are rebuilt so they match the new counts.
             this.HalfEdges.Dispose();
             this.Vertices.Dispose();
+            this.MotionVectors?.Dispose();
+            this.ActiveRange?.Dispose();
+            this.SpatialHash?.Dispose();
+            this.InputVariables?.Dispose();
+            this.Faces?.Dispose();
+            this.FaceNormals?.Dispose();
+            this.Normals?.Dispose();
+            this.deviceVerts?.Dispose();
             this.HalfEdges = new PainterlyHalfEdgeList(planktonMesh, accelerator);
             this.Vertices = new PainterlyVertexList(planktonMesh, accelerator);
+            this.MotionVectors = new MontionVectorList(planktonMesh, accelerator);
+            this.ActiveRange = new ActiveRangeList(planktonMesh.Vertices.Count, accelerator);
+            this.SpatialHash = new SpatialHashList(planktonMesh, accelerator);
+            this.InputVariables = new InputVariables(planktonMesh, accelerator);
+            this.Faces = new PainterlyFaceList(planktonMesh, accelerator);
+            this.FaceNormals = new FaceNormals(new Vector3[planktonMesh.Faces.Count], accelerator);
+            this.FaceNormals.calculateFaceNormals(this.Vertices, this.Faces, accelerator);
+            this.Normals = new Normals(new Vector3[planktonMesh.Vertices.Count], accelerator);
+            this.deviceVerts = accelerator.Allocate1D<Vector3>(Vertices.hostVertices);
             RhinoSupport.ToPlanktonMesh(new Mesh());
         }
 
         // Frees GPU buffers
         public void Dispose()
         {
-            deviceVerts.Dispose();
-            HalfEdges.Dispose();
-            Vertices.Dispose();
-            MotionVectors.Dispose();
+            deviceVerts?.Dispose();
+            HalfEdges?.Dispose();
+            Vertices?.Dispose();
+            MotionVectors?.Dispose();
+            ActiveRange?.Dispose();
+            SpatialHash?.Dispose();
+            InputVariables?.Dispose();
+            Faces?.Dispose();
+            FaceNormals?.Dispose();
+            Normals?.Dispose();
         }
 
         /// <summary>
