@@ -61,11 +61,12 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
         /// <param name="accelerator"></param>
         public void updateFaceNormalData(Vector3[] faceNormals, Accelerator accelerator)
         {
-            // Frees and reallocates the normals and flags, resetting the flags to zero.
-            // Active-face buffers keep their old size, so a change in face count leaves them
-            // mismatched.
+            // Frees and reallocates the normals, flags and active-face indices, resetting the flags to zero.
+            // The active-face count buffer keeps its single slot.
             this.deviceFaceNormals.Dispose();
             this.deviceFaceFlags.Dispose(); // Prevent leak
+            this.deviceActiveFaceIndices.Dispose();
+            this.deviceActiveFaceIndices = accelerator.Allocate1D<int>(faceNormals.Length);
             this.hostFaceFlags = new int[faceNormals.Length];
             this.deviceFaceFlags = accelerator.Allocate1D<int>(this.hostFaceFlags);
             this.deviceFaceNormals = accelerator.Allocate1D<Vector3>(faceNormals); // Stored on GPU memory
