@@ -32,7 +32,7 @@ namespace SeltaTro.Tests.Kiosk
         [Theory]
         [InlineData("Sequence")]
         [InlineData("MacroRunner")]
-        public void MathCompareGosubGotoAndAbortTakeTheirBranches(string engine)
+        public void MathCompareGosubGotoGotoLineAndAbortTakeTheirBranches(string engine)
         {
             using (var app = new KioskApp())
             {
@@ -42,6 +42,8 @@ namespace SeltaTro.Tests.Kiosk
                 Guid target = app.Sequence("TARGET", Assign("JUMPED", "1"), Step(Actions.Dialog, "Caption", "DONE"))[0];
                 Guid main = app.Sequence("MAIN",
                     Assign("A", "7"),
+                    Step(Actions.GotoLine, "Value", "40"),
+                    Assign("SKIPPED", "1"),
                     Math(Actions.Add, "A", "3", "SUM"),
                     Math(Actions.Subtract, "A", "3", "DIFF"),
                     Math(Actions.Multiply, "A", "3", "PRODUCT"),

@@ -592,7 +592,7 @@ namespace Aurora.Template.Code
             }
         }
         /// <summary>
-        /// OK advances the sequence, after running OnSuccess when one is set. Any other response
+        /// OK runs OnSuccess when one is set, and otherwise advances the sequence. Any other response
         /// runs OnFail when one is set and then always throws EAbort, which resets the run.
         /// </summary>
         private void CompleteConfirmation(DialogResult Response)
@@ -601,7 +601,8 @@ namespace Aurora.Template.Code
             {
                 if (Current.OnSuccess != Guid.Empty)
                     Success();
-                NextStep();
+                else
+                    NextStep();
             }
             else
             {
@@ -674,9 +675,10 @@ namespace Aurora.Template.Code
         }
         /// <summary>
         /// Runs the step at Index. Steps that open an operator screen (keyboards, confirm,
-        /// galleries, picklist, dialog) and the branching steps (Gosub, Goto, Compare, IsSet,
-        /// Return) return without calling NextStep; the screen's callback or the branch moves the
-        /// sequence on. Every other step breaks out of the switch and falls through to NextStep.
+        /// galleries, picklist, dialog) and the branching steps (Gosub, Goto, GotoLine, Compare,
+        /// Input, IsSet, IsStable, Return) return without calling NextStep; the screen's callback or
+        /// the branch moves the sequence on. Every other step breaks out of the switch and falls
+        /// through to NextStep.
         /// Each step calls the next one directly, so a long run of non-screen steps nests that many
         /// calls deep. An EAbort thrown anywhere in that chain ends here and resets the runner;
         /// other exceptions go on to the caller.
@@ -723,7 +725,7 @@ namespace Aurora.Template.Code
                         return;
                     case Actions.GotoLine:
                         GotoLine();
-                        break;
+                        return;
                     case Actions.GoRed:
                         SeltaTro.Garvevo.ScaleManager.LightState = SeltaTro.Controls.TrafficLight.LightState.Red;
                         break;
@@ -741,13 +743,13 @@ namespace Aurora.Template.Code
                         break;
                     case Actions.Input:
                         IsActive(Current.DisplayMember);
-                        break;
+                        return;
                     case Actions.IsSet:
                         IsSet(Current.Variable);
                         return;
                     case Actions.IsStable:
                         IsStable(Current.Value);
-                        break;
+                        return;
                     case Actions.Load:
                         SeltaTro.Template.Application.ZendaliaApplication.SetValue(Current.Variable, SeltaTro.Template.Application.ZendaliaApplication.LoadValue(Current.Variable));
                         break;
@@ -1438,9 +1440,10 @@ namespace Aurora.Template.Code
                 if (Convert.ToInt32(Current.Steps.Rows[index]["StepId"]) == target)
                 {
                     ExecuteStep(index);
-                    break;
+                    return;
                 }
             }
+            NextStep();
         }
         private void GreenLight()
         {
@@ -1470,7 +1473,10 @@ namespace Aurora.Template.Code
         private void IsActive(string Input)
         {
             if (String.IsNullOrEmpty(Input))
+            {
+                NextStep();
                 return;
+            }
             bool Contact;
             Contact = SeltaTro.Garvevo.ScaleManager.ReadInput(Input);
 
@@ -1499,7 +1505,10 @@ namespace Aurora.Template.Code
         private void IsStable(string ScaleName)
         {
             if (String.IsNullOrEmpty(ScaleName))
+            {
+                NextStep();
                 return;
+            }
             bool Stable = SeltaTro.Garvevo.ScaleManager.IsStable(GetScale(ScaleName));
             if (Stable)
                 Success();
@@ -1529,7 +1538,7 @@ namespace Aurora.Template.Code
                 return;
             }
             string ColumnToReturn = Current.ValueMember;
-            if (Entries.Columns.IndexOf(ColumnToReturn) < 1)
+            if (Entries.Columns.IndexOf(ColumnToReturn) < 0)
             {
                 SeltaTro.Template.Application.ZendaliaApplication.SetValue(Variable, Entries.Rows[0]);
                 return;
