@@ -2,8 +2,8 @@ namespace Aurora.Utilities
 {
     /// <summary>
     /// Sorts key/value pairs in place by key with the host radix sort RadixSorter.ParallelRadixSort.
-    /// The keys must not be negative. The digit width and key limit of the call form are not needed
-    /// by that binary sort, which takes its pass count from the largest key.
+    /// The digit width and key limit of the call form are not needed by that binary sort, which
+    /// takes its pass count from the keys.
     /// </summary>
     public static class ParallelRadixSort
     {

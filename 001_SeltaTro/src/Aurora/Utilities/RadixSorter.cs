@@ -129,12 +129,13 @@ namespace Aurora.Utilities
             int[] flags = new int[n];
             int[] isZero = new int[n];
 
-            // Max() throws on an empty array. The bit count comes from the largest key. Example:
+            // Max() throws on an empty array. The bit count comes from the largest key, or covers
+            // all 32 bits when any key is negative. Example:
             // maxKey 10 gives floor(log2 10)=3, so bits 0 to 3 are sorted.
             int maxKey = srcKeys.Max();
-            // For maxKey 0, Log gives negative infinity and the loop bound is not meaningful. For
+            // For maxKey 0 with no negative keys, no pass is made. For
             // maxKey 1 it gives 0, so a single pass is made.
-            int maxBit = (int)Math.Floor(Math.Log(maxKey, 2));
+            int maxBit = srcKeys.Min() < 0 ? 31 : (maxKey > 0 ? (int)Math.Floor(Math.Log(maxKey, 2)) : -1);
 
             for (int bit = 0; bit <= maxBit; bit++)
             {
@@ -142,7 +143,8 @@ namespace Aurora.Utilities
 
                 Parallel.For(0, n, i =>
                 {
-                    bool isZero0 = (srcKeys[i] & bitMask) == 0;
+                    // The sign bit is inverted so negative keys go first.
+                    bool isZero0 = ((srcKeys[i] & bitMask) == 0) != (bit == 31);
                     flags[i] = isZero0 ? 0 : 1;
                     isZero[i] = isZero0 ? 1 : 0;
                 });
