@@ -49,7 +49,7 @@ namespace Aurora_2
                 // points come from the cache.
                 if (File.Exists(fileName))
                 {
-                    FileStream fs = File.Open(fileName,FileMode.Open);
+                    FileStream fs = File.Open(fileName,FileMode.Open,FileAccess.Read);
                     BinaryReader br = new BinaryReader(fs);
                     // These 950 title stars are appended to menuFaction.Stars. The write loop
                     // further down reads them back as Stars[0..949], so the list must be empty
