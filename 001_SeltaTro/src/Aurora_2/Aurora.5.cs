@@ -788,7 +788,8 @@ namespace Aurora_2
 
                                 }
                                 // The bottom bar is split at the centre: the right part opens the
-                                // credits and the left part exits. Each part is 652 px wide.
+                                // credits and the left part exits. Each part is 652 px wide, so
+                                // they overlap by 52 px at the centre, where a click opens the credits.
                                 if (cursorPos.X > Xresolution / 2 - 26 && cursorPos.X < Xresolution / 2 + 626 &&
                                     cursorPos.Y >= Yresolution / 2 + 235 && cursorPos.Y < Yresolution / 2 + 325)
                                 {
@@ -809,7 +810,7 @@ namespace Aurora_2
                                     }
                                     changeState(MenuState.Credits, Color.Black, 150, 30, 60);
                                 }
-                                if (cursorPos.X > Xresolution / 2 - 626 && cursorPos.X < Xresolution / 2 + 26 &&
+                                else if (cursorPos.X > Xresolution / 2 - 626 && cursorPos.X < Xresolution / 2 + 26 &&
                                         cursorPos.Y >= Yresolution / 2 + 235 && cursorPos.Y < Yresolution / 2 + 325)
                                 {
                                     sBassPulse.Play();
