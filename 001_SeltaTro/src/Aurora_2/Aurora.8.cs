@@ -551,7 +551,7 @@ namespace Aurora_2
                 // when the score is unchanged and toCarve is 0.
                 for (int j = 0; j <= toCarve; j++)                          // fills in to smooth any incontinuities
                 {
-                    blueDisplayScores.Add(new Vector2(i, ((height + (newHeight - height) * (float)((double)j / toCarve)) / (float)largest) * (float) displayH));
+                    blueDisplayScores.Add(new Vector2(i, ((height + (newHeight - height) * (float)(toCarve == 0 ? 0 : (double)j / toCarve)) / (float)largest) * (float) displayH));
                 }
 
                 height = newHeight;
@@ -564,7 +564,7 @@ namespace Aurora_2
 
                 for (int j = 0; j <= toCarve; j++)
                 {
-                    redDisplayScores.Add(new Vector2(i, ((height + (newHeight - height) * (float)((double)j / toCarve)) / (float)largest) * (float) displayH));
+                    redDisplayScores.Add(new Vector2(i, ((height + (newHeight - height) * (float)(toCarve == 0 ? 0 : (double)j / toCarve)) / (float)largest) * (float) displayH));
                 }
 
                 height = newHeight;
@@ -577,7 +577,7 @@ namespace Aurora_2
 
                 for (int j = 0; j <= toCarve; j++)
                 {
-                    greenDisplayScores.Add(new Vector2(i, ((height + (newHeight - height) * (float)((double)j / toCarve)) / (float)largest) * (float) displayH));
+                    greenDisplayScores.Add(new Vector2(i, ((height + (newHeight - height) * (float)(toCarve == 0 ? 0 : (double)j / toCarve)) / (float)largest) * (float) displayH));
                 }
 
                 height = newHeight;
