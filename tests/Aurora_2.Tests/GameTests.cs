@@ -130,4 +130,29 @@ public class GameTests
         Call("AiThink");
         Assert.Contains(red.Stars, s => s.MyOrder != null && (s.MyOrder.TargetSeed != null || s.MyOrder.TargetSun == red.Suns[0]));
     }
+
+    [Fact]
+    public void AStarThatKillsItsLockedPartnerIsReleasedAndFightsOn()
+    {
+        Aurora.currentSixteenth = Aurora.sHitSun; // the fight plays the beat's sound, here silence
+        Faction red = Aurora.factions[1];
+        Star a = Aurora.player.Stars[0], b = red.Stars[0];
+        a.Position = b.Position = Aurora.player.Suns[0].Position + new Vector2(300, 0);
+        a.Speed = b.Speed = Vector2.Zero;
+        a.LockedOn = b.LockedOn = true;
+        a.LockedOnPartners[b.ID] = b;
+        b.LockedOnPartners[a.ID] = a;
+        a.Power = 3;
+        b.Power = 1;
+        Aurora.beatSixteenth = true;
+        Assert.True(a.Update(Aurora.frame));
+        Assert.False(b.Update(Aurora.frame));
+        red.Stars.Remove(b);
+        Assert.False(a.LockedOn);
+        Assert.Empty(a.LockedOnPartners);
+        // The next sixteenth finds no dead partner to fight again.
+        Assert.True(a.Update(Aurora.frame));
+        Aurora.beatSixteenth = false;
+        Assert.Equal(2, a.Power);
+    }
 }

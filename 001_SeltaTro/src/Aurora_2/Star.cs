@@ -631,6 +631,7 @@ namespace Aurora_2
                                     // grid registration are then released, so nothing else will
                                     // find it.
                                     untargetDeadStar(lockedOnPartners.Values.ToList()[x], frame);
+                                    re = true;
 
                                     if (lockedOnPartners.Count == 0)
                                     {
@@ -656,7 +657,12 @@ namespace Aurora_2
                         }
                         Star star = (lockedOnPartners.Values.ToList())[x];
                         if (re)
+                        {
                             lockedOnPartners.Remove(star.ID);
+                            if (lockedOnPartners.Count == 0)
+                                lockedOn = false;
+                            x--;
+                        }
                     }
                 }
                 else
@@ -1435,6 +1441,7 @@ namespace Aurora_2
                         if (lockedOnPartners.Values.ToList()[x].Power <= 0)
                         {
                             untargetDeadStar(lockedOnPartners.Values.ToList()[x], frame);
+                            re = true;
 
                             if (lockedOnPartners.Count == 0)
                             {
@@ -1457,7 +1464,12 @@ namespace Aurora_2
                 }
                 Star star = (lockedOnPartners.Values.ToList())[x];
                 if (re)
+                {
                     lockedOnPartners.Remove(star.ID);
+                    if (lockedOnPartners.Count == 0)
+                        lockedOn = false;
+                    x--;
+                }
             }
             return true;
         }
