@@ -231,6 +231,11 @@ namespace PainterlyExpansion.PainterlyGPU
 
             // Wait here so the vertex flags read back below reflect this kernel's writes.
             accelerator.Synchronize();
+            gpuMouseSamples.Dispose();
+            gpuLastSample.Dispose();
+            gpuCamSamples.Dispose();
+            gpuParams.Dispose();
+            gpuKeyCode.Dispose();
             timer.Stop();
             PainterlyBehaviors.timingDiagnostics += "\nUser Input Kernel Time: " + Math.Round(timer.Elapsed.TotalMilliseconds, 2).ToString() + "ms";
 
@@ -376,6 +381,8 @@ namespace PainterlyExpansion.PainterlyGPU
             // Wait here so the active range and motion vectors read back below hold this step's
             // results.
             accelerator.Synchronize();
+            gpuParams.Dispose();
+            gpuMoveList.Dispose();
             timer.Stop();
             PainterlyBehaviors.timingDiagnostics += "\nUser Input: Vector Kernel Time: " + Math.Round(timer.Elapsed.TotalMilliseconds, 2).ToString() + "ms";
 
@@ -524,6 +531,9 @@ namespace PainterlyExpansion.PainterlyGPU
 
                     }
                     accelerator.Synchronize();
+                    gpuActiveHalfEdges.Dispose();
+                    gpuWeights.Dispose();
+                    cDis.Dispose();
                     eulerianVals = "\n| Eulerian Diagnostics |" +
                         $"\nLastBrickCount: {EulerianSparseSolver.LastBrickCount}" +
                         $"\nLastActiveBrickCount : {EulerianSparseSolver.LastActiveBrickCount}" +
@@ -561,7 +571,9 @@ namespace PainterlyExpansion.PainterlyGPU
                     // Keys and indices are sorted as pairs, so each index stays with its hash key.
                     // The arrays are then re-uploaded, replacing the device buffers.
                     ParallelRadixSort.Sort(cpuKey, cpuIndices, 11, -1);
+                    painterlyMesh.SpatialHash.deviceIndices.Dispose();
                     painterlyMesh.SpatialHash.deviceIndices = accelerator.Allocate1D(cpuIndices);
+                    painterlyMesh.SpatialHash.deviceKey.Dispose();
                     painterlyMesh.SpatialHash.deviceKey = accelerator.Allocate1D(cpuKey);
                     kernelSort = "\n Sort Time: " + Math.Round(sortTimer.Elapsed.TotalMilliseconds, roundVar).ToString() + "ms";
 
@@ -624,6 +636,9 @@ namespace PainterlyExpansion.PainterlyGPU
 
                 }
 
+                gpuSearchIndices.Dispose();
+                gpuRange.Dispose();
+                gpuOffsets.Dispose();
                 hostTimer.Restart();
 
                 // Both branches always return a single 0 here.
@@ -658,7 +673,7 @@ namespace PainterlyExpansion.PainterlyGPU
             out float[] curvatureOut )
         {
 
-            Vector3[] gpuVertsHost = new Vector3[1];
+            Vector3[] gpuVertsHost = verts;
             var gpuVerts = accelerator.Allocate1D(gpuVertsHost);
             var gpuNormals= accelerator.Allocate1D(normals);
             var gpuCurves = accelerator.Allocate1D(gpuCurvature);
@@ -668,6 +683,9 @@ namespace PainterlyExpansion.PainterlyGPU
             // Wait here so the curvature read back below is complete.
             accelerator.Synchronize();
             gpuCurvature = gpuCurves.GetAsArray1D();
+            gpuVerts.Dispose();
+            gpuNormals.Dispose();
+            gpuCurves.Dispose();
             curvatureOut = gpuCurvature;
         }
     }
