@@ -368,9 +368,9 @@ namespace PainterlyExpansion.PainterlyTypes
             int[,] VertFaces = new int[pMesh.Vertices.Count, 16]; // Arary of connected faces to each vertex
             int[] FaceCount = new int[pMesh.Vertices.Count]; // Valence of the vertex
 
-            // When split is not below the vertex count, nothing is filled and both arrays come
+            // When split is above the vertex count, nothing is filled and both arrays come
             // back all zeros.
-            if (split < pMesh.Vertices.Count)
+            if (split <= pMesh.Vertices.Count)
             {
                 Parallel.For(0, split,  i =>
                 {
