@@ -68,7 +68,7 @@ namespace PainterlyExpansion.PainterlyTypes
                     startIndices.Add(startIndex);
                     endIndices.Add(endIndex);
                     startIndex = i;
-                    endIndex = i;
+                    endIndex = i + 1;
                 }
                 // Flushes the open run after the last entry, so a non-empty frameSpan always
                 // yields at least one run.
@@ -87,6 +87,8 @@ namespace PainterlyExpansion.PainterlyTypes
 
             foreach(Curve c in curves)
             {
+                if (c == null)
+                    continue;
                 guideCurves.Add(new GuideCurve(c, col, thickness));
             }
 
