@@ -244,6 +244,28 @@ namespace SeltaTro.Tests.Painterly
             Assert.False(Item(copied, "Diagnostics: Info", "Basic").Checked);
         }
 
+        [Fact]
+        public void PartialTopology_RebuildsTheRowsOfTheVerticesASplitTouches()
+        {
+            // Two triangles over a unit square; splitting their diagonal 0-2 adds vertex 4.
+            var mesh = new Plankton.PlanktonMesh();
+            mesh.Vertices.Add(0, 0, 0);
+            mesh.Vertices.Add(1, 0, 0);
+            mesh.Vertices.Add(1, 1, 0);
+            mesh.Vertices.Add(0, 1, 0);
+            mesh.AddFaces(new[] { new[] { 0, 1, 2 }, new[] { 0, 2, 3 } });
+            var topology = new PainterlyExpansion.PainterlyTypes.VertexTopology(mesh);
+            mesh.Halfedges.SplitEdge(Enumerable.Range(0, mesh.Halfedges.Count).First(h => mesh.Halfedges.GetVertices(h).SequenceEqual(new[] { 0, 2 })));
+
+            PainterlyExpansion.PainterlyTypes.VertexTopology.ProcessPartialTopology(mesh, topology.ConnectedVertices, 4, out int[] count, out int[,] rows);
+            for (int v = 0; v < 5; v++)
+            {
+                int[] neighbours = mesh.Vertices.GetVertexNeighbours(v);
+                Assert.Equal(neighbours.Length, count[v]);
+                Assert.Equal(neighbours.OrderBy(n => n), Enumerable.Range(0, 16).Select(j => rows[v, j]).Where(n => n != -1).OrderBy(n => n));
+            }
+        }
+
         static ToolStripMenuItem Item(ToolStripDropDownMenu menu, string parent, string text) =>
             menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == parent).DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
     }

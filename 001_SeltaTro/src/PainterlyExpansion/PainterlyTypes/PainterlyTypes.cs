@@ -297,8 +297,8 @@ namespace PainterlyExpansion.PainterlyTypes
         }
 
         /// <summary>
-        /// Rows below split are copied from originalTopo. Nothing is computed when split is not
-        /// below the vertex count, and the outputs are then all zeros.
+        /// Rows below split are copied from originalTopo. When split equals the vertex count only
+        /// the copy is made; when it exceeds the vertex count, the outputs are all zeros.
         /// </summary>
         public static void ProcessPartialTopology(PlanktonMesh pMesh, int[,] originalTopo, int split, out int[] _Count, out int[,] _ConnectedVertices)
         {
@@ -306,11 +306,11 @@ namespace PainterlyExpansion.PainterlyTypes
             int[,] newConnectedVertices = new int[totalVertCount, 16];
             int[] Count = new int[pMesh.Vertices.Count];
 
-            if (split < pMesh.Vertices.Count)
+            if (split <= pMesh.Vertices.Count)
             {
                 Parallel.For(0, split, i =>
                 {
-                    if (split < pMesh.Vertices.Count)
+                    if (split <= pMesh.Vertices.Count)
                     {
                         for (int j = 0; j < 16; j++)
                         {
@@ -318,10 +318,10 @@ namespace PainterlyExpansion.PainterlyTypes
 
                             if (originalTopo[i, j] != -1)
                             {
-                                // Ends as the last non -1 slot index, so a vertex with n
-                                // neighbours gets n - 1 here. For example, 4 neighbours in slots
-                                // 0..3 give 3.
-                                Count[i] = j;
+                                // Ends as one past the last non -1 slot index, so a vertex with n
+                                // neighbours gets n here. For example, 4 neighbours in slots
+                                // 0..3 give 4.
+                                Count[i] = j + 1;
                             }
                         }
                     }
@@ -361,8 +361,9 @@ namespace PainterlyExpansion.PainterlyTypes
                     }
                 });
 
-                // Every vertex at or above split was marked visited in the loop before, so this
-                // loop breaks on its first neighbour.
+                // Each neighbour of a new vertex that was not rebuilt above is rebuilt here. The
+                // check and the set of visited are not atomic, so a vertex may be rebuilt twice;
+                // both passes write the same values.
                 Parallel.For(split, pMesh.Vertices.Count, i =>
                 {
 
@@ -374,15 +375,15 @@ namespace PainterlyExpansion.PainterlyTypes
                             break;
                         }
 
-                        if (!visited[i])
+                        int index = newConnectedVertices[i, j];
+
+                        if (!visited[index])
                         {
-                            visited[i] = true;
-                            int[] connectedVertices = pMesh.Vertices.GetVertexNeighbours(newConnectedVertices[i, j]);
+                            visited[index] = true;
+                            int[] connectedVertices = pMesh.Vertices.GetVertexNeighbours(index);
                             int count = connectedVertices.Length;
 
-                            Count[i] = count;
-
-                            int index = newConnectedVertices[i, j];
+                            Count[index] = count;
 
                             for (int x = 0; x < 16; x++)
                             {
@@ -398,7 +399,7 @@ namespace PainterlyExpansion.PainterlyTypes
                         }
                         else
                         {
-                            break;
+                            continue;
                         }
                     }
                 });
@@ -515,8 +516,8 @@ namespace PainterlyExpansion.PainterlyTypes
 
 
         /// <summary>
-        /// Rows up to the old row count are copied unchanged, so this only handles appended
-        /// vertices. Existing vertices that gained neighbours keep their stale rows. Count is not
+        /// Rows up to the old row count are copied, rows for appended vertices are built, and
+        /// existing vertices neighbouring an appended vertex are rebuilt. Count is not
         /// capped here.
         /// </summary>
         public void UpdateTopology(Mesh pMesh)
@@ -557,8 +558,28 @@ namespace PainterlyExpansion.PainterlyTypes
                 }
             });
 
+            HashSet<int> affectedVertices = new HashSet<int>();
+            for (int i = _ConnectedVertices.GetLength(0); i < pMesh.Vertices.Count; i++)
+            {
+                foreach (int v in pMesh.Vertices.GetConnectedVertices(i))
+                {
+                    if (v < _ConnectedVertices.GetLength(0)) affectedVertices.Add(v);
+                }
+            }
+
+            foreach (int v in affectedVertices)
+            {
+                int[] connectedVertices = pMesh.Vertices.GetConnectedVertices(v);
+                tempCount[v] = connectedVertices.Length;
+                for (int j = 0; j < 16; j++)
+                {
+                    tempVertTopo[v, j] = (j < connectedVertices.Length) ? connectedVertices[j] : -1;
+                }
+            }
+
             ConnectedVertices = tempVertTopo;
             Count = tempCount;
+            prevVertexCount = pMesh.Vertices.Count;
         }
 
 
@@ -649,16 +670,15 @@ namespace PainterlyExpansion.PainterlyTypes
     public struct MathGPU
     {
         /// <summary>
-        /// Five Newton steps starting from x itself. This converges well only for x near 1: for x =
-        /// 4 it gives about 2.00, but for x = 1e6 it is still far off. For x = 0 it divides 0 by 0,
-        /// giving NaN.
+        /// Up to five Newton steps refining XMath.Sqrt(x). For x = 0 the steps are skipped and 0 is
+        /// returned.
         /// </summary>
         public static float Sqrt(float x)
         {
             // Leveraging Newton's Method
-            float guess = x;
+            float guess = XMath.Sqrt(x);
             int i = 0;
-            while (i++ < 5)
+            while (guess > 0f && i++ < 5)
             {
                 guess = 0.5f * (guess + x / guess);
 
