@@ -147,7 +147,8 @@ namespace SeltaTro.Admin
                                    FileMode.Open,
                                    FileAccess.Read))
             {
-                return new Bitmap(fstream);
+                using (Bitmap tmp = new Bitmap(fstream))
+                    return new Bitmap(tmp);
             }
         }
         public static void EditUserPassword()
