@@ -38,8 +38,9 @@ namespace SeltaTro.Admin
                     dt.Rows.Add(S, i++);
 
                 // Each row's Value is the option's position in Options, so the returned value
-                // indexes straight back into that array.
-                return (int)frmDialog.Instance.ShowGallery(dt, Caption, "Caption", "Value");
+                // indexes straight back into that array; -1 means nothing was picked.
+                object result = frmDialog.Instance.ShowGallery(dt, Caption, "Caption", "Value");
+                return result == null ? -1 : (int)result;
             }
         }
 
@@ -88,6 +89,8 @@ namespace SeltaTro.Admin
         private void btnModel_Click(object sender, EventArgs e)
         {
             int i = PickIt("Printer Model", Models);
+            if (i < 0)
+                return;
             // The chosen index came from this same Models array, so it maps back to the picked
             // name.
             btnModel.Text = Models[i];
