@@ -90,7 +90,7 @@ namespace SeltaTro.Components
                     if (crm > 0)
                     {
                         int end = list.IndexOf(',');
-                        if (end > 0)
+                        if (end >= 0)
                         {
                             param_values.Add(list.Substring(0, end));
                             list = list.Remove(0, end + 1);
@@ -282,7 +282,7 @@ namespace SeltaTro.Components
             {
                 case "NOW":
                     {
-                        if (parameters == null)
+                        if (parameters == null || parameters.Length == 0)
                         {
                             return string.Format("{0:MM/dd/yyyy hh:mm tt}", DateTime.Now);
                         }
@@ -292,7 +292,7 @@ namespace SeltaTro.Components
 
                 case "VAR":
                     {
-                        if (parameters == null)
+                        if (parameters == null || parameters.Length == 0)
                         {
                             return "VAR(???)";
                         }
@@ -330,7 +330,7 @@ namespace SeltaTro.Components
 
                 case "EMIT":
                     {
-                        if (parameters == null)
+                        if (parameters == null || parameters.Length == 0)
                         {
                             return string.Empty;
                         }
