@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 namespace SeltaTro.Controls
@@ -54,7 +55,8 @@ namespace SeltaTro.Controls
 
         /// <summary>
         /// With no parent a Transparent BackColor clears to Transparent; otherwise the parent color
-        /// is used so the header blends in.
+        /// is used so the header blends in; the StartColor to EndColor gradient is then painted over it,
+        /// left to right.
         /// </summary>
         protected override void OnPaint(PaintEventArgs pe)
         {
@@ -67,6 +69,14 @@ namespace SeltaTro.Controls
             {
                 // Use Transparent or Parent
                 pe.Graphics.Clear(BackColor);
+            }
+
+            if (ClientRectangle.Width > 0 && ClientRectangle.Height > 0)
+            {
+                using (LinearGradientBrush brush = new LinearGradientBrush(ClientRectangle, _StartColor, _EndColor, LinearGradientMode.Horizontal))
+                {
+                    pe.Graphics.FillRectangle(brush, ClientRectangle);
+                }
             }
 
             // Text is placed with a fixed 4-pixel margin from the edges it aligns to; the default
@@ -124,9 +134,10 @@ namespace SeltaTro.Controls
                     break;
             }
 
-            // The text is drawn once at the computed point, after the background clear, so it is
-            // never covered by it.
-            pe.Graphics.DrawString(Text, Font, new SolidBrush(ForeColor), x, y);
+            // The text is drawn once at the computed point, after the background and gradient, so it
+            // is never covered by them.
+            using (SolidBrush brush = new SolidBrush(ForeColor))
+                pe.Graphics.DrawString(Text, Font, brush, x, y);
 
             base.OnPaint(pe);
         }
