@@ -270,15 +270,15 @@ namespace SeltaTro.Controls
                 Arrow2Down = false;
                 // The icon hit test only checks X against the image's own width, whatever size the
                 // icon is drawn at.
-                if (Icon != null && e.X <= Icon.Width)
+                if (Icon != null && e.X <= Icon.Width && Items.Count == 0)
                 {
                     if (OnIconClicked != null)
                         OnIconClicked();
                 }
-                if (ShowCloseButton)
+                if (ShowCloseButton && Items.Count == 0)
                 {
                     // The close zone is the rightmost 64 pixels of the client area. A release
-                    // there also counts as an icon or arrow release if those tests matched first.
+                    // there also counts as an icon release if that test matched first.
                     if (e.X >= this.ClientRectangle.Width - 64)
                     {
                         // With no OnClosePressed subscriber, the control closes the form that
