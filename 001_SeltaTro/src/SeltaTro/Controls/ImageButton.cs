@@ -127,13 +127,13 @@ namespace SeltaTro.Controls
                     // A docked button gets no shadow, but the face still shrinks by ShadowDepth.
                     if ((this.Dock == DockStyle.None) && (ShadowDepth > 0))
                     {
-                        aGraph.FillRoundedRectangle(new Pen(ShadowColor), ShadowColor, aShadowRect, aRadius);
+                        aGraph.FillRoundedRectangle(ShadowPen, ShadowColor, aShadowRect, aRadius);
                     }
 
                     // The face is drawn after the shadow so it covers the overlapping part.
-                    aGraph.FillRoundedRectangle(new Pen(BorderColor), BackColor, aRect, aRadius);
+                    aGraph.FillRoundedRectangle(BorderPen, BackColor, aRect, aRadius);
 
-                    aGraph.Draw3DText(Text, Font, new SolidBrush(ForeColor), aRect,
+                    aGraph.Draw3DText(Text, Font, ForeBrush, aRect,
                         TextPosition, TextStyle, 2, Color.White, Color.DarkGray);
 
                     // The picture is loaded only at run time. Module "App.exe" with ImageName
