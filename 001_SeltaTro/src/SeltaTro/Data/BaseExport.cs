@@ -185,9 +185,12 @@ namespace SeltaTro.Data
 				return default(T);
 			foreach (var item in items)
 			{
+				var match = KeyColumns.Length > 0;
 				for (int i = 0; i < KeyColumns.Length; i++)
-					if (object.Equals(GetProperty(item, KeyColumns[i]), keys[i]))
-						return item;
+					if (!object.Equals(GetProperty(item, KeyColumns[i]), keys[i]))
+						match = false;
+				if (match)
+					return item;
 			}
 			return default(T);
 		}
