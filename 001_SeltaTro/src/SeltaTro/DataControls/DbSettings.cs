@@ -138,7 +138,8 @@ namespace SeltaTro.DataControls
 
                 case SeltaTro.Data.Session.Providers.Remote:
                     this.btnProvider.Text = "Remote";
-                    this.btnPort.Text = "8095";
+                    if (string.IsNullOrEmpty(this.btnPort.Text) || this.btnPort.Text == "0")
+                        this.btnPort.Text = "8095";
                     break;
 
                 default:
