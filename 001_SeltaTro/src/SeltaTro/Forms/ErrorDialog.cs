@@ -35,7 +35,11 @@ namespace SeltaTro.Forms
 		{
 			// Calls from other threads are marshalled with Invoke, which blocks the caller until
 			// the dialog is dismissed.
-			if (dialog.InvokeRequired)
+			if (!dialog.IsHandleCreated && Application.OpenForms.Count > 0 && Application.OpenForms[0].InvokeRequired)
+			{
+				Application.OpenForms[0].Invoke(new ShowErrorDelegate(ShowError), new object[] { Msg });
+			}
+			else if (dialog.InvokeRequired)
 			{
 				dialog.Invoke(new ShowErrorDelegate(ShowError), new object[] { Msg });
 			}
