@@ -283,7 +283,7 @@ namespace SeltaTro.Scales
 
 		public float GetNetWeight(string scale, bool stable)
         {
-            return ScaleManager.Net(ScaleName);
+            return ScaleManager.Net(scale);
         }
 
         private void timer1_Tick(object sender, EventArgs e)
