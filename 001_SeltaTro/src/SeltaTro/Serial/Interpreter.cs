@@ -182,8 +182,9 @@ namespace SeltaTro.Serial
                         // Literal characters here are skipped by position without comparing them
                         // to the input.
                         InStart += 1;
-                        // Stops once the literals use up the input, so the macro is not run.
-                        if ((InStart >= Item.Buffer.Length))
+                        // Stops once the literals use up the input before the format ends, so the
+                        // macro is not run.
+                        if ((InStart >= Item.Buffer.Length) && ((FormatCursor + 1) < Item.Format.Length))
                         {
                             return;
                         }
