@@ -101,6 +101,12 @@ namespace SeltaTro.Serial
                     {
                         //Clear All Data
                         CardTypeInserted = CardType.Financial;
+                        AccountHolder = null;
+                        AccountNumber = null;
+                        ExpirationDate = null;
+                        City = null;
+                        StateOrProvince = null;
+                        StreetAddress = null;
                         Track1 = string.Empty;
                         Track2 = string.Empty;
                         Track3 = string.Empty;
