@@ -1,6 +1,7 @@
 using SeltaTro.Garvevo;
 using SeltaTro.Serial;
 using SeltaTro.Template.Code;
+using SeltaTro.Utility;
 using System.Collections.Generic;
 using System.Text;
 using Xunit;
@@ -23,6 +24,27 @@ namespace SeltaTro.Tests.Devices
                 string copy = "Plate AB123\n01250 kg\n", cut = "\x1Bi\u001De\x03\x0C";
                 string expected = "\x1B@" + copy + cut + "\x10\x04\x14" + copy + cut;
                 Assert.True(Wait.Until(() => Encoding.ASCII.GetString(device.Received) == expected), Encoding.ASCII.GetString(device.Received));
+            }
+        }
+
+        [Fact]
+        public void PrintsWhileThePaperIsLowThoughItsMailFails()
+        {
+            using (new Kiosk.KioskApp())
+            using (var device = new global::Devices.Printer(0) { PaperStatus = 4 })
+            using (var printer = new Printer { Mode = UniPort.PortMode.TCP, Host = "127.0.0.1", Port = device.Port })
+            {
+                // Nothing listens on the mail port.
+                LocalSettings.WriteString("Email", "Host", "127.0.0.1");
+                LocalSettings.WriteInt("Email", "Port", UniPortTests.FreePort());
+                LocalSettings.WriteString("PrinterStatusEmail", "SendTo", "ops@example.com");
+                printer.SelectPrinter("VKP80II");
+                var variables = new Dictionary<string, object>();
+                // The status answer between the first ticket's two copies tells that the paper is low.
+                Kiosk.Ui.Run(() => printer.Print(2, "FIRST", variables));
+                Kiosk.Ui.Run(() => printer.Print(1, "SECOND", variables));
+                LocalSettings.WriteString("PrinterStatusEmail", "SendTo", string.Empty);
+                Assert.True(Wait.Until(() => Encoding.ASCII.GetString(device.Received).Contains("SECOND\n")), Encoding.ASCII.GetString(device.Received));
             }
         }
 

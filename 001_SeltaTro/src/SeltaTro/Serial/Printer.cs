@@ -410,7 +410,11 @@ namespace SeltaTro.Serial
                     else
                     if (Driver.IsPaperLow && PrinterStatusEmail.EmailPaperLow)
                     {
-                        ScaleManager.SendMail(PrinterStatusEmail.EmailList, "Paper Low", string.Format("The paper is Low at: {0}", PrinterStatusEmail.DeviceName), null);
+                        try
+                        {
+                            ScaleManager.SendMail(PrinterStatusEmail.EmailList, "Paper Low", string.Format("The paper is Low at: {0}", PrinterStatusEmail.DeviceName), null);
+                        }
+                        catch {}
                     }
                     
                     Driver.BeginPrint();
