@@ -65,6 +65,7 @@ namespace SeltaTro.Serial
             int sentBytes;
             int totalSentBytes;
             // Iterates backwards so that removing a failed client does not skip the next one.
+            lock (this.Clients)
             for (int i = this.Clients.Count - 1; i >= 0; i--)
             {
                 Socket client = this.Clients[i];
@@ -107,6 +108,7 @@ namespace SeltaTro.Serial
             var buf = Encoding.ASCII.GetBytes(Data);
             int sentBytes;
             int totalSentBytes;
+            lock (this.Clients)
             for (int i = this.Clients.Count - 1; i >= 0; i--)
             {
                 Socket client = this.Clients[i];
@@ -204,7 +206,8 @@ namespace SeltaTro.Serial
                     // A rejected socket is neither added nor closed here.
                     if (args.Accept)
                     {
-                        this.Clients.Add(client);
+                        lock (this.Clients)
+                            this.Clients.Add(client);
                         Thread t = new Thread(() =>
                         {
                             byte[] bytes;
@@ -232,6 +235,12 @@ namespace SeltaTro.Serial
                                     {
                                         System.Diagnostics.Trace.WriteLine(error);
                                     }
+                                }
+                                else if (client.Poll(0, SelectMode.SelectRead) && client.Available == 0)
+                                {
+                                    lock (this.Clients)
+                                        this.Clients.Remove(client);
+                                    break;
                                 }
                             }
                             client.Close();
