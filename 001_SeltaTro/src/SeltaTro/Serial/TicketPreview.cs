@@ -69,10 +69,10 @@ namespace SeltaTro.Serial
                 {
                     this.pictureBox1.Top = 0;
                 }
-                // The scroll ranges equal the image size in pixels; the ValueChanged handlers
-                // shift the picture by that many pixels.
-                this.hScrollBar1.Maximum = this.pictureBox1.Width;
-                this.vScrollBar1.Maximum = this.pictureBox1.Height;
+                // The reachable scroll values span the part of the image beyond panel5 in pixels;
+                // the ValueChanged handlers shift the picture by that many pixels.
+                this.hScrollBar1.Maximum = Math.Max(0, this.pictureBox1.Width - this.panel5.Width) + this.hScrollBar1.LargeChange - 1;
+                this.vScrollBar1.Maximum = Math.Max(0, this.pictureBox1.Height - this.panel5.Height) + this.vScrollBar1.LargeChange - 1;
             }
         }
 
