@@ -138,7 +138,7 @@ namespace SeltaTro.Template.Admin
 				// CurrentRowIndex is -1 when the grid has no current row.
 				if(dataGrid1.CurrentRowIndex < 0 || dataGrid1.CurrentRowIndex >= items.Rows.Count || items.Rows.Count < 1) return;
 
-				item = items.Rows[dataGrid1.CurrentRowIndex];
+				item = items.DefaultView[dataGrid1.CurrentRowIndex].Row;
 				index = Convert.ToInt32(item["Index"]);
 				message = string.Format("Permanently delete button {0}?", index);
 				if(frmDialog.Instance.ShowMessage("Delete Button", message, new string[] { "Yes", "No" }) == "No") return;
@@ -163,10 +163,10 @@ namespace SeltaTro.Template.Admin
 
 				if(dataGrid1.CurrentRowIndex < 0 || dataGrid1.CurrentRowIndex >= items.Rows.Count) return;
 
-				// Grid rows line up with items.Rows because the grid is bound directly to this
-				// table.
+				// Grid rows line up with items.DefaultView, which the grid sorts when it is bound to
+				// this table.
 				index = dataGrid1.CurrentRowIndex;
-				item = items.Rows[index];
+				item = items.DefaultView[index].Row;
 
 				using(ButtonEditor editor = new ButtonEditor())
 				{
