@@ -71,6 +71,15 @@ namespace SeltaTro.Template.Admin
                     if (PopupDlg.ShowPanel(f) == DialogResult.Cancel)
                         return;
 
+                    foreach (object obj in listBox1.Items)
+                    {
+                        if ((string)obj == f.ColumnName && (string)obj != listBox1.Text)
+                        {
+                            ErrorDialog.ShowError(string.Format("A column named '{0}' already exists.", f.ColumnName));
+                            return;
+                        }
+                    }
+
                     string sql = "UPDATE [Columns] SET [Name]=@Param1, [DataType]=@Param2, [MaxLength]=@Param3 WHERE [Oid]=@Param4";
                     ZendaliaApplication.Session.ExecSQL(sql, f.ColumnName, f.DataType, f.DataSize, f.ColumnId);
                 }
@@ -139,6 +148,16 @@ namespace SeltaTro.Template.Admin
                     f.DataSize = 50;
                     if (PopupDlg.ShowPanel(f) == DialogResult.Cancel)
                         return;
+
+                    // The editor may have renamed the column, so the name is checked again.
+                    foreach (object obj in listBox1.Items)
+                    {
+                        if ((string)obj == f.ColumnName)
+                        {
+                            ErrorDialog.ShowError(string.Format("A column named '{0}' already exists.", f.ColumnName));
+                            return;
+                        }
+                    }
 
                     string sql = "INSERT INTO [Columns] ([Oid], [Table], [Name], [DataType], [MaxLength]) VALUES (@Param1, @Param2, @Param3, @Param4, @Param5)";
                     // Each insert gets a fresh Oid; the edit path later finds the row by table and
