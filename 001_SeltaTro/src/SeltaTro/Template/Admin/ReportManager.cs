@@ -76,6 +76,12 @@ namespace SeltaTro.Template.Admin
                     if (SeltaTro.Forms.PopupDlg.ShowPanel( editor ) == DialogResult.Cancel)
                         return;
 
+                    if (editor.Report != listBox1.Text && listBox1.Items.Contains( editor.Report ))
+                        {
+                        SeltaTro.Forms.ErrorDialog.ShowError( string.Format( "A report named '{0}' already exists.", editor.Report ) );
+                        return;
+                        }
+
                     string strSQL = "UPDATE [Reports] SET [Name]=@Param1, [SQL]=@Param2, [Table]=@Param3, [Filter]=@Param4 WHERE [Oid]=@Param5";
                     Application.ZendaliaApplication.Session.ExecSQL( strSQL, editor.Report, editor.SQL, editor.TableId, editor.Filter, dataRow[ "Oid" ] );
                     }
@@ -193,6 +199,12 @@ namespace SeltaTro.Template.Admin
 
                     if (SeltaTro.Forms.PopupDlg.ShowPanel( editor ) == DialogResult.Cancel)
                         return;
+
+                    if (listBox1.Items.Contains( editor.Report ))
+                        {
+                        SeltaTro.Forms.ErrorDialog.ShowError( string.Format( "A report named '{0}' already exists.", editor.Report ) );
+                        return;
+                        }
 
                     string strSQL = "INSERT INTO [Reports] ([Oid], [Name], [SQL], [Table], Filter) VALUES (@Param1, @Param2, @Param3, @Param4, @Param5)";
                     Application.ZendaliaApplication.Session.ExecSQL( strSQL, Guid.NewGuid( ), editor.Report, editor.SQL, editor.TableId, editor.Filter );
