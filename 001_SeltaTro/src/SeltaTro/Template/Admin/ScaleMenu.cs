@@ -51,6 +51,7 @@ namespace SeltaTro.Template.Admin
             {
             try
                 {
+                galleryControl1.Items.Clear( );
                 galleryControl1.AddItem( "About", Resources.info, 0 );
                 ScaleManager.ScaleList( );
                 galleryControl1.AddItem( "Select Scale", Resources.balance, 1 );
