@@ -47,7 +47,7 @@ namespace SeltaTro.Template.Admin {
 					this.steps.Rows.Count			< 1)
 					return;
 
-				DataRow row = this.steps.Rows[this.dataGrid1.CurrentRowIndex];
+				DataRow row = this.steps.DefaultView[this.dataGrid1.CurrentRowIndex].Row;
 
 				using(StepEditor dlg = new StepEditor()) {
 					dlg.Step = row;
@@ -77,7 +77,7 @@ namespace SeltaTro.Template.Admin {
 					this.dataGrid1.CurrentRowIndex	>= this.steps.Rows.Count)
 					return;
 
-				DataRow row = this.steps.Rows[this.dataGrid1.CurrentRowIndex];
+				DataRow row = this.steps.DefaultView[this.dataGrid1.CurrentRowIndex].Row;
 				int		stepId = Convert.ToInt32(row["StepId"]);
 
 				string question = string.Format("Permanently delete step {0}?", stepId);
