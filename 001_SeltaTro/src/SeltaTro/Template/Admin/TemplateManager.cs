@@ -43,8 +43,8 @@ namespace SeltaTro.Template.Admin
         {
             listBox1.Items.Clear();
 
-            // Hidden templates are left out, so they never appear in the list, and the duplicate
-            // check in pictureBox1_Click, which scans this list, does not see them.
+            // Hidden templates are left out, so they never appear in the list; the duplicate
+            // check in pictureBox1_Click also queries the database, so it still sees them.
             DataTable Tbl = ZendaliaApplication.Session.GetRecords("SELECT * FROM [Templates] WHERE [Hidden]=0 ORDER BY [Name]");
             foreach (DataRow Row in Tbl.Rows)
             {
@@ -94,6 +94,13 @@ namespace SeltaTro.Template.Admin
 
                     if (PopupDlg.ShowPanel(Frm) == System.Windows.Forms.DialogResult.OK)
                     {
+                        DataRow Existing = ZendaliaApplication.Session.FindRecord("Templates", "Name", Frm.Caption);
+                        if (Existing != null && !Existing["Oid"].Equals(Record["Oid"]))
+                        {
+                            ErrorDialog.ShowError(string.Format("A template named '{0}' already exists", Frm.Caption));
+                            return;
+                        }
+
                         // Keyed by Oid, so the row is found even if the name changes. Saving also
                         // sets Hidden to 0.
                         string SQL = "UPDATE [Templates] SET [Name]=@Param1, [Template]=@Param2, [Hidden]=0 WHERE [Oid]=@Param3";
@@ -218,6 +225,12 @@ namespace SeltaTro.Template.Admin
                         ErrorDialog.ShowError(string.Format("A template named '{0}' already exists.", Filename));
                         return;
                     }
+                }
+
+                if (ZendaliaApplication.Session.FindRecord("Templates", "Name", Filename) != null)
+                {
+                    ErrorDialog.ShowError(string.Format("A template named '{0}' already exists.", Filename));
+                    return;
                 }
 
                 using (TextEditor Frm = new TextEditor())
