@@ -93,6 +93,8 @@ namespace SeltaTro.Template.Admin
 						Application.ZendaliaApplication.Session.ApplyUpdates(items);
 						RefreshItems();
 					}
+					else
+						row.RejectChanges();
 				}
 			}
 			catch (Exception ex)
