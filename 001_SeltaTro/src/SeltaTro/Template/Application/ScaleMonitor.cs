@@ -47,6 +47,7 @@ namespace SeltaTro.Template.Application
             // before monitoring began.
             IsStable = ScaleManager.IsStable(ScaleName);
             worker = new Thread(MonitorSetpoints);
+            worker.Start();
         }
 
         public void Stop()
