@@ -797,10 +797,16 @@ namespace SeltaTro.Template.Application
 				if (Name == _Name)
 				{
 					CloseApplication();
-					// File.Copy does not overwrite, so an existing clone name throws and the
-					// method returns false after showing the error.
-					File.Copy(Source, Destination);
-					OpenApplication(_Name);
+					try
+					{
+						// File.Copy does not overwrite, so an existing clone name throws and the
+						// method returns false after showing the error.
+						File.Copy(Source, Destination);
+					}
+					finally
+					{
+						OpenApplication(_Name);
+					}
 				}
 				else
 				{
