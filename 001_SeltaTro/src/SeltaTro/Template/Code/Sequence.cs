@@ -964,7 +964,7 @@ namespace SeltaTro.Template.Code
             }
             else
             {
-                Caption = ZendaliaApplication.GetValue(Variable).ToString();
+                Caption = Convert.ToString(ZendaliaApplication.GetValue(Variable));
             }
 
             if (string.IsNullOrEmpty(Caption))
@@ -1254,6 +1254,7 @@ namespace SeltaTro.Template.Code
 
             var Name = Step["Value"].ToString();
             var Template = ZendaliaApplication.Session.FindRecord("Templates", "Name", Name);
+            if (Template == null) { return; }
 
             try
             {
