@@ -475,8 +475,9 @@ namespace SeltaTro.Template.Code
                     System.Diagnostics.Trace.WriteLine(ex.ToString());
                 }
             }
-            // Scales are not cleared here, so a later Start skips any scale whose name is already
-            // present and does not rebind it to the newly created ports.
+            // Scales are cleared here as well, so a later Start creates them again and binds them
+            // to the newly created ports.
+            Scales.Clear();
             Transmits.Clear();
             Ports.Clear();
             Interpreters.Clear();
