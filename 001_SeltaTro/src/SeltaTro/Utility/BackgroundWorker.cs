@@ -117,6 +117,7 @@ namespace SeltaTro.Utility
             if(!IsBusy)
             {
                 _CancellationPending = false;
+                _IsBusy = true;
                 thread = new Thread(WorkerThread);
                 thread.Start();
             }
