@@ -43,26 +43,24 @@ namespace Unattended
 
         lClientChannel = new IpSuperTcpClientChannel();
 
-        using (BinMessage lMessage = new BinMessage())
-        {
-          lClientChannel.Hostname = this.Host;
-          lClientChannel.Port = this.Port;
-          // Five seconds per request, so a server that is down makes each Ping wait that long
-          // before the reconnect path starts.
-          lClientChannel.RequestTimeout = 5000;
+        BinMessage lMessage = new BinMessage();
+        lClientChannel.Hostname = this.Host;
+        lClientChannel.Port = this.Port;
+        // Five seconds per request, so a server that is down makes each Ping wait that long
+        // before the reconnect path starts.
+        lClientChannel.RequestTimeout = 5000;
 
-          lReceiver = new EventReceiver();
-          lReceiver.Message = lMessage;
-          lReceiver.Channel = lClientChannel;
-          // The receiver has to share this message and channel and be registered before Login.
-          // Otherwise, events the server sends straight after login have no handler.
-          lReceiver.RegisterEventHandler(this);
+        lReceiver = new EventReceiver();
+        lReceiver.Message = lMessage;
+        lReceiver.Channel = lClientChannel;
+        // The receiver has to share this message and channel and be registered before Login.
+        // Otherwise, events the server sends straight after login have no handler.
+        lReceiver.RegisterEventHandler(this);
 
-          lKiosk = CoKioskService.Create(lMessage, lClientChannel);
-          // Connected reflects only what the server answered. A false result still leaves the
-          // channel and proxy set, so Login stays a no-op until Logout.
-          Connected = lKiosk.Login(this.Station);
-        }
+        lKiosk = CoKioskService.Create(lMessage, lClientChannel);
+        // Connected reflects only what the server answered. A false result still leaves the
+        // channel and proxy set, so Login stays a no-op until Logout.
+        Connected = lKiosk.Login(this.Station);
       }
     }
 
