@@ -312,6 +312,10 @@ namespace zendalia.Panels
 				return;
 			}
 
+            // Write any literals at the current position first, so a key typed after Backspace
+            // removed a literal is checked against the next input character.
+            FillMask();
+
             if (Entry.Length >= Mask.Length)
                 return;
 
