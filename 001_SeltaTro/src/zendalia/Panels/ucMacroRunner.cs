@@ -35,6 +35,7 @@ namespace zendalia.Panels
         private static ucMacroRunner _Instance = null;
         private Client unattended = new Client();
         private Timer watchdog;
+        private bool connecting = false;
        
 
         #endregion
@@ -172,8 +173,8 @@ namespace zendalia.Panels
                     }
                     else
                     {
-                        // Each tick that finds no connection starts a new attempt; it does not
-                        // wait for an earlier attempt to finish.
+                        // Each tick that finds no connection starts a new attempt, unless an
+                        // earlier attempt is still running.
                         StartUnattended();
                     }
                 }
@@ -197,6 +198,12 @@ namespace zendalia.Panels
             // The watchdog is enabled before the first login, so it keeps retrying even if this
             // attempt fails.
             watchdog.Enabled = true;
+
+            if (connecting)
+            {
+                return;
+            }
+            connecting = true;
 
             await Task.Run(() =>
             {
@@ -230,6 +237,8 @@ namespace zendalia.Panels
                     unattended.Logout();
                 }
             });
+
+            connecting = false;
         }
 
         /// <summary>
@@ -1099,6 +1108,14 @@ namespace zendalia.Panels
                         // NumPad0–NumPad9 are key codes 0x60–0x69. Subtracting 0x30 gives '0'–'9'
                         // (0x30–0x39); for example, NumPad7 is 0x67, which becomes 0x37, '7'.
                         key = (char)(e.KeyValue - 0x30);
+                    }
+                    else if (e.KeyCode == Keys.OemPeriod || e.KeyCode == Keys.Decimal)
+                    {
+                        key = '.';
+                    }
+                    else if (e.KeyCode == Keys.Delete)
+                    {
+                        return;
                     }
                     else
                     {
