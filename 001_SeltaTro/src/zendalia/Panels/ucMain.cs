@@ -39,6 +39,7 @@ namespace zendalia.Panels
         private Timer watchdog;
         private CardReader cardReader1;
         private Client unattended = new Client();
+        private bool connecting = false;
         private ScaleControl scale;
         private ucSimulator simulator;
         private PictureBox logo;
@@ -50,7 +51,7 @@ namespace zendalia.Panels
         private Panel pnlTop;
         private Panel panel1;
 
-        public List<GalleryItem> Items { get => _Items; set { _Items = value; MainMenu(); } }
+        public List<GalleryItem> Items { get => _Items; set { _Items = value; ucMainMenu1.PopulateGallery(_Items); } }
         private List<GalleryItem> _Items = new List<GalleryItem>();
         private zendalia.Panels.ucMainMenu ucMainMenu1;
         private Timer timer1;
@@ -66,8 +67,9 @@ namespace zendalia.Panels
         public Image byteArrayToImage(byte[] byteArrayIn)
         {
             using(MemoryStream ms = new MemoryStream(byteArrayIn))
+            using (Bitmap Loaded = new Bitmap(ms))
             {
-                return new Bitmap(ms);
+                return new Bitmap(Loaded);
             }
         }
         /// <summary>
@@ -191,7 +193,7 @@ namespace zendalia.Panels
         {
             try
             {
-                if(!string.IsNullOrEmpty(UnattendedSettings.Server))
+                if(!string.IsNullOrEmpty(UnattendedSettings.Server) && !connecting)
                 {
                     if(unattended.Connected)
                     {
@@ -462,6 +464,8 @@ namespace zendalia.Panels
         /// </summary>
         public async void StartUnattended()
         {
+            if (connecting) return;
+            connecting = true;
             label3D1.Text = "CONNECTING";
             await Task.Run(() => {
                 try
@@ -486,6 +490,8 @@ namespace zendalia.Panels
                     unattended.Logout();
                 }
             });
+
+            connecting = false;
         }
 
         public void StopUnattended()
@@ -672,7 +678,7 @@ namespace zendalia.Panels
                     Item.Image = GetIcon(Item.Caption);
                     Items.Add(Item);
                 }
-                MainMenu();
+                ucMainMenu1.PopulateGallery(Items);
             }
             catch (Exception ex)
             {
@@ -691,9 +697,10 @@ namespace zendalia.Panels
                 string Value = string.Format(System.IO.Path.Combine(ScaleManager.ExternFolder, "Icons\\{0}.jpg"), Caption);
                 if (System.IO.File.Exists(Value))
                 {
-                    using (Stream inputStream = System.IO.File.Open(Value, FileMode.Open))
+                    using (Stream inputStream = System.IO.File.OpenRead(Value))
+                    using (Bitmap Loaded = new Bitmap(inputStream))
                     {
-                        return new Bitmap(inputStream);
+                        return new Bitmap(Loaded);
                     }
                 }
                 else
