@@ -61,7 +61,7 @@ namespace zendalia.Panels
             set
             {
                 _Items = value;
-                MainMenu();
+                ucMainMenu1.PopulateGallery(_Items);
             }
         }
 
@@ -413,7 +413,8 @@ namespace zendalia.Panels
         {
             using (var ms = new System.IO.MemoryStream(byteArrayIn))
             {
-                return new Bitmap(ms);
+                using (var bmp = new Bitmap(ms))
+                    return new Bitmap(bmp);
             }
         }
 
@@ -518,7 +519,7 @@ namespace zendalia.Panels
                     Items.Add(item);
                 }
 
-                MainMenu();
+                ucMainMenu1.PopulateGallery(Items);
             }
             catch (Exception ex)
             {
@@ -537,9 +538,10 @@ namespace zendalia.Panels
 
                 if (File.Exists(filename))
                 {
-                    using (Stream source = File.Open(filename, FileMode.Open))
+                    using (Stream source = File.OpenRead(filename))
                     {
-                        return new Bitmap(source);
+                        using (var bmp = new Bitmap(source))
+                            return new Bitmap(bmp);
                     }
                 }
 
