@@ -31,7 +31,8 @@ namespace zendalia.Panels
             this.headerControl1 = new SeltaTro.Controls.HeaderControl();
             this.panel1 = new System.Windows.Forms.Panel();
             this.button1 = new System.Windows.Forms.Button();
-            this.timer1 = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.drawingPanel1 = new zendalia.Panels.DrawingPanel();
             this.panel1.SuspendLayout();
             this.SuspendLayout();
