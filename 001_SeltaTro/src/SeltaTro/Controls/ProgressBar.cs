@@ -138,7 +138,10 @@ namespace SeltaTro.Controls
             using (Region r = new Region(new Rectangle((int)vValue + 1, drawingRect.Y, drawingRect.Width, drawingRect.Height)))
             {
               pe.Graphics.Clip = r;
-              pe.Graphics.Draw3DText(Text, Font, new SolidBrush(ForeColor), drawingRect, TextAlignment.Center, TextStyle, 2, Color.White, Color.DarkGray, 0);
+              using (SolidBrush sb = new SolidBrush(ForeColor))
+              {
+                pe.Graphics.Draw3DText(Text, Font, sb, drawingRect, TextAlignment.Center, TextStyle, 2, Color.White, Color.DarkGray, 0);
+              }
             }
           }
           // Clears the clip before the full fill and border below.
