@@ -1692,7 +1692,7 @@ namespace SeltaTro.Template.Code
             else
             {
                 var V = Step["ValueMember"].ToString();
-                if (rows.Columns.IndexOf(V) < 1)
+                if (rows.Columns.IndexOf(V) < 0)
                 {
                     ZendaliaApplication.SetValue(Variable, rows.Rows[0]);
                 }
