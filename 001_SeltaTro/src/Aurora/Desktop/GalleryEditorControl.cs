@@ -109,16 +109,24 @@ namespace Aurora.Desktop
             try
             {
                 // Writes only when the id actually changes, so refilling the box with the stored
-                // name leaves the row untouched. Clearing the text clears Table. A name the lookup
-                // cannot resolve ends in a message box.
+                // name leaves the row untouched. Clearing the text, or a name that matches no table,
+                // clears Table.
                 Guid TableId = (Step.IsNull("Table") ? Guid.Empty : (Guid)Step["Table"]);
                 if (string.IsNullOrEmpty(cbTable.Text))
                 {
                     if (TableId != Guid.Empty) { Step["Table"] = DBNull.Value; }
                 }
                 else {
-                    Guid oOid = (Guid)this.Session.FindRecord("Tables", "Name", cbTable.Text)["Oid"];
-                    if (oOid != TableId) { Step["Table"] = oOid; }
+                    var oRecord = this.Session.FindRecord("Tables", "Name", cbTable.Text);
+                    if (oRecord == null)
+                    {
+                        if (TableId != Guid.Empty) { Step["Table"] = DBNull.Value; }
+                    }
+                    else
+                    {
+                        Guid oOid = (Guid)oRecord["Oid"];
+                        if (oOid != TableId) { Step["Table"] = oOid; }
+                    }
                 }
             }
             catch (Exception ex)
@@ -147,8 +155,8 @@ namespace Aurora.Desktop
         {
             try
             {
-                // Same rule as the table box: write on change only, and empty text unlinks the
-                // macro.
+                // Same rule as the table box: write on change only, and empty text or a name that
+                // matches no sequence unlinks the macro.
                 Guid MacroId = (Step.IsNull("OnSuccess") ? Guid.Empty : (Guid)Step["OnSuccess"]);
                 if (string.IsNullOrEmpty(cbMacro.Text))
                 {
@@ -156,8 +164,16 @@ namespace Aurora.Desktop
                 }
                 else
                 {
-                    Guid oOid = (Guid)this.Session.FindRecord("Sequences", "Name", cbMacro.Text)["Oid"];
-                    if (oOid != MacroId) { Step["OnSuccess"] = oOid; }
+                    var oRecord = this.Session.FindRecord("Sequences", "Name", cbMacro.Text);
+                    if (oRecord == null)
+                    {
+                        if (MacroId != Guid.Empty) { Step["OnSuccess"] = DBNull.Value; }
+                    }
+                    else
+                    {
+                        Guid oOid = (Guid)oRecord["Oid"];
+                        if (oOid != MacroId) { Step["OnSuccess"] = oOid; }
+                    }
                 }
             }
             catch (Exception ex)
