@@ -213,7 +213,9 @@ namespace SeltaTro.Template.Admin
                 for (int i = 0; i < commands.Length; ++i)
                     table.Rows.Add(commands[i], i);
 
-                int value = (int)frmDialog.Instance.ShowGallery(table, "Remote Command", "Caption", "Value");
+                object value = frmDialog.Instance.ShowGallery(table, "Remote Command", "Caption", "Value");
+                if (value == null)
+                    return;
                 Setpoint["RemoteCommand"] = value;
                 RefreshDisplay();
             }
