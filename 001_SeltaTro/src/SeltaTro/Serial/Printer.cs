@@ -262,7 +262,7 @@ namespace SeltaTro.Serial
             {
                 case "IMAGE":
                     {
-                        if (parameters != null)
+                        if (parameters != null && parameters.Length > 0)
                         {
                             var param0 = parameters[0];
                             // The first parameter is looked up as a variable holding a Bitmap;
@@ -290,7 +290,7 @@ namespace SeltaTro.Serial
 
                 case "PDF417":
                     {
-                        if (parameters == null)
+                        if (parameters == null || parameters.Length == 0)
                             return "PDF417(???)";
 
                         // Surrounding double quotes are stripped before the value is resolved
