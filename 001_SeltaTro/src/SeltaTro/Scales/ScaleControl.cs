@@ -278,7 +278,7 @@ namespace SeltaTro.Scales
 		
 		public double GetGrossWeight(string scale, bool stable)
         {
-            return ScaleManager.Gross(ScaleName);
+            return ScaleManager.Gross(scale);
         }
 
 		public float GetNetWeight(string scale, bool stable)
