@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using SeltaTro.Template.Admin;
 using SeltaTro.Tests.Kiosk;
 using Xunit;
@@ -36,11 +38,17 @@ namespace SeltaTro.Tests.Admin
                     // Tare moves in front of Weigh and is taken off the menu.
                     f => { seen.Add(Rows(menu, "Index", "Caption", "Name", "IsEnabled")); Row(f, 1, "imageBox4"); },
                     f => { Tap(Page<MenuEditor>(f), "button1"); Tap(Page<MenuEditor>(f), "button4"); Ok(f); },
-                    f => { seen.Add(Rows(menu, "Index", "Caption", "IsEnabled")); Row(f, 1, "imageBox2"); seen.Add(Rows(menu, "Caption")); Ok(f); },
+                    // Sorted by caption, as a tap on a column header sorts it, the grid shows Weigh first.
+                    f => { seen.Add(Rows(menu, "Index", "Caption", "IsEnabled")); SortedByCaption(f); Row(f, 0, "imageBox2"); seen.Add(Rows(menu, "Caption")); Ok(f); },
                     f => Ok(f),
                     f => Ok(f));
                 Assert.Equal(new[] { "1/Weigh/WEIGH/True,2/Tare/TARE/True", "0/Tare/False,1/Weigh/True", "Tare" }, seen);
             }
+        }
+
+        static void SortedByCaption(System.Windows.Forms.Form popup)
+        {
+            ((DataTable)((System.Windows.Forms.DataGrid)popup.Controls.Find("dataGrid1", true).Single()).DataSource).DefaultView.Sort = "[Caption] DESC";
         }
     }
 }

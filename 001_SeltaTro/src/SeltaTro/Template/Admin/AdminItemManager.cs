@@ -25,7 +25,7 @@ namespace SeltaTro.Template.Admin
                 // CurrentRowIndex is -1 when the grid is empty.
                 if ((dataGrid1.CurrentRowIndex < 0) || (dataGrid1.CurrentRowIndex >= items.Rows.Count))
                     return;
-                DataRow row = items.Rows[dataGrid1.CurrentRowIndex];
+                DataRow row = items.DefaultView[dataGrid1.CurrentRowIndex].Row;
                 using (AdminItemEditor editor = new AdminItemEditor())
                 {
                     editor.Caption = "Admin Item";
@@ -54,7 +54,7 @@ namespace SeltaTro.Template.Admin
             {
                 if ((dataGrid1.CurrentRowIndex < 0) || (dataGrid1.CurrentRowIndex >= items.Rows.Count))
                     return;
-                DataRow row = items.Rows[dataGrid1.CurrentRowIndex];
+                DataRow row = items.DefaultView[dataGrid1.CurrentRowIndex].Row;
                 string message = string.Format("Permanently delete item '{0}' -> '{1}'?", row["Group"], row["Name"]);
                 string result = frmDialog.Instance.ShowMessage("Delete Admin Item", message, new string[] { "Yes", "No" });
                 if (result == "No")

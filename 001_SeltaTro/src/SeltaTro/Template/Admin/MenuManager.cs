@@ -68,7 +68,7 @@ namespace SeltaTro.Template.Admin
 			{
 				if (dataGrid1.CurrentRowIndex < 0 || dataGrid1.CurrentRowIndex >= items.Rows.Count) return;
 
-				DataRow item = items.Rows[dataGrid1.CurrentRowIndex];
+				DataRow item = items.DefaultView[dataGrid1.CurrentRowIndex].Row;
 				string message = string.Format("Permanently delete '{0}'?", item["Caption"]);
 				if (frmDialog.Instance.ShowMessage("Delete Menu Item", message, new string[] { "Yes", "No" }) == "No") return;
 
@@ -92,7 +92,7 @@ namespace SeltaTro.Template.Admin
 			{
 				if (dataGrid1.CurrentRowIndex < 0 || dataGrid1.CurrentRowIndex >= items.Rows.Count) return;
 
-				DataRow item = items.Rows[dataGrid1.CurrentRowIndex];
+				DataRow item = items.DefaultView[dataGrid1.CurrentRowIndex].Row;
 				using (MenuEditor editor = new MenuEditor())
 				{
 					editor.Caption = "Menu Item";

@@ -39,7 +39,7 @@ namespace SeltaTro.Template.Admin
 				// CurrentRowIndex is -1 when the grid has no rows; the upper bound guards a grid
 				// that still points past a shorter table.
 				if (dataGrid1.CurrentRowIndex < 0 || dataGrid1.CurrentRowIndex >= setpoints.Rows.Count) return;
-				DataRow setpoint = setpoints.Rows[dataGrid1.CurrentRowIndex];
+				DataRow setpoint = setpoints.DefaultView[dataGrid1.CurrentRowIndex].Row;
 				using (SetpointEditor sdlg = new SetpointEditor())
 				{
 					sdlg.Setpoint = setpoint;
@@ -68,7 +68,7 @@ namespace SeltaTro.Template.Admin
 			try
 			{
 				if (dataGrid1.CurrentRowIndex < 0 || dataGrid1.CurrentRowIndex >= setpoints.Rows.Count) return;
-				DataRow setpoint = setpoints.Rows[dataGrid1.CurrentRowIndex];
+				DataRow setpoint = setpoints.DefaultView[dataGrid1.CurrentRowIndex].Row;
 				int number = Convert.ToInt32(setpoint["Number"]);
 				string message = string.Format("Permanently delete setpoint {0}?", number);
 				// Only the "No" answer cancels; any other answer goes on to delete.
