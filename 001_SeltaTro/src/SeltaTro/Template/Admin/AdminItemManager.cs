@@ -35,6 +35,8 @@ namespace SeltaTro.Template.Admin
                         ZendaliaApplication.Session.ApplyUpdates(items);
                         RefreshItems();
                     }
+                    else
+                        row.RejectChanges();
                 }
             }
             catch (Exception ex)

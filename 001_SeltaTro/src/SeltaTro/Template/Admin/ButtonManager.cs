@@ -179,6 +179,8 @@ namespace SeltaTro.Template.Admin
 						ZendaliaApplication.Session.ApplyUpdates(items);
 						RefreshItems();
 					}
+					else
+						item.RejectChanges();
 				}
 			}
 			catch (Exception exception)

@@ -50,6 +50,8 @@ namespace SeltaTro.Template.Admin
 						ZendaliaApplication.Session.ApplyUpdates(setpoints);
 						RefreshSetpoints();
 					}
+					else
+						setpoint.RejectChanges();
 				}
 			}
 			catch(Exception exc)

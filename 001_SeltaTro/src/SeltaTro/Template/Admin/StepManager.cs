@@ -56,6 +56,8 @@ namespace SeltaTro.Template.Admin {
 						ZendaliaApplication.Session.ApplyUpdates(this.steps);
 						RefreshSteps();
 					}
+					else
+						row.RejectChanges();
 				}
 
                 ZendaliaApplication.Session.ApplyUpdates(this.steps);
