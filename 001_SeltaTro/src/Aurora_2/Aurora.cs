@@ -120,7 +120,7 @@ namespace Aurora_2
                 // saveHighScores exactly.
                 if (File.Exists(scorePath2))
                 {
-                    FileStream command = File.Open(scorePath2, FileMode.Open);
+                    FileStream command = File.Open(scorePath2, FileMode.Open, FileAccess.Read);
                     BinaryReader bWriter = new BinaryReader(command);
 
                     for (int i = 15; i < 18; i++)
@@ -162,7 +162,7 @@ namespace Aurora_2
                 // in all. Reordering any field breaks existing files.
                 if (File.Exists(scorePath))
                 {
-                    FileStream command = File.Open(scorePath, FileMode.Open);
+                    FileStream command = File.Open(scorePath, FileMode.Open, FileAccess.Read);
                     BinaryReader bWriter = new BinaryReader(command);
 
                     menuHintsShown = bWriter.ReadInt32();
