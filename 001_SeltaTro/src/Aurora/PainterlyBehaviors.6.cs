@@ -562,6 +562,7 @@ namespace Aurora
                     // _lastContext, so device buffers from different stages can be used together
                     // in one kernel launch.
                     pCompute.painterlyMesh = new(Mesh, activeRange, gpuTopology, _lastContext.GetAccelerator());
+                    pCompute.painterlyMesh.deviceVerts.Dispose();
                     pCompute.painterlyMesh.deviceVerts = _lastContext.GetAccelerator().Allocate1D(gpuVerts);
                     pCompute.painterlyMesh.Vertices.UpdateNakedVertices(Mesh, _lastContext.GetAccelerator());
                     pCompute.painterlyMesh.Vertices.UpdateBorderRange(edgeRange, _lastContext.GetAccelerator());
