@@ -61,7 +61,7 @@ namespace SeltaTro.DataControls
         {
             get 
             {
-                return (SeltaTro.Data.Session.Providers)Utility.LocalSettings.ReadInt("Database", "Provider", 1);
+                return (SeltaTro.Data.Session.Providers)Utility.LocalSettings.ReadInt("Database", "Provider", (int)SeltaTro.Data.Session.Providers.SQLCe);
             }
             set 
             {

@@ -72,7 +72,7 @@ namespace SeltaTro.Template.Admin
                     SeltaTro.Utility.LocalSettings.WriteString("Database", "Port", "0");
                     SeltaTro.Utility.LocalSettings.WriteString("Database", "DataSource", "");
                     SeltaTro.Utility.LocalSettings.WriteString("Database", "User", String.Empty);
-                    SeltaTro.Utility.LocalSettings.WriteInt("Database", "Provider", 1);
+                    SeltaTro.Utility.LocalSettings.WriteInt("Database", "Provider", (int)SeltaTro.Data.Session.Providers.SQLCe);
                     SeltaTro.Utility.LocalSettings.SaveConfig(listBox1.Text);
                 }
                 else

@@ -246,7 +246,7 @@ namespace SeltaTro.Template.Code
 
             switch (Test)
             {
-                case 1:
+                case Relational.LessThan:
                     if (A < B)
                     {
                         // True
@@ -259,7 +259,7 @@ namespace SeltaTro.Template.Code
                     }
                     break;
 
-                case 2:
+                case Relational.LessThanEquals:
                     if (A <= B)
                     {
                         // True
@@ -272,7 +272,7 @@ namespace SeltaTro.Template.Code
                     }
                     break;
 
-                case 3:
+                case Relational.GreaterThan:
                     if (A > B)
                     {
                         // True
@@ -285,7 +285,7 @@ namespace SeltaTro.Template.Code
                     }
                     break;
 
-                case 4:
+                case Relational.GreaterThanEquals:
                     if (A >= B)
                     {
                         // True
@@ -298,7 +298,7 @@ namespace SeltaTro.Template.Code
                     }
                     break;
 
-                case 5:
+                case Relational.NotEqual:
                     if (A != B)
                     {
                         // True
