@@ -93,7 +93,7 @@ namespace SeltaTro.Admin
 
 		private void btnPort_Click(object sender, EventArgs e)
 		{
-			double d = (double)Port;
+			double d = Port;
 			if (frmDialog.Instance.GetNumericValue("Port", ref d) == DialogResult.OK)
 			{
 				// The cast truncates toward zero, so 9100.9 becomes 9100.

@@ -146,7 +146,7 @@ namespace SeltaTro.Components
             int crm = list.IndexOf('.');
             if (crm < 1)
             {
-                return_value = (Object)variables[list];
+                return_value = variables[list];
             }
             else
             {

@@ -49,7 +49,7 @@ namespace SeltaTro.Scales
 				// Convert.ToInt32 rounds to the nearest whole number, ties to even: a net of 10.5
 				// with a piece weight of 2 gives 5.25, so 5; a net of 5 gives 2.5, so 2.
 				if (Environment.OSVersion.Platform == PlatformID.WinCE && AveragePieceWeight > 0)
-					return (int)Convert.ToInt32(this.HiResNet / AveragePieceWeight);
+					return Convert.ToInt32(this.HiResNet / AveragePieceWeight);
 				
 				return 0;
             }

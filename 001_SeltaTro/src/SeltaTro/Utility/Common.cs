@@ -133,7 +133,7 @@ namespace SeltaTro.Utility
                         {
                             xmlDoc.Load(reader);
                         }
-                        rootNode = xmlDoc.SelectSingleNode("configuration") as System.Xml.XmlNode;
+                        rootNode = xmlDoc.SelectSingleNode("configuration");
                         SaveConfig();
                     }
                     finally
@@ -169,7 +169,7 @@ namespace SeltaTro.Utility
                     {
                         xmlDoc.Load(reader);
                     }
-                    rootNode = xmlDoc.SelectSingleNode("configuration") as System.Xml.XmlNode;
+                    rootNode = xmlDoc.SelectSingleNode("configuration");
                 }
                 else
                 {
@@ -216,7 +216,7 @@ namespace SeltaTro.Utility
                 {
                     xmlDoc.Load(reader);
                 }
-                rootNode = xmlDoc.SelectSingleNode("configuration") as System.Xml.XmlNode;
+                rootNode = xmlDoc.SelectSingleNode("configuration");
             }
             else
             {
@@ -567,7 +567,7 @@ namespace SeltaTro.Utility
                 {
                     xmlDoc.Load(reader);
                 }
-                rootNode = xmlDoc.SelectSingleNode("configuration") as System.Xml.XmlNode;
+                rootNode = xmlDoc.SelectSingleNode("configuration");
             }
             SaveConfig();
         }

@@ -225,7 +225,7 @@ namespace SeltaTro.Template.Application
 			// This gives a two-line caption, e.g. "ADD\rTrucks" for the Add sequence of table
 			// Trucks.
 			item.Caption = string.Format("{0}\r{1}", ColumnName.ToUpper(), item.GroupName);
-			item.Data = (object)value;
+			item.Data = value;
 			item.ExecuteAction += new AdminPageItem.CallbackHandler(EditTable);
 			items.Add(item);
 		}
