@@ -226,8 +226,7 @@ namespace SeltaTro.Data
 				{
 					if (value is double)
 					{
-						var ts = TimeSpan.FromSeconds((double)value);
-						pi.SetValue(item, ts, null);
+						pi.SetValue(item, TimeSpan.FromSeconds((double)value), null);
 						return;
 					}
 				}

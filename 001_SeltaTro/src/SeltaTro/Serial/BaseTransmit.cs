@@ -115,13 +115,11 @@ namespace SeltaTro.Serial
         {
             string retVal = string.Empty;
 
-            string data;
             if (File.Exists(FileName))
             {
                 using (FileStream fs = new FileStream(FileName, FileMode.Open, FileAccess.Read))
                 {
-                    data = LoadTemplate(fs);
-                    retVal = data;
+                    retVal = LoadTemplate(fs);
                 }
             }
             else return string.Empty;

@@ -201,8 +201,7 @@ namespace SeltaTro.Serial
                 double Gross = ScaleManager.Gross(ScaleName);
                 // For example, 1234 in "lb" gives " " + "    1234" + " Lb G". Units shorter than 2
                 // characters throw.
-                string NetData = string.Format(" {0,8} {1}{2} G", Gross, UOM.Substring(0, 1).ToUpper(), UOM.Substring(1, 1).ToLower());
-                Send(NetData);
+                Send(string.Format(" {0,8} {1}{2} G", Gross, UOM.Substring(0, 1).ToUpper(), UOM.Substring(1, 1).ToLower()));
             }
         }
 
@@ -232,8 +231,7 @@ namespace SeltaTro.Serial
                 }
 
                 // For example, a -350 kg unstable reading gives "-    350KGM".
-                string buf = string.Format("{0}{1,7}{2}{3}{4}", netsign, netdata, ustate, cstate, sstate);
-                Send(buf);
+                Send(string.Format("{0}{1,7}{2}{3}{4}", netsign, netdata, ustate, cstate, sstate));
             }
         }
 
@@ -274,8 +272,7 @@ namespace SeltaTro.Serial
                 // Weights are rounded to whole units, at least 2 digits, padded to 9 characters.
                 // For example, Net 1500 with tare 0 in kg gives "$     1500         00 kg "
                 // followed by the status characters.
-                string NetData = string.Format("${0,9:#######00} {1,9:#######00} {2} {3}{4}{5}{6}", Net, TareWeight, UOM, Status[0], Status[1], Status[2], Status[3]);
-                Send(NetData);
+                Send(string.Format("${0,9:#######00} {1,9:#######00} {2} {3}{4}{5}{6}", Net, TareWeight, UOM, Status[0], Status[1], Status[2], Status[3]));
             }
         }
 
@@ -315,8 +312,7 @@ namespace SeltaTro.Serial
                     b1 |= 16;
                 }
 
-                string result = string.Format("{0}{1}{2}{3,6}{4,6}", (char)b0, (char)b1, (char)b2, Math.Abs(Weight), UnitWeight);
-                Send(result);
+                Send(string.Format("{0}{1}{2}{3,6}{4,6}", (char)b0, (char)b1, (char)b2, Math.Abs(Weight), UnitWeight));
             }
         }
 

@@ -55,9 +55,7 @@ namespace SeltaTro.Serial
                 return;
 
             // Non-ASCII characters are encoded as '?'.
-            var buf = Encoding.ASCII.GetBytes(Data);
-
-            this.SendData(buf);
+            this.SendData(Encoding.ASCII.GetBytes(Data));
         }
 
         public void SendData(byte[] bytes)

@@ -58,8 +58,7 @@ namespace SeltaTro.Template.Admin
                     return;
                 DataRow row = items.DefaultView[dataGrid1.CurrentRowIndex].Row;
                 string message = string.Format("Permanently delete item '{0}' -> '{1}'?", row["Group"], row["Name"]);
-                string result = frmDialog.Instance.ShowMessage("Delete Admin Item", message, new string[] { "Yes", "No" });
-                if (result == "No")
+                if (frmDialog.Instance.ShowMessage("Delete Admin Item", message, new string[] { "Yes", "No" }) == "No")
                     return;
                 // This marks the row as deleted, so ApplyUpdates removes it from the database.
                 row.Delete();

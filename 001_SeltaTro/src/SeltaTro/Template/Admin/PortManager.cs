@@ -76,8 +76,7 @@ namespace SeltaTro.Template.Admin
             try
             {
                 double port = 0;
-                var rslt = SeltaTro.Template.Forms.frmDialog.Instance.GetNumericValue("Port", ref port);
-                if (rslt == DialogResult.Cancel)
+                if (SeltaTro.Template.Forms.frmDialog.Instance.GetNumericValue("Port", ref port) == DialogResult.Cancel)
                 {
                     return;
                 }
@@ -85,8 +84,7 @@ namespace SeltaTro.Template.Admin
                 // clash.
                 foreach (DataRow row in items.Rows)
                 {
-                    int cmp = Convert.ToInt32(row["Port"]);
-                    if (port == cmp)
+                    if (port == Convert.ToInt32(row["Port"]))
                     {
                         SeltaTro.Forms.ErrorDialog.ShowError(string.Format("Port {0} is already defined", port));
                         return;

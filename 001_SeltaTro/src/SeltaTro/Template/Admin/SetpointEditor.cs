@@ -135,8 +135,7 @@ namespace SeltaTro.Template.Admin
 
             // RemoteCommand must be 0..2 to index commands. A null value throws here, because
             // OnShown never defaults it.
-            int value1 = Convert.ToInt32(Setpoint["RemoteCommand"]);
-            btnCommand.Text = commands[value1];
+            btnCommand.Text = commands[Convert.ToInt32(Setpoint["RemoteCommand"])];
 
             btnScale.Text = Setpoint["Scale"].ToString();
 

@@ -163,8 +163,7 @@ namespace SeltaTro.Template.Admin
             // Port must hold a Guid here. This lookup also refreshes the port field that
             // btnPort_Click uses to preselect the current port. If no record is found, port is
             // left null.
-            Guid prtId = (Guid)this.Transmit["Port"];
-            port = ZendaliaApplication.Session.FindRecord("Ports", "Oid", prtId);
+            port = ZendaliaApplication.Session.FindRecord("Ports", "Oid", (Guid)this.Transmit["Port"]);
             if (port == null) this.btnPort.Text = "Not Selected";
             else
             {

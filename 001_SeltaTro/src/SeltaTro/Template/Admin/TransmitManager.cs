@@ -117,9 +117,7 @@ namespace SeltaTro.Template.Admin
 					SeltaTro.Forms.ErrorDialog.ShowError("Please select a transmit first.");
 					return;
 				}
-				var dlg = Forms.frmDialog.Instance;
-				string response = dlg.ShowMessage("Delete Transmit", "Permanently delete the selected transmit?", new string[] { "Yes", "No" });
-				if (response == "No")
+				if (Forms.frmDialog.Instance.ShowMessage("Delete Transmit", "Permanently delete the selected transmit?", new string[] { "Yes", "No" }) == "No")
 					return;
 				items.Rows[listBox1.SelectedIndex].Delete();
 				Application.ZendaliaApplication.Session.ApplyUpdates(items);
@@ -140,8 +138,7 @@ namespace SeltaTro.Template.Admin
 			try
 			{
 				string str = string.Empty;
-				var dlg = Forms.frmDialog.Instance;
-				if (dlg.GetStringValue("Name", ref str) == DialogResult.Cancel)
+				if (Forms.frmDialog.Instance.GetStringValue("Name", ref str) == DialogResult.Cancel)
 					return;
 
 				if (string.IsNullOrEmpty(str))

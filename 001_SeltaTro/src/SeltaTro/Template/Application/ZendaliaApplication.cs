@@ -448,8 +448,7 @@ namespace SeltaTro.Template.Application
 			{
 				List<string> attachments = new List<string>();
 				attachments.Add(dest);
-				bool res = (ScaleManager.SendMail(to, Name, "See attached.", attachments));
-				if (res)
+				if (ScaleManager.SendMail(to, Name, "See attached.", attachments))
 				{
 					frmDialog.Instance.ShowMessage("Success", String.Format("Report '{0}' sent", Name));
 				}

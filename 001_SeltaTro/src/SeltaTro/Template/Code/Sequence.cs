@@ -1769,10 +1769,9 @@ namespace SeltaTro.Template.Code
                     var Val = ZendaliaApplication.Variables[Key];
                     if (Val == null) { continue; }
 
-                    var ss = string.Format("@{0}", Key);
                     // Replacement goes in dictionary order, so a key that is a prefix of another
                     // (@A and @AB) can consume part of the longer token.
-                    Body = Body.Replace(ss, Val.ToString());
+                    Body = Body.Replace(string.Format("@{0}", Key), Val.ToString());
                 }
             }
             else
@@ -2072,12 +2071,9 @@ namespace SeltaTro.Template.Code
                     SS = SS.Substring(j, SS.Length - ColumnName.Length);
                 }
 
-                var S = string.Format("@{0}", ColumnName);
-                var N = string.Format("@Param{0}", i++);
-
                 // Every occurrence of the same @Name in the SQL is replaced with the same
                 // placeholder.
-                SQL = SQL.Replace(S, N);
+                SQL = SQL.Replace(string.Format("@{0}", ColumnName), string.Format("@Param{0}", i++));
             }
         }
 

@@ -349,8 +349,7 @@ namespace SeltaTro.Template.Code
                 }
                 // Preamble 1 or 2 selects that control character, and any other value means none
                 // (char.MinValue). A null column throws here.
-                int i = System.Convert.ToInt32(Config["Preamble"]);
-                switch (i)
+                switch (System.Convert.ToInt32(Config["Preamble"]))
                 {
                     case 1:
                         ct.StartOfText = '\x0001';
@@ -366,8 +365,7 @@ namespace SeltaTro.Template.Code
                 }
                 // The postamble codes map to fixed terminators: 1 gives 0x04, 2 gives 0x03, 3
                 // gives CR, 4 gives 0xFF and 5 gives LF; any other value gives char.MinValue.
-                int j = System.Convert.ToInt32(Config["Postamble"]);
-                switch (j)
+                switch (System.Convert.ToInt32(Config["Postamble"]))
                 {
                     case 1:
                         ct.EndOfLine = '\x0004';
