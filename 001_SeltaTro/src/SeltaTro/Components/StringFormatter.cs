@@ -74,20 +74,20 @@ namespace SeltaTro.Components
                         param_values.Add(string.Empty);
                     }
                     list = list.Remove(0, end_middle + 1);
-                    int crm = list.IndexOf(',');
+                    int comma = list.IndexOf(',');
                     // Skips whatever follows the closing quote up to and including the next comma,
                     // so text between a quote and its comma is dropped.
-                    if (crm >= 0) list = list.Remove(0, crm + 1);
+                    if (comma >= 0) list = list.Remove(0, comma + 1);
                 }
                 else
                 {
-                    int crm = list.IndexOf(',');
-                    if (crm < 1)
+                    int comma = list.IndexOf(',');
+                    if (comma < 1)
                     {
-                        crm = list.Length;
+                        comma = list.Length;
                     }
 
-                    if (crm > 0)
+                    if (comma > 0)
                     {
                         int end = list.IndexOf(',');
                         if (end >= 0)
@@ -143,8 +143,8 @@ namespace SeltaTro.Components
             string list = var_name;
             if (variables == null) throw new Exception("Missing dictionary.");
             object return_value = null;
-            int crm = list.IndexOf('.');
-            if (crm < 1)
+            int dot = list.IndexOf('.');
+            if (dot < 1)
             {
                 return_value = variables[list];
             }
@@ -152,8 +152,8 @@ namespace SeltaTro.Components
             {
                 do
                 {
-                    string crumb = list.Substring(0, crm);
-                    list = list.Remove(0, crm + 1);
+                    string crumb = list.Substring(0, dot);
+                    list = list.Remove(0, dot + 1);
                     if (return_value == null)
                     {
                         return_value = variables[crumb];
@@ -169,8 +169,8 @@ namespace SeltaTro.Components
                         }
                     }
 
-                    crm = list.IndexOf('.');
-                    if (crm == -1 && return_value != null)
+                    dot = list.IndexOf('.');
+                    if (dot == -1 && return_value != null)
                     {
                         if (return_value is DataRow)
                         {
@@ -187,7 +187,7 @@ namespace SeltaTro.Components
                         }
                     }
                 }
-                while (crm > 0);
+                while (dot > 0);
             }
             if (return_value == null)
             {

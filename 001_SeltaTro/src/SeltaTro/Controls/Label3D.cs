@@ -36,11 +36,11 @@ namespace SeltaTro.Controls
       {
         using (Graphics g = Graphics.FromImage(image))
         {
-          SizeF fsz = g.MeasureString(Text, Font);
-          if (fsz.Width < s.Width)
+          SizeF measured = g.MeasureString(Text, Font);
+          if (measured.Width < s.Width)
           {
-            s.Width = (int)fsz.Width;
-            s.Height = (int)fsz.Height;
+            s.Width = (int)measured.Width;
+            s.Height = (int)measured.Height;
           }
           else
           {
@@ -53,11 +53,11 @@ namespace SeltaTro.Controls
             string line = string.Empty;
             for (int index = 0; index < words.Length; index++)
             {
-              SizeF ewsz = g.MeasureString(line, Font);
-              SizeF nwsz = g.MeasureString(words[index] + " ", Font);
+              SizeF lineSize = g.MeasureString(line, Font);
+              SizeF wordSize = g.MeasureString(words[index] + " ", Font);
               // A word fits if the current line plus the word and a trailing space is still
               // narrower than the client width.
-              if (ClientRectangle.Width > (ewsz.Width + nwsz.Width))
+              if (ClientRectangle.Width > (lineSize.Width + wordSize.Width))
               {
                 if (string.IsNullOrEmpty(line))
                   line = words[index];
@@ -67,15 +67,15 @@ namespace SeltaTro.Controls
               else
               {
                 // The line so far is closed and the current word starts the next one.
-                height = height + (int)ewsz.Height;
+                height = height + (int)lineSize.Height;
                 line = words[index];
               }
             }
             // Adds the height of the last, unfinished line.
             if (!string.IsNullOrEmpty(line))
             {
-              SizeF eszl = g.MeasureString(line, Font);
-              height = height + eszl.Height;
+              SizeF lastLineSize = g.MeasureString(line, Font);
+              height = height + lastLineSize.Height;
             }
             s.Height = (int)height;
           }
@@ -107,14 +107,14 @@ namespace SeltaTro.Controls
             DrawBackground(g);
           else
             g.Clear(BackColor);
-          Size ts = GetTextSize();
+          Size textSize = GetTextSize();
           // Single-line case: the measured text fits inside the padded width, so it is drawn once
           // in the full rectangle.
-          if ((ClientRectangle.Width - extra * 2) > ts.Width)
+          if ((ClientRectangle.Width - extra * 2) > textSize.Width)
           {
-            using (SolidBrush stb = new SolidBrush(ForeColor))
+            using (SolidBrush brush = new SolidBrush(ForeColor))
             {
-              g.Draw3DText(Text, f, stb, rect, TextPosition, TextStyle, Offset, HighlightColor, ShadowColor, Rotation);
+              g.Draw3DText(Text, f, brush, rect, TextPosition, TextStyle, Offset, HighlightColor, ShadowColor, Rotation);
             }
           }
           else
@@ -122,18 +122,18 @@ namespace SeltaTro.Controls
             // Vertically centres the whole wrapped block using the height from GetTextSize, not
             // the padded rectangle.
             if (TextPosition == TextAlignment.Center || TextPosition == TextAlignment.CenterLeft || TextPosition == TextAlignment.CenterRight)
-              rect.Y = ((ClientRectangle.Height / 2) - (ts.Height / 2));
+              rect.Y = ((ClientRectangle.Height / 2) - (textSize.Height / 2));
             if (TextPosition == TextAlignment.BottomCenter || TextPosition == TextAlignment.BottomLeft || TextPosition == TextAlignment.BottomRight)
-              rect.Y = ClientRectangle.Height - ts.Height - extra;
+              rect.Y = ClientRectangle.Height - textSize.Height - extra;
             string[] words = Text.Split(' ');
             string line = string.Empty;
             for (int index = 0; index < words.Length; index++)
             {
-              SizeF qewsz = g.MeasureString(line, Font);
-              SizeF qnwsz = g.MeasureString(words[index] + " ", Font);
+              SizeF lineSize = g.MeasureString(line, Font);
+              SizeF wordSize = g.MeasureString(words[index] + " ", Font);
               // Uses a 7 pixel margin, unlike GetTextSize, so a line can wrap here a little
               // earlier than the measured height assumed.
-              if ((ClientRectangle.Width - 7) > (qewsz.Width + qnwsz.Width))
+              if ((ClientRectangle.Width - 7) > (lineSize.Width + wordSize.Width))
               {
                 if (string.IsNullOrEmpty(line))
                   line = words[index];
@@ -142,10 +142,10 @@ namespace SeltaTro.Controls
               }
               else
               {
-                rect.Height = (int)qewsz.Height;
-                using (SolidBrush qstb = new SolidBrush(ForeColor))
+                rect.Height = (int)lineSize.Height;
+                using (SolidBrush brush = new SolidBrush(ForeColor))
                 {
-                  g.Draw3DText(line, f, qstb, rect, TextPosition, TextStyle, Offset, HighlightColor, ShadowColor, Rotation);
+                  g.Draw3DText(line, f, brush, rect, TextPosition, TextStyle, Offset, HighlightColor, ShadowColor, Rotation);
                 }
                 // Moves down by one line height before starting the next line.
                 rect.Y = rect.Y + rect.Height;
@@ -155,9 +155,9 @@ namespace SeltaTro.Controls
             if (!string.IsNullOrEmpty(line))
             {
               rect.Height = (int)g.MeasureString(line, Font).Height;
-              using (SolidBrush stb = new SolidBrush(ForeColor))
+              using (SolidBrush brush = new SolidBrush(ForeColor))
               {
-                g.Draw3DText(line, f, stb, rect, TextPosition, TextStyle, Offset, HighlightColor, ShadowColor, Rotation);
+                g.Draw3DText(line, f, brush, rect, TextPosition, TextStyle, Offset, HighlightColor, ShadowColor, Rotation);
               }
             }
           }

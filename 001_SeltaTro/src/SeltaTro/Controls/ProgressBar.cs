@@ -120,13 +120,13 @@ namespace SeltaTro.Controls
             double percent = (double)this.Value / (double)this.MaxValue;
             // Filled width is taken from the full client width, not the shadowed rectangle, e.g.
             // 30 of 100 on a 200 pixel bar fills 60 pixels.
-            double vValue = System.Math.Round(percent * ClientRectangle.Width);
+            double filledWidth = System.Math.Round(percent * ClientRectangle.Width);
             using (SolidBrush sb = new SolidBrush(this.ProgressColor))
             {
-              pe.Graphics.FillRectangle(sb, drawingRect.X, drawingRect.Y, (int)vValue, drawingRect.Height);
+              pe.Graphics.FillRectangle(sb, drawingRect.X, drawingRect.Y, (int)filledWidth, drawingRect.Height);
             }
             // Over the filled part the text is drawn in the back colour.
-            using (Region r = new Region(new Rectangle(drawingRect.X, drawingRect.Y, (int)vValue, drawingRect.Height)))
+            using (Region r = new Region(new Rectangle(drawingRect.X, drawingRect.Y, (int)filledWidth, drawingRect.Height)))
             {
               pe.Graphics.Clip = r;
               using (SolidBrush sb = new SolidBrush(this.BackColor))
@@ -135,7 +135,7 @@ namespace SeltaTro.Controls
               }
             }
             // Right of the fill the text is drawn in the fore colour.
-            using (Region r = new Region(new Rectangle((int)vValue + 1, drawingRect.Y, drawingRect.Width, drawingRect.Height)))
+            using (Region r = new Region(new Rectangle((int)filledWidth + 1, drawingRect.Y, drawingRect.Width, drawingRect.Height)))
             {
               pe.Graphics.Clip = r;
               using (SolidBrush sb = new SolidBrush(ForeColor))

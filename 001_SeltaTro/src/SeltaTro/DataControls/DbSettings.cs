@@ -306,15 +306,15 @@ namespace SeltaTro.DataControls
         {
             try
             {
-                using (DataTable tmp = new DataTable("Providers"))
+                using (DataTable providers = new DataTable("Providers"))
                 {
-                    tmp.Columns.Add("Caption", typeof(string));
-                    tmp.Columns.Add("Value", typeof(SeltaTro.Data.Session.Providers));
-                    tmp.Rows.Add(new object[] { "SQL CE", SeltaTro.Data.Session.Providers.SQLCe });
-                    tmp.Rows.Add(new object[] { "SQL Server", SeltaTro.Data.Session.Providers.SQL });
-                    tmp.Rows.Add(new object[] { "Remote", SeltaTro.Data.Session.Providers.Remote });
+                    providers.Columns.Add("Caption", typeof(string));
+                    providers.Columns.Add("Value", typeof(SeltaTro.Data.Session.Providers));
+                    providers.Rows.Add(new object[] { "SQL CE", SeltaTro.Data.Session.Providers.SQLCe });
+                    providers.Rows.Add(new object[] { "SQL Server", SeltaTro.Data.Session.Providers.SQL });
+                    providers.Rows.Add(new object[] { "Remote", SeltaTro.Data.Session.Providers.Remote });
 
-                    object retValue = Template.Forms.frmDialog.Instance.ShowGallery(tmp, "Provider", "Caption", "Value");
+                    object retValue = Template.Forms.frmDialog.Instance.ShowGallery(providers, "Provider", "Caption", "Value");
                     if (retValue != null)
                     {
                         this.storedProvider = (SeltaTro.Data.Session.Providers)retValue;

@@ -22,7 +22,7 @@ namespace SeltaTro.Utility
         /// A single process-wide mutex serialises reads and writes of the shared document across
         /// threads.
         /// </summary>
-        private static System.Threading.Mutex m = new System.Threading.Mutex();
+        private static System.Threading.Mutex mutex = new System.Threading.Mutex();
 
         /// <summary>
         /// Loads the document lazily on first use. While xmlDoc is not null, the file is never
@@ -90,7 +90,7 @@ namespace SeltaTro.Utility
                 WaitForHarddisk();
                 // The mutex is taken only after the drive prompt returns, so other readers are not
                 // blocked while the user inserts the drive.
-                m.WaitOne();
+                mutex.WaitOne();
                 try
                 {
                     if (File.Exists(BackupFileName)) File.Delete(BackupFileName);
@@ -103,7 +103,7 @@ namespace SeltaTro.Utility
                 }
                 finally
                 {
-                    m.ReleaseMutex();
+                    mutex.ReleaseMutex();
                 }
             }
             catch (Exception ex)
@@ -123,7 +123,7 @@ namespace SeltaTro.Utility
 
                 if (File.Exists(BackupFileName))
                 {
-                    m.WaitOne();
+                    mutex.WaitOne();
                     try
                     {
                         // The restored file replaces the in-memory document and is then written
@@ -138,7 +138,7 @@ namespace SeltaTro.Utility
                     }
                     finally
                     {
-                        m.ReleaseMutex();
+                        mutex.ReleaseMutex();
                     }
                 }
                 else
@@ -363,7 +363,7 @@ namespace SeltaTro.Utility
         /// </summary>
         public static void WriteString(string strNode, string strKey, string strValue)
         {
-            m.WaitOne();
+            mutex.WaitOne();
             try
             {
                 System.Diagnostics.Trace.WriteLine(string.Format("Write: '{0}', '{1}', '{2}'", strNode, strKey, strValue));
@@ -381,7 +381,7 @@ namespace SeltaTro.Utility
             }
             finally
             {
-                m.ReleaseMutex();
+                mutex.ReleaseMutex();
             }
         }
 
@@ -397,7 +397,7 @@ namespace SeltaTro.Utility
             {
                 throw new Exception("Key name cannot be an empty string");
             }
-            m.WaitOne();
+            mutex.WaitOne();
             try
             {
                 InitializeXmlDoc();
@@ -427,7 +427,7 @@ namespace SeltaTro.Utility
             }
             finally
             {
-                m.ReleaseMutex();
+                mutex.ReleaseMutex();
             }
         }
 

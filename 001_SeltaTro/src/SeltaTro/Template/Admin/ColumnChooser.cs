@@ -49,11 +49,11 @@ namespace SeltaTro.Template.Admin
 		/// </summary>
 		private void ColumnChooser_OnShown()
 		{
-			DataTable dt1 = ZendaliaApplication.Session.GetRecords(
+			DataTable variables = ZendaliaApplication.Session.GetRecords(
 				"SELECT DISTINCT [Variable] FROM [Steps]");
-			DataTable dt2 = ZendaliaApplication.Session.GetRecords(
+			DataTable items = ZendaliaApplication.Session.GetRecords(
 				"SELECT [Caption],[Value] FROM [Items] WHERE [Step]=@Param1 ORDER BY [Index]", Step);
-			foreach (DataRow dr in dt2.Rows)
+			foreach (DataRow dr in items.Rows)
 			{
 				if (!dr.IsNull("Caption"))
 				{
@@ -70,7 +70,7 @@ namespace SeltaTro.Template.Admin
 					}
 				}
 			}
-			foreach (DataRow dr in dt1.Rows)
+			foreach (DataRow dr in variables.Rows)
 			{
 				if (!dr.IsNull("Variable"))
 				{

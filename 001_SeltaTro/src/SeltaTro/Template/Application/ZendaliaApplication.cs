@@ -708,9 +708,9 @@ namespace SeltaTro.Template.Application
 			AddStringField(seq, "Name", 50);
 			AddIntField(seq, "Number");
 
-			DataTable var = CreateTable(Result, "Variables");
-			AddStringField(var, "Name", 50);
-			AddStringField(var, "Value", -1);
+			DataTable variables = CreateTable(Result, "Variables");
+			AddStringField(variables, "Name", 50);
+			AddStringField(variables, "Value", -1);
 
 			DataTable schedule = CreateTable(Result, "Schedule");
 			AddGuidField(schedule, "Report");

@@ -804,15 +804,15 @@ namespace SeltaTro.Template.Code
             StringBuilder SB = new StringBuilder();
 
             var Name = Step["Value"].ToString();
-            var T = ZendaliaApplication.Session.FindRecord("Templates", "Name", Name);
-            if ((T == null) || (T.IsNull("Template"))) { return; }
+            var Template = ZendaliaApplication.Session.FindRecord("Templates", "Name", Name);
+            if ((Template == null) || (Template.IsNull("Template"))) { return; }
 
             using (StringFormatter formatter = new StringFormatter())
             {
                 formatter.OnVarNeeded += new StringFormatter.VarCmdHandler(printer_OnVarNeeded);
                 // Lines are split on CR only. Body CRs are then stripped, so LF characters from
                 // the template keep the line breaks.
-                var Lines = T["Template"].ToString().Split(new char[] { '\r' });
+                var Lines = Template["Template"].ToString().Split(new char[] { '\r' });
                 foreach (var Line in Lines)
                 {
                     try
@@ -1227,21 +1227,21 @@ namespace SeltaTro.Template.Code
                 return;
             }
 
-            var XX = _value.ToString();
-            if ((string.IsNullOrEmpty(XX)) || (Start >= XX.Length))
+            var Text = _value.ToString();
+            if ((string.IsNullOrEmpty(Text)) || (Start >= Text.Length))
             {
                 ZendaliaApplication.SetValue(Variable, "?");
                 return;
             }
 
-            if ((Start + Length) > XX.Length)
+            if ((Start + Length) > Text.Length)
             {
-                Length = XX.Length - Start;
+                Length = Text.Length - Start;
             }
 
-            XX = XX.Substring(Start, Length);
+            Text = Text.Substring(Start, Length);
 
-            ZendaliaApplication.SetValue(Variable, XX);
+            ZendaliaApplication.SetValue(Variable, Text);
         }
 
         /// <summary>
@@ -1339,11 +1339,11 @@ namespace SeltaTro.Template.Code
         {
             if ((string.IsNullOrEmpty(ScaleName)) || (ScaleName.ToUpper() == "SCALE?"))
             {
-                var S = LocalSettings.ReadString("Scale", "Selected", "A");
+                var Selected = LocalSettings.ReadString("Scale", "Selected", "A");
 
-                if (ScaleManager.IsValidName(S)) { return S; }
+                if (ScaleManager.IsValidName(Selected)) { return Selected; }
 
-                throw new Exception(string.Format("Scale name '{0}' not valid.", S));
+                throw new Exception(string.Format("Scale name '{0}' not valid.", Selected));
             }
 
             if (ScaleManager.IsValidName(ScaleName)) { return ScaleName; }
@@ -1613,8 +1613,8 @@ namespace SeltaTro.Template.Code
             string KeyField = "Oid";
             if (!Step.IsNull("DisplayMember"))
             {
-                var st = Step["DisplayMember"].ToString();
-                if (!string.IsNullOrEmpty(st)) { KeyField = st; }
+                var Field = Step["DisplayMember"].ToString();
+                if (!string.IsNullOrEmpty(Field)) { KeyField = Field; }
             }
 
             // Determine the key value
@@ -1691,8 +1691,8 @@ namespace SeltaTro.Template.Code
             }
             else
             {
-                var V = Step["ValueMember"].ToString();
-                if (rows.Columns.IndexOf(V) < 0)
+                var Column = Step["ValueMember"].ToString();
+                if (rows.Columns.IndexOf(Column) < 0)
                 {
                     ZendaliaApplication.SetValue(Variable, rows.Rows[0]);
                 }
@@ -1700,9 +1700,9 @@ namespace SeltaTro.Template.Code
                 {
                     var R = rows.Rows[0];
                     // A null column value leaves Variable unchanged instead of storing DBNull.
-                    if (!R.IsNull(V))
+                    if (!R.IsNull(Column))
                     {
-                        ZendaliaApplication.SetValue(Variable, R[V]);
+                        ZendaliaApplication.SetValue(Variable, R[Column]);
                     }
 
                 }
@@ -1795,12 +1795,12 @@ namespace SeltaTro.Template.Code
                 }
             }
 
-            var S = frmDialog.Instance.ShowMessage(Caption, Body, Entries.ToArray());
+            var Pressed = frmDialog.Instance.ShowMessage(Caption, Body, Entries.ToArray());
             if (!string.IsNullOrEmpty(Variable))
             {
                 foreach (DataRow R in Columns.Rows)
                 {
-                    if ((!R.IsNull("Caption")) && (!R.IsNull("Value")) && (R["Caption"].ToString() == S))
+                    if ((!R.IsNull("Caption")) && (!R.IsNull("Value")) && (R["Caption"].ToString() == Pressed))
                     {
                         ZendaliaApplication.SetValue(Variable, R["Value"].ToString());
                     }
@@ -1809,7 +1809,7 @@ namespace SeltaTro.Template.Code
             // See if any of the entries can be done as a macro
             foreach (DataRow R in Columns.Rows)
             {
-                if ((!R.IsNull("Caption")) && (R["Caption"].ToString() == S) && (!R.IsNull("Sequence")))
+                if ((!R.IsNull("Caption")) && (R["Caption"].ToString() == Pressed) && (!R.IsNull("Sequence")))
                 {
                     Guid Seq = (Guid)R["Sequence"];
                     Sequence Runner = new Sequence();
@@ -2023,26 +2023,26 @@ namespace SeltaTro.Template.Code
 
         private void SubstituteParameters(ref String SQL, List<Object> Parameters)
         {
-            var SS = SQL;
+            var Rest = SQL;
             // Placeholder numbers start one past the existing parameters, because @Param1 may
             // already be taken by a lookup key.
             int i = Parameters.Count + 1;
-            while (SS.IndexOf('@') > 0)
+            while (Rest.IndexOf('@') > 0)
             {
-                var j = SS.IndexOf('@');
-                SS = SS.Substring(j + 1, SS.Length - (j + 1));
+                var j = Rest.IndexOf('@');
+                Rest = Rest.Substring(j + 1, Rest.Length - (j + 1));
 
                 string ColumnName;
                 // A name ends at the next space. When there is no space, the rest of the string is
                 // taken as the name.
-                j = SS.IndexOf(' ');
+                j = Rest.IndexOf(' ');
                 if (j < 0)
                 {
-                    ColumnName = SS;
+                    ColumnName = Rest;
                 }
                 else
                 {
-                    ColumnName = SS.Substring(0, j);
+                    ColumnName = Rest.Substring(0, j);
                 }
 
                 // An unset variable binds DBNull, so the filter comparison runs against NULL
@@ -2064,11 +2064,11 @@ namespace SeltaTro.Template.Code
 
                 if (j < 0)
                 {
-                    SS = string.Empty;
+                    Rest = string.Empty;
                 }
                 else
                 {
-                    SS = SS.Substring(j, SS.Length - ColumnName.Length);
+                    Rest = Rest.Substring(j, Rest.Length - ColumnName.Length);
                 }
 
                 // Every occurrence of the same @Name in the SQL is replaced with the same
@@ -2192,10 +2192,10 @@ namespace SeltaTro.Template.Code
                 template = ZendaliaApplication.Session.FindRecord("Templates", "Name", "Header");
                 if ((template != null) && (!template.IsNull("Template")))
                 {
-                    var XX = template["Template"].ToString();
-                    if (!string.IsNullOrEmpty(XX))
+                    var Header = template["Template"].ToString();
+                    if (!string.IsNullOrEmpty(Header))
                     {
-                        SB.AppendLine(XX);
+                        SB.AppendLine(Header);
                         SB.AppendLine(" ");
                     }
                 }
@@ -2205,12 +2205,12 @@ namespace SeltaTro.Template.Code
                 template = ZendaliaApplication.Session.FindRecord("Templates", "Name", "Footer");
                 if ((template != null) && (!template.IsNull("Template")))
                 {
-                    var XX = template["Template"].ToString();
+                    var Footer = template["Template"].ToString();
 
-                    if (!string.IsNullOrEmpty(XX))
+                    if (!string.IsNullOrEmpty(Footer))
                     {
                         SB.AppendLine(" ");
-                        SB.AppendLine(XX);
+                        SB.AppendLine(Footer);
                     }
                 }
 
@@ -2305,10 +2305,10 @@ namespace SeltaTro.Template.Code
                 template = ZendaliaApplication.Session.FindRecord("Templates", "Name", "Header");
                 if ((template != null) && (!template.IsNull("Template")))
                 {
-                    var XX = template["Template"].ToString();
-                    if (!string.IsNullOrEmpty(XX))
+                    var Header = template["Template"].ToString();
+                    if (!string.IsNullOrEmpty(Header))
                     {
-                        SB.AppendLine(XX);
+                        SB.AppendLine(Header);
                         SB.AppendLine(" ");
                     }
                 }
@@ -2318,12 +2318,12 @@ namespace SeltaTro.Template.Code
                 template = ZendaliaApplication.Session.FindRecord("Templates", "Name", "Footer");
                 if ((template != null) && (!template.IsNull("Template")))
                 {
-                    var XX = template["Template"].ToString();
+                    var Footer = template["Template"].ToString();
 
-                    if (!string.IsNullOrEmpty(XX))
+                    if (!string.IsNullOrEmpty(Footer))
                     {
                         SB.AppendLine(" ");
-                        SB.AppendLine(XX);
+                        SB.AppendLine(Footer);
                     }
                 }
 
