@@ -393,8 +393,8 @@ namespace SeltaTro.Controls{
         /// </summary>
         protected int GetButtonIndex(int x, int y)
         {
-            int Height;
-            int Width;
+            int AreaLength;
+            int SlotLength;
 
             int Index;
 
@@ -413,18 +413,18 @@ namespace SeltaTro.Controls{
                     }
 
                     X -= 64;
-                    Height = this.Width - 128;
+                    AreaLength = this.Width - 128;
                 }
                 else
                 {
-                    Height = this.Width;
+                    AreaLength = this.Width;
                 }
 
                 // A ButtonsPerPage of zero divides by zero here; a ButtonsPerPage larger than the
                 // button area gives a slot width of zero and also divides by zero.
-                Width = Height / ButtonsPerPage;
+                SlotLength = AreaLength / ButtonsPerPage;
 
-                Index = X / Width;
+                Index = X / SlotLength;
             }
             else
             {
@@ -438,16 +438,16 @@ namespace SeltaTro.Controls{
                     }
 
                     Y -= 64;
-                    Height = this.Height - 128;
+                    AreaLength = this.Height - 128;
                 }
                 else
                 {
-                    Height = this.Height;
+                    AreaLength = this.Height;
                 }
 
-                Width = Height / ButtonsPerPage;
+                SlotLength = AreaLength / ButtonsPerPage;
 
-                Index = Y / Width;
+                Index = Y / SlotLength;
             }
 
             return Index;

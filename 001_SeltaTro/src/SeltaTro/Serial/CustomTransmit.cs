@@ -212,8 +212,8 @@ namespace SeltaTro.Serial
                 char cstate = 'G';
                 char ustate = 'L';
                 char sstate = ' ';
-                char netsign = ' ';
-                double netdata = ScaleManager.Gross(ScaleName);
+                char sign = ' ';
+                double weight = ScaleManager.Gross(ScaleName);
                 if (ScaleManager.GetUnits(ScaleName).ToUpper() == "KG")
                 {
                     ustate = 'K';
@@ -224,14 +224,14 @@ namespace SeltaTro.Serial
                     sstate = 'M';
                 }
 
-                if (netdata < 0)
+                if (weight < 0)
                 {
-                    netsign = '-';
-                    netdata = Math.Abs(netdata);
+                    sign = '-';
+                    weight = Math.Abs(weight);
                 }
 
                 // For example, a -350 kg unstable reading gives "-    350KGM".
-                Send(string.Format("{0}{1,7}{2}{3}{4}", netsign, netdata, ustate, cstate, sstate));
+                Send(string.Format("{0}{1,7}{2}{3}{4}", sign, weight, ustate, cstate, sstate));
             }
         }
 

@@ -62,12 +62,12 @@ namespace SeltaTro.Serial
                 List<string> ret = new List<string>();
                 // Recipients are stored as one '|'-joined string, so an address containing '|'
                 // would come back split into two entries.
-                string filterMask = LocalSettings.ReadString("PrinterStatusEmail", "SendTo", string.Empty);
-                if (!string.IsNullOrEmpty(filterMask))
+                string sendTo = LocalSettings.ReadString("PrinterStatusEmail", "SendTo", string.Empty);
+                if (!string.IsNullOrEmpty(sendTo))
                 {
                     // An empty setting yields an empty list rather than one empty entry, because
                     // Split on "" would give [""].
-                    foreach (string item in filterMask.Split('|'))
+                    foreach (string item in sendTo.Split('|'))
                         ret.Add(item);
                 }
                 return ret;

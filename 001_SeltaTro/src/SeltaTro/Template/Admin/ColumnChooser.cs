@@ -74,13 +74,13 @@ namespace SeltaTro.Template.Admin
 			{
 				if (!dr.IsNull("Variable"))
 				{
-					string caption = dr["Variable"].ToString();
+					string variable = dr["Variable"].ToString();
 					// Variables are compared as stored, while chosen captions were upper-cased, so
 					// only variables already in upper case are filtered out here.
-					if ((caption != "ISACTIVE") && !string.IsNullOrEmpty(caption) &&
-						(listBox2.Items.IndexOf(caption) < 0))
+					if ((variable != "ISACTIVE") && !string.IsNullOrEmpty(variable) &&
+						(listBox2.Items.IndexOf(variable) < 0))
 					{
-						listBox1.Items.Add(caption);
+						listBox1.Items.Add(variable);
 					}
 				}
 			}

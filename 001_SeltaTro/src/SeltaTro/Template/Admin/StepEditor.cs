@@ -777,13 +777,13 @@ namespace SeltaTro.Template.Admin
         {
             using (ColumnChooser Chooser = new ColumnChooser())
             {
-                Guid TableId = (Guid)Step["Oid"];
-                Chooser.Step = TableId;
+                Guid StepOid = (Guid)Step["Oid"];
+                Chooser.Step = StepOid;
                 if (PopupDlg.ShowPanel(Chooser) == DialogResult.OK)
                 {
                     // The delete runs before the inserts, so an exception part-way through leaves
                     // only the rows inserted so far.
-                    ZendaliaApplication.Session.ExecSQL("DELETE FROM [Items] WHERE [Step]=@Param1",TableId);
+                    ZendaliaApplication.Session.ExecSQL("DELETE FROM [Items] WHERE [Step]=@Param1",StepOid);
                     System.Collections.Generic.List<string> Selected = Chooser.Selected;
                     for (int Index = 0; Index < Selected.Count; Index++)
                     {
@@ -791,7 +791,7 @@ namespace SeltaTro.Template.Admin
                         string Caption = Selected[Index];
                         if (Chooser.Captions.ContainsKey(Selected[Index]))
                             Caption = Chooser.Captions[Selected[Index]];
-                        ZendaliaApplication.Session.ExecSQL(SQL, Guid.NewGuid(), TableId, Index, Selected[Index], Caption);
+                        ZendaliaApplication.Session.ExecSQL(SQL, Guid.NewGuid(), StepOid, Index, Selected[Index], Caption);
                     }
                 }
             }

@@ -167,17 +167,17 @@ namespace SeltaTro.Template.Admin
         {
             try
             {
-                string Filename = string.Empty;
-                if (frmDialog.Instance.GetStringValue("Table Name", ref Filename) == System.Windows.Forms.DialogResult.Cancel)
+                string TableName = string.Empty;
+                if (frmDialog.Instance.GetStringValue("Table Name", ref TableName) == System.Windows.Forms.DialogResult.Cancel)
                     return;
 
                 // This check is an exact, case-sensitive match against the names currently listed,
                 // so "Orders" and "orders" both pass.
                 foreach (object o in listBox1.Items)
                 {
-                    if (((string)o) == Filename)
+                    if (((string)o) == TableName)
                     {
-                        ErrorDialog.ShowError(string.Format("A table named '{0}' already exists.", Filename));
+                        ErrorDialog.ShowError(string.Format("A table named '{0}' already exists.", TableName));
                         return;
                     }
                 }
@@ -188,7 +188,7 @@ namespace SeltaTro.Template.Admin
                     // given. The Guid.Empty sequences and false AddCustoms are the starting values
                     // shown in the editor.
                     TableEditorPanel.TableId = Guid.NewGuid();
-                    TableEditorPanel.TableName = Filename;
+                    TableEditorPanel.TableName = TableName;
                     TableEditorPanel.DisplayField = string.Empty;
                     TableEditorPanel.AddSequence = Guid.Empty;
                     TableEditorPanel.DeleteSequence = Guid.Empty;

@@ -319,19 +319,19 @@ namespace SeltaTro.Template.Application
 		}
 		static private void EditInterpreters()
 		{
-			using (InterpreterManager users = new InterpreterManager())
+			using (InterpreterManager manager = new InterpreterManager())
 			{
-				users.Caption = "Interpreters";
-				PopupDlg.ShowPanel(users);
+				manager.Caption = "Interpreters";
+				PopupDlg.ShowPanel(manager);
 			}
 		}
 
 		static private void EditTemplates()
 		{
-			using (TemplateManager users = new TemplateManager())
+			using (TemplateManager manager = new TemplateManager())
 			{
-				users.Caption = "Templates";
-				PopupDlg.ShowPanel(users);
+				manager.Caption = "Templates";
+				PopupDlg.ShowPanel(manager);
 			}
 		}
 
@@ -339,30 +339,30 @@ namespace SeltaTro.Template.Application
 		/// <summary>Edit weight setpoints</summary>
 		static private void EditSetpoints()
 		{
-			using (SetpointManager users = new SetpointManager())
+			using (SetpointManager manager = new SetpointManager())
 			{
-				users.Caption = "Setpoints";
-				PopupDlg.ShowPanel(users);
+				manager.Caption = "Setpoints";
+				PopupDlg.ShowPanel(manager);
 			}
 		}
 
 		/// <summary>Edit serial ports</summary>
 		static private void EditPorts()
 		{
-			using (PortManager groups = new PortManager())
+			using (PortManager manager = new PortManager())
 			{
-				groups.Caption = "Ports";
-				groups.Selected = Guid.Empty;
-				PopupDlg.ShowPanel(groups);
+				manager.Caption = "Ports";
+				manager.Selected = Guid.Empty;
+				PopupDlg.ShowPanel(manager);
 			}
 		}
 
 		static private void EditTransmits()
 		{
-			using (TransmitManager res = new TransmitManager())
+			using (TransmitManager manager = new TransmitManager())
 			{
-				res.Caption = "Transmits";
-				PopupDlg.ShowPanel(res);
+				manager.Caption = "Transmits";
+				PopupDlg.ShowPanel(manager);
 			}
 		}
 
@@ -382,10 +382,10 @@ namespace SeltaTro.Template.Application
 		/// <summary>Edit the Report Manager</summary>
 		static private void EditReports()
 		{
-			using (ReportManager res = new ReportManager())
+			using (ReportManager manager = new ReportManager())
 			{
-				res.Caption = "Reports";
-				PopupDlg.ShowPanel(res);
+				manager.Caption = "Reports";
+				PopupDlg.ShowPanel(manager);
 			}
 		}
 
@@ -460,31 +460,31 @@ namespace SeltaTro.Template.Application
 		}
 		public static void EditTemplate(String Name)
 		{
-			using (TextEditor res = new TextEditor())
+			using (TextEditor editor = new TextEditor())
 			{
-				res.Caption = Name;
-				res.Filename = Name;
-				res.AllowRename = false;
+				editor.Caption = Name;
+				editor.Filename = Name;
+				editor.AllowRename = false;
 				String sql;
 				// Templates are matched by name. A missing template is inserted and an existing
 				// one is updated, and both are marked Hidden.
 				DataRow r = Session.FindRecord("Templates", "Name", Name);
 				if (r != null && !r.IsNull("Template"))
 				{
-					res.Template = r["Template"].ToString();
+					editor.Template = r["Template"].ToString();
 				}
-				if (PopupDlg.ShowPanel(res) == DialogResult.OK)
+				if (PopupDlg.ShowPanel(editor) == DialogResult.OK)
 				{
 					if (r == null)
 					{
 						sql = @"INSERT INTO [Templates] ([Oid], [Name], [Template], [Hidden]) VALUES (@Param1, @Param2, @Param3, 1)";
 
-						Session.ExecSQL(sql, Guid.NewGuid(), Name, res.Template);
+						Session.ExecSQL(sql, Guid.NewGuid(), Name, editor.Template);
 					}
 					else
 					{
 						sql = @"UPDATE [Templates] SET [Name]=@Param1, [Template]=@Param2, [Hidden]=1 WHERE [Oid]=@Param3";
-						Session.ExecSQL(sql, Name, res.Template, r["Oid"]);
+						Session.ExecSQL(sql, Name, editor.Template, r["Oid"]);
 					}
 				}
 			}

@@ -1051,9 +1051,9 @@ namespace SeltaTro.Template.Code
             List<string> Captions = new List<string>();
             List<string> Values = new List<string>();
 
-            var Sequence = (Guid)Step["Oid"];
+            var Oid = (Guid)Step["Oid"];
 
-            var Items = ZendaliaApplication.Session.GetRecords("SELECT [Caption],[Value] FROM [Items] WHERE [Step]=@Param1 ORDER BY [Index]", Sequence);
+            var Items = ZendaliaApplication.Session.GetRecords("SELECT [Caption],[Value] FROM [Items] WHERE [Step]=@Param1 ORDER BY [Index]", Oid);
             foreach (DataRow Item in Items.Rows)
             {
                 if (Item.IsNull("Caption")) { continue; }
@@ -1756,7 +1756,7 @@ namespace SeltaTro.Template.Code
 
         private void DoMessageBox(DataRow Step, string Caption, string Variable)
         {
-            DataTable Columns = ZendaliaApplication.Session.GetRecords("SELECT * FROM [Items] WHERE [Step]=@Param1 ORDER BY [Index]", Step["Oid"]);
+            DataTable Items = ZendaliaApplication.Session.GetRecords("SELECT * FROM [Items] WHERE [Step]=@Param1 ORDER BY [Index]", Step["Oid"]);
 
             string Body = string.Empty;
             if (!Step.IsNull("Value")) { Body = Step["Value"].ToString(); }
@@ -1787,7 +1787,7 @@ namespace SeltaTro.Template.Code
             }
 
             List<string> Entries = new List<string>();
-            foreach (DataRow R in Columns.Rows)
+            foreach (DataRow R in Items.Rows)
             {
                 if (!R.IsNull("Caption"))
                 {
@@ -1798,7 +1798,7 @@ namespace SeltaTro.Template.Code
             var Pressed = frmDialog.Instance.ShowMessage(Caption, Body, Entries.ToArray());
             if (!string.IsNullOrEmpty(Variable))
             {
-                foreach (DataRow R in Columns.Rows)
+                foreach (DataRow R in Items.Rows)
                 {
                     if ((!R.IsNull("Caption")) && (!R.IsNull("Value")) && (R["Caption"].ToString() == Pressed))
                     {
@@ -1807,7 +1807,7 @@ namespace SeltaTro.Template.Code
                 }
             }
             // See if any of the entries can be done as a macro
-            foreach (DataRow R in Columns.Rows)
+            foreach (DataRow R in Items.Rows)
             {
                 if ((!R.IsNull("Caption")) && (R["Caption"].ToString() == Pressed) && (!R.IsNull("Sequence")))
                 {
