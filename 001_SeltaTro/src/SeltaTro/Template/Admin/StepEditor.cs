@@ -128,7 +128,7 @@ namespace SeltaTro.Template.Admin
                 // A step with no stored action is shown with the layout for code 24, but nothing
                 // is written to "Action" until an action is picked.
                 if (Step.IsNull("Action"))
-                    RefreshPanel(24);
+                    RefreshPanel(Actions.Abort);
                 else
                     RefreshPanel(Convert.ToInt32(Step["Action"]));
             }
@@ -197,82 +197,82 @@ namespace SeltaTro.Template.Admin
                 switch (Category)
                 {
                     case 0:
-                        Table.Rows.Add("Alpha Kb", 0);
-                        Table.Rows.Add("Confirmation", 12);
-                        Table.Rows.Add("Dialog", 34);
-                        Table.Rows.Add("Dynamic Gallery", 4);
-                        Table.Rows.Add("Gallery", 2);
-                        Table.Rows.Add("Hide Idle Message", 56);
-                        Table.Rows.Add("Menu", 57);
-                        Table.Rows.Add("Number Kb", 1);
-                        Table.Rows.Add("Pick List", 3);
-                        Table.Rows.Add("Show Idle Message", 55);
+                        Table.Rows.Add("Alpha Kb", Actions.AddAlpha);
+                        Table.Rows.Add("Confirmation", Actions.Confirm);
+                        Table.Rows.Add("Dialog", Actions.Message);
+                        Table.Rows.Add("Dynamic Gallery", Actions.Fetch);
+                        Table.Rows.Add("Gallery", Actions.Gallery);
+                        Table.Rows.Add("Hide Idle Message", Actions.HideMessage);
+                        Table.Rows.Add("Menu", Actions.MenuItems);
+                        Table.Rows.Add("Number Kb", Actions.ManualEntry);
+                        Table.Rows.Add("Pick List", Actions.Picklist);
+                        Table.Rows.Add("Show Idle Message", Actions.ShowIdle);
                         break;
                     case 1:
-                        Table.Rows.Add("Assign", 6);
-                        Table.Rows.Add("Clear", 5);
-                        Table.Rows.Add("Get Next Id", 42);
-                        Table.Rows.Add("Is Set", 7);
-                        Table.Rows.Add("Load", 8);
-                        Table.Rows.Add("Lookup", 22);
-                        Table.Rows.Add("Lookup Row", 23);
-                        Table.Rows.Add("Save", 9);
-                        Table.Rows.Add("Set Next Id", 43);
+                        Table.Rows.Add("Assign", Actions.Assign);
+                        Table.Rows.Add("Clear", Actions.Clear);
+                        Table.Rows.Add("Get Next Id", Actions.GetId);
+                        Table.Rows.Add("Is Set", Actions.IfSet);
+                        Table.Rows.Add("Load", Actions.Load);
+                        Table.Rows.Add("Lookup", Actions.Lookup);
+                        Table.Rows.Add("Lookup Row", Actions.LookupRow);
+                        Table.Rows.Add("Save", Actions.Save);
+                        Table.Rows.Add("Set Next Id", Actions.SetId);
                         break;
                     case 2:
-                        Table.Rows.Add("Activate Setpoint", 63);
-                        Table.Rows.Add("Deactivate Setpoint", 64);
-                        Table.Rows.Add("Disable Tx", 69);
-                        Table.Rows.Add("Enable Tx", 68);
-                        Table.Rows.Add("Green Light", 46);
-                        Table.Rows.Add("Hide Weight", 70);
-                        Table.Rows.Add("Is Active", 14);
-                        Table.Rows.Add("Print", 47);
-                        Table.Rows.Add("Red Light", 45);
-                        Table.Rows.Add("Send Mail", 62);
-                        Table.Rows.Add("Send Tx", 44);
-                        Table.Rows.Add("Set Output", 13);
-                        Table.Rows.Add("Show Weight", 71);
-                        Table.Rows.Add("Update Active", 66);
-                        Table.Rows.Add("Update Inactive", 67);
+                        Table.Rows.Add("Activate Setpoint", Actions.ActivateSetpoint);
+                        Table.Rows.Add("Deactivate Setpoint", Actions.DeactivateSetpoint);
+                        Table.Rows.Add("Disable Tx", Actions.DisableTransmission);
+                        Table.Rows.Add("Enable Tx", Actions.EnableTransmission);
+                        Table.Rows.Add("Green Light", Actions.GreenON);
+                        Table.Rows.Add("Hide Weight", Actions.HideWeight);
+                        Table.Rows.Add("Is Active", Actions.IfActive);
+                        Table.Rows.Add("Print", Actions.Print);
+                        Table.Rows.Add("Red Light", Actions.RedON);
+                        Table.Rows.Add("Send Mail", Actions.SendMail);
+                        Table.Rows.Add("Send Tx", Actions.Transmit);
+                        Table.Rows.Add("Set Output", Actions.PowerOutput);
+                        Table.Rows.Add("Show Weight", Actions.ShowWeight);
+                        Table.Rows.Add("Update Active", Actions.UpdateActive);
+                        Table.Rows.Add("Update Inactive", Actions.UpdateInactive);
                         break;
                     case 3:
-                        Table.Rows.Add("Auto Tare", 19);
-                        Table.Rows.Add("Get Gross", 15);
-                        Table.Rows.Add("Hires Net", 18);
-                        Table.Rows.Add("Is Stable", 61);
-                        Table.Rows.Add("Manual Tare", 20);
-                        Table.Rows.Add("Get Net", 17);
-                        Table.Rows.Add("Get Tare", 16);
-                        Table.Rows.Add("Zero Scale", 21);
+                        Table.Rows.Add("Auto Tare", Actions.AutoTare);
+                        Table.Rows.Add("Get Gross", Actions.Gross);
+                        Table.Rows.Add("Hires Net", Actions.HiresNet);
+                        Table.Rows.Add("Is Stable", Actions.IfStable);
+                        Table.Rows.Add("Manual Tare", Actions.ManualTare);
+                        Table.Rows.Add("Get Net", Actions.Net);
+                        Table.Rows.Add("Get Tare", Actions.Tare);
+                        Table.Rows.Add("Zero Scale", Actions.Zero);
                         break;
                     case 4:
-                        Table.Rows.Add("Abort", 24);
-                        Table.Rows.Add("Gosub", 26);
-                        Table.Rows.Add("Goto", 25);
-                        Table.Rows.Add("Goto Line", 60);
-                        Table.Rows.Add("Return", 48);
+                        Table.Rows.Add("Abort", Actions.Abort);
+                        Table.Rows.Add("Gosub", Actions.Gosub);
+                        Table.Rows.Add("Goto", Actions.Goto);
+                        Table.Rows.Add("Goto Line", Actions.GotoLine);
+                        Table.Rows.Add("Return", Actions.Return);
                         break;
                     case 5:
-                        Table.Rows.Add("Disable Item", 52);
-                        Table.Rows.Add("Enable Item", 51);
+                        Table.Rows.Add("Disable Item", Actions.DisableMenuItem);
+                        Table.Rows.Add("Enable Item", Actions.EnableMenuItem);
                         break;
                     case 6:
-                        Table.Rows.Add("Abs", 35);
-                        Table.Rows.Add("Add", 36);
-                        Table.Rows.Add("Compare", 40);
-                        Table.Rows.Add("Divide", 37);
-                        Table.Rows.Add("Max", 54);
-                        Table.Rows.Add("Min", 53);
-                        Table.Rows.Add("Multiply", 38);
-                        Table.Rows.Add("Round", 58);
-                        Table.Rows.Add("Subtract", 39);
-                        Table.Rows.Add("Elapsed Time", 65);
+                        Table.Rows.Add("Abs", Actions.Math_Abs);
+                        Table.Rows.Add("Add", Actions.Math_Add);
+                        Table.Rows.Add("Compare", Actions.Math_Comparison);
+                        Table.Rows.Add("Divide", Actions.Math_Divide);
+                        Table.Rows.Add("Max", Actions.Math_Max);
+                        Table.Rows.Add("Min", Actions.Math_Min);
+                        Table.Rows.Add("Multiply", Actions.Math_Multiply);
+                        Table.Rows.Add("Round", Actions.Math_Round);
+                        Table.Rows.Add("Subtract", Actions.Math_Subtract);
+                        Table.Rows.Add("Elapsed Time", Actions.ElapsedTime);
                         break;
                     case 7:
-                        Table.Rows.Add("Length", 50);
-                        Table.Rows.Add("Substring", 49);
-                        Table.Rows.Add("Format", 59);
+                        Table.Rows.Add("Length", Actions.StrLength);
+                        Table.Rows.Add("Substring", Actions.Substring);
+                        Table.Rows.Add("Format", Actions.FormatString);
                         break;
                     default:
                         ErrorDialog.ShowError("Not implemented");
@@ -393,8 +393,8 @@ namespace SeltaTro.Template.Admin
             lblOption4.Text = String.Empty;
             switch (Action)
             {
-                case 0:
-                case 1:
+                case Actions.AddAlpha:
+                case Actions.ManualEntry:
                     lblOption1.Text = "Table";
                     lblOption2.Text = "Field";
                     lblOption3.Text = "Filter";
@@ -406,7 +406,7 @@ namespace SeltaTro.Template.Admin
                     // showing a stored value.
                     Option4.Text = "Steps";
                     break;
-                case 62: //SEND_MAIL
+                case Actions.SendMail:
                     lblOption1.Text = "Transmit";
                     lblOption2.Text = "Send To";
                     lblOption3.Text = "Subject";
@@ -414,13 +414,13 @@ namespace SeltaTro.Template.Admin
                     UpdateButton(Option2, "Filter");
                     UpdateButton(Option3, "ValueMember");
                     break;
-                case 63://ACTIVATE_SETPOINT
-                case 64://DEACTIVATE_SETPOINT
+                case Actions.ActivateSetpoint:
+                case Actions.DeactivateSetpoint:
                     lblOption1.Text = "Setpoint";
                     UpdateButton(Option1, "DisplayMember");
                     break;
-                case 66://ACTIVE_SETPOINT
-                case 67://INACTIVE_SETPOINT
+                case Actions.UpdateActive:
+                case Actions.UpdateInactive:
                     lblOption1.Text = "Setpoint";
                     lblOption2.Text = "Weight 1";
                     lblOption3.Text = "Weight 2";
@@ -428,28 +428,28 @@ namespace SeltaTro.Template.Admin
                     UpdateButton(Option2, "ValueMember");
                     UpdateButton(Option3, "Value");
                     break;
-                case 15://GET_GROSS_FROM_SCALE:
-                case 16://GET_TARE_FROM_SCALE:
-                case 17://GET_NET_FROM_SCALE:
-                case 18://GET_HIRES_NET_FROM_SCALE:
-                case 19://AUTO_TARE
-                case 20://MANUAL_TARE
-                case 21://ZERO_SCALE
+                case Actions.Gross:
+                case Actions.Tare:
+                case Actions.Net:
+                case Actions.HiresNet:
+                case Actions.AutoTare:
+                case Actions.ManualTare:
+                case Actions.Zero:
                     lblOption1.Text = "Scale Name";
                     UpdateButton(Option1, "Value");
                     break;
-                case 12://CONFIRMATION
+                case Actions.Confirm:
                     lblOption1.Text = "Variables";
                     Option1.Text = "Choose";
                     break;
-                case 51://ENABLE_ITEM:
-                case 52://DISABLE_ITEM:
+                case Actions.EnableMenuItem:
+                case Actions.DisableMenuItem:
                     lblOption1.Text = "Item";
                     UpdateButton(Option1, "Value");
                     break;
-                case 2://GALLERY:
-                case 3://PICK_LIST:
-                case 4://DYNAMIC_GALLERY:
+                case Actions.Gallery:
+                case Actions.Picklist:
+                case Actions.Fetch:
                     lblOption1.Text = "Table";
                     lblOption2.Text = "Display Column";
                     lblOption3.Text = "Filter";
@@ -459,23 +459,23 @@ namespace SeltaTro.Template.Admin
                     UpdateButton(Option3, "Filter");
                     UpdateButton(Option4, "OnSuccess");
                     break;
-                case 65://COMPARE_TIMES
+                case Actions.ElapsedTime:
                     lblOption1.Text = "Time 1";
                     lblOption2.Text = "Time 2";
                     UpdateButton(Option1, "DisplayMember");
                     UpdateButton(Option2, "ValueMember");
                     break;
-                case 42://GET_NEXT_ID
-                case 43://SET_NEXT_ID
+                case Actions.GetId:
+                case Actions.SetId:
                     lblOption1.Text = "Name";
                     UpdateButton(Option1, "ValueMember");
                     break;
-                case 25:    //GOTO
-                case 26:    //GOSUB
+                case Actions.Goto:
+                case Actions.Gosub:
                     lblOption1.Text = "Macro";
                     UpdateButton(Option1, "OnSuccess");
                     break;
-                case 60://GOTO_LINE
+                case Actions.GotoLine:
                     lblOption1.Text = "Line Number";
                     UpdateButton(Option1, "Value");
                     break;
@@ -485,7 +485,7 @@ namespace SeltaTro.Template.Admin
                     lblOption3.Text = "On True";
                     lblOption4.Text = "On False";
                     break;
-                case 14: //IS_ACTIVE
+                case Actions.IfActive:
                     lblOption1.Text = "Input";
                     lblOption3.Text = "On True";
                     lblOption4.Text = "On False";
@@ -493,13 +493,13 @@ namespace SeltaTro.Template.Admin
                     Option3.Text = "Steps";
                     Option4.Text = "Steps";
                     break;
-                case 7: //IS_SET
+                case Actions.IfSet:
                     lblOption3.Text = "On True";
                     lblOption4.Text = "On False";
                     Option3.Text = "Steps";
                     Option4.Text = "Steps";
                     break;
-                case 61://IS_STABLE
+                case Actions.IfStable:
                     lblOption1.Text = "Scale Name";
                     lblOption3.Text = "On True";
                     lblOption4.Text = "On False";
@@ -507,7 +507,7 @@ namespace SeltaTro.Template.Admin
                     Option4.Text = "Steps";
                     UpdateButton(Option1, "Value");
                     break;
-                case 22://LOOKUP
+                case Actions.Lookup:
                     lblOption1.Text = "Table";
                     lblOption2.Text = "Key value";
                     lblOption3.Text = "Filter";
@@ -517,7 +517,7 @@ namespace SeltaTro.Template.Admin
                     UpdateButton(Option3, "Filter");
                     UpdateButton(Option4, "ValueMember");
                     break;
-                case 23://LOOKUP_ROW
+                case Actions.LookupRow:
                     lblOption1.Text = "Table";
                     lblOption2.Text = "Key value";
                     lblOption3.Text = "Filter";
@@ -525,23 +525,23 @@ namespace SeltaTro.Template.Admin
                     UpdateButton(Option2, "DisplayMember");
                     UpdateButton(Option3, "Filter");
                     break;
-                case 35://MACRO_ABS
+                case Actions.Math_Abs:
                     lblOption1.Text = "Operand 1";
                     UpdateButton(Option1, "DisplayMember");
                     break;
-                case 36://MACRO_ADD:
-                case 37://MACRO_DIVIDE:
-                case 38://MACRO_MULTIPLY:
-                case 39://MACRO_SUBTRACT
-                case 53://MACRO_MIN
-                case 54://MACRO_MAX
-                case 58://MACRO_ROUND
+                case Actions.Math_Add:
+                case Actions.Math_Divide:
+                case Actions.Math_Multiply:
+                case Actions.Math_Subtract:
+                case Actions.Math_Min:
+                case Actions.Math_Max:
+                case Actions.Math_Round:
                     lblOption1.Text = "Operand 1";
                     lblOption2.Text = "Operand 2";
                     UpdateButton(Option1, "DisplayMember");
                     UpdateButton(Option2, "ValueMember");
                     break;
-                case 40://MACRO_COMPARE
+                case Actions.Math_Comparison:
                     lblOption1.Text = "Comparison";
                     lblOption2.Text = "Value";
                     lblOption3.Text = "On True";
@@ -557,18 +557,18 @@ namespace SeltaTro.Template.Admin
                     Option1.Text = Comparisons[Index];
                     UpdateButton(Option2, "ValueMember");
                     break;
-                case 57://MENU
+                case Actions.MenuItems:
                     lblOption1.Text = "Items";
                     Option1.Text = "Edit";
                     break;
-                case 34://MESSAGE_DIALOG
+                case Actions.Message:
                     lblOption1.Text = "Message";
                     lblOption2.Text = "Buttons";
                     Option2.Text = "Edit Buttons";
                     UpdateButton(Option1, "Value");
                     break;
-                case 47://PRINT
-                case 59://FORMAT
+                case Actions.Print:
+                case Actions.FormatString:
                     lblOption1.Text = "Template";
                     UpdateButton(Option1, "Value");
                     break;
@@ -583,13 +583,13 @@ namespace SeltaTro.Template.Admin
                     UpdateButton(Option2, "DisplayMember");
                     UpdateButton(Option3, "Value");
                     break;
-                case 44://SEND_TX
-                case 68://ENABLE_TRANSMIT
-                case 69://DISABLE_TRANSMIT
+                case Actions.Transmit:
+                case Actions.EnableTransmission:
+                case Actions.DisableTransmission:
                     lblOption1.Text = "Transmit";
                     UpdateButton(Option1, "ValueMember");
                     break;
-                case 13://SET_OUTPUT
+                case Actions.PowerOutput:
                     lblOption1.Text = "Output";
                     lblOption2.Text = "State";
                     UpdateButton(Option1, "DisplayMember");
@@ -602,19 +602,19 @@ namespace SeltaTro.Template.Admin
                         Step["Value"] = "ON";
                     }
                     break;
-                case 6://MACRO_ASSIGN
+                case Actions.Assign:
                     lblOption1.Text = "Value";
                     UpdateButton(Option1, "Value");
                     break;
-                case 55://SHOW_STATUS
+                case Actions.ShowIdle:
                     lblOption1.Text = "Message";
                     UpdateButton(Option1, "Filter");
                     break;
-                case 50://STRING_LENGTH
+                case Actions.StrLength:
                     lblOption1.Text = "String";
                     UpdateButton(Option1, "Value");
                     break;
-                case 49://SUB_STRING
+                case Actions.Substring:
                     lblOption1.Text = "String";
                     lblOption3.Text = "Start";
                     lblOption4.Text = "Length";
@@ -805,93 +805,93 @@ namespace SeltaTro.Template.Admin
                 int SelectedAction = this.SelectedAction;
                 switch (SelectedAction)
                 {
-                    case 0://ASK_ALPHA
-                    case 1://ASK_NUMERIC
-                    case 2://SELECT_FROM_LIST
-                    case 3://SELECT_ON_BUTTON
-                    case 4://DYNAMIC_GALLERY
-                    case 22://LOOKUP
-                    case 23://LOOKUP_ROW
+                    case Actions.AddAlpha:
+                    case Actions.ManualEntry:
+                    case Actions.Gallery:
+                    case Actions.Picklist:
+                    case Actions.Fetch:
+                    case Actions.Lookup:
+                    case Actions.LookupRow:
                         ChooseTable(Option1);
                         break;
-                    case 15:    //GET_GROSS_FROM_SCALE
-                    case 16:    //GET_TARE_FROM_SCALE
-                    case 17:    //GET_NET_FROM_SCALE
-                    case 18:    //GET_HIRES_NET_FROM_SCALE
-                    case 19:    //AUTO_TARE
-                    case 20:    //MANUAL_TARE
-                    case 21:    //ZERO_SCALE
-                    case 61://IS_STABLE
+                    case Actions.Gross:
+                    case Actions.Tare:
+                    case Actions.Net:
+                    case Actions.HiresNet:
+                    case Actions.AutoTare:
+                    case Actions.ManualTare:
+                    case Actions.Zero:
+                    case Actions.IfStable:
                         // Scale names are free text stored in "Value", shared by every scale
                         // action and IS_STABLE.
                         EditText(Option1, "Value", "Scale Name");
                         break;
-                    case 12://CONFIRMATION
+                    case Actions.Confirm:
                         ChooseColumns();
                         break;
-                    case 51://ENABLE_ITEM:
-                    case 52://DISABLE_ITEM:
+                    case Actions.EnableMenuItem:
+                    case Actions.DisableMenuItem:
                         EditValue(Option1, "Menu Item", "Value");
                         break;
-                    case 65://COMPARE_TIMES
+                    case Actions.ElapsedTime:
                         EditText(Option1, "DisplayMember", "Time 1");
                         break;
-                    case 42://GET_NEXT_ID
-                    case 43://SET_NEXT_ID
+                    case Actions.GetId:
+                    case Actions.SetId:
                         EditText(Option1, "ValueMember", "Name");
                         break;
-                    case 14://IS_ACTIVE
+                    case Actions.IfActive:
                         EditValue(Option1, "Input", "DisplayMember");
                         break;
-                    case 35://MACRO_ABS
-                    case 36://MACRO_ADD:
-                    case 37://MACRO_DIVIDE:
-                    case 38://MACRO_MULTIPLY:
-                    case 39://MACRO_SUBTRACT
-                    case 53://MACRO_MIN
-                    case 54://MACRO_MAX
-                    case 58://MACRO_ROUND
+                    case Actions.Math_Abs:
+                    case Actions.Math_Add:
+                    case Actions.Math_Divide:
+                    case Actions.Math_Multiply:
+                    case Actions.Math_Subtract:
+                    case Actions.Math_Min:
+                    case Actions.Math_Max:
+                    case Actions.Math_Round:
                         EditText(Option1, "DisplayMember", "Operand 1");
                         break;
-                    case 40://MACRO_COMPARE
+                    case Actions.Math_Comparison:
                         ChooseMathComparison();
                         break;
-                    case 47://PRINT
-                    case 59://FORMAT
-                    case 62://SEND_MAIL
+                    case Actions.Print:
+                    case Actions.FormatString:
+                    case Actions.SendMail:
                         ChooseTemplate(Option1, "Value");
                         break;
-                    case 63://ACTIVATE_SETPOINT
-                    case 64://DEACTIVATE_SETPOINT
-                    case 66://ACTIVE_SETPOINT
-                    case 67://INACTIVE_SETPOINT
+                    case Actions.ActivateSetpoint:
+                    case Actions.DeactivateSetpoint:
+                    case Actions.UpdateActive:
+                    case Actions.UpdateInactive:
                         // Setpoint numbers go through the numeric keypad and are stored as doubles
                         // in "DisplayMember".
                         EditValue(Option1, "Setpoint", "DisplayMember");
                         break;
-                    case 13://SET_OUTPUT
+                    case Actions.PowerOutput:
                         EditValue(Option1, "Output", "DisplayMember");
                         break;
-                    case 6://MACRO_ASSIGN
+                    case Actions.Assign:
                         EditText(Option1, "Value", "Value");
                         break;
-                    case 55://SHOW_STATUS
+                    case Actions.ShowIdle:
                         EditText(Option1, "Filter", "Message");
                         break;
-                    case 49://SUB_STRING
-                    case 50://STRING_LENGTH
+                    case Actions.Substring:
+                    case Actions.StrLength:
                         EditText(Option1, "Value", "String");
                         break;
-                    case 25://GOTO
-                    case 26://GOSUB
+                    case Actions.Goto:
+                    case Actions.Gosub:
                         // GOTO and GOSUB keep their target sequence id in "OnSuccess", which
                         // RefreshPanel resolves to a name.
                         ChooseSequence(Option1, "OnSuccess");
                         break;
-                    case 60://GOTO_LINE
+                    case Actions.GotoLine:
                         EditText(Option1, "Value", "Line Number");
                         break;
-                    case 57://MENU
+                    case Actions.MenuItems:
                         using (ButtonManager Manager = new ButtonManager())
                         {
                             Manager.Caption = "Items";
@@ -901,7 +901,7 @@ namespace SeltaTro.Template.Admin
                             PopupDlg.ShowPanel(Manager);
                         }
                         break;
-                    case 34://MESSAGE_DIALOG
+                    case Actions.Message:
                         EditText(Option1, "Value", "Message");
                         break;
                     case 10: //REPLACE_VALUE
@@ -914,9 +914,9 @@ namespace SeltaTro.Template.Admin
                     case 32: //REPLACE_ENUM
                         EditText(Option1, "ValueMember", "Key");
                         break;
-                    case 44://SEND_TX
-                    case 68://ENABLE_TRANSMIT
-                    case 69://DISABLE_TRANSMIT
+                    case Actions.Transmit:
+                    case Actions.EnableTransmission:
+                    case Actions.DisableTransmission:
                         ChooseTransmit();
                         break;
                 }
@@ -952,35 +952,35 @@ namespace SeltaTro.Template.Admin
                 int SelectedAction = this.SelectedAction;
                 switch (SelectedAction)
                 {
-                    case 0://ASK_ALPHA
-                    case 1://ASK_NUMERIC
+                    case Actions.AddAlpha:
+                    case Actions.ManualEntry:
                         EditText(Option2, "ValueMember", lblOption2.Text);
                         break;
-                    case 2://SELECT_FROM_LIST
-                    case 3://SELECT_ON_BUTTON
-                    case 4://DYNAMIC_GALLERY
-                    case 22://LOOKUP
-                    case 23://LOOKUP_ROW
+                    case Actions.Gallery:
+                    case Actions.Picklist:
+                    case Actions.Fetch:
+                    case Actions.Lookup:
+                    case Actions.LookupRow:
                         ChooseColumn(Option2, "DisplayMember");
                         break;
-                    case 65://COMPARE_TIMES
+                    case Actions.ElapsedTime:
                         EditText(Option2, "ValueMember", "Time 2");
                         break;
-                    case 7://IS_SET
+                    case Actions.IfSet:
                         EditSteps("OnFail");
                         break;
-                    case 35://MACRO_ABS
-                    case 36://MACRO_ADD:
-                    case 37://MACRO_DIVIDE:
-                    case 38://MACRO_MULTIPLY:
-                    case 39://MACRO_SUBTRACT
-                    case 40://MACRO_COMPARE
-                    case 53://MACRO_MIN
-                    case 54://MACRO_MAX
-                    case 58://MACRO_ROUND
+                    case Actions.Math_Abs:
+                    case Actions.Math_Add:
+                    case Actions.Math_Divide:
+                    case Actions.Math_Multiply:
+                    case Actions.Math_Subtract:
+                    case Actions.Math_Comparison:
+                    case Actions.Math_Min:
+                    case Actions.Math_Max:
+                    case Actions.Math_Round:
                         EditText(Option2, "ValueMember", "Operand 2");
                         break;
-                    case 34://MESSAGE_DIALOG
+                    case Actions.Message:
                         using (ButtonManager Manager = new ButtonManager())
                         {
                             Manager.Caption = "Buttons";
@@ -1000,10 +1000,10 @@ namespace SeltaTro.Template.Admin
                     case 32: //REPLACE_ENUM
                         EditText(Option2, "DisplayMember", "Name");
                         break;
-                    case 62://SEND_MAIL
+                    case Actions.SendMail:
                         EditText(Option2, "Filter", "Send To");
                         break;
-                    case 13://SET_OUTPUT
+                    case Actions.PowerOutput:
                         // Any text other than "OFF", including empty, switches to "OFF", so the
                         // state always flips between the two values.
                         if (Option2.Text == "OFF")
@@ -1017,8 +1017,8 @@ namespace SeltaTro.Template.Admin
                             Step["Value"] = "OFF";
                         }
                         break;
-                    case 66://ACTIVE_SETPOINT
-                    case 67://INACTIVE_SETPOINT
+                    case Actions.UpdateActive:
+                    case Actions.UpdateInactive:
                         EditText(Option2, "ValueMember", lblOption2.Text);
                         break;
                 }
@@ -1035,22 +1035,22 @@ namespace SeltaTro.Template.Admin
             {
                 switch (SelectedAction)
                 {
-                    case 0://ASK_ALPHA
-                    case 1://ASK_NUMERIC
-                    case 2://SELECT_FROM_LIST
-                    case 3://SELECT_ON_BUTTON
-                    case 4://DYNAMIC_GALLERY
-                    case 22://LOOKUP
-                    case 23://LOOKUP_ROW
+                    case Actions.AddAlpha:
+                    case Actions.ManualEntry:
+                    case Actions.Gallery:
+                    case Actions.Picklist:
+                    case Actions.Fetch:
+                    case Actions.Lookup:
+                    case Actions.LookupRow:
                         EditText(Option3, "Filter", lblOption3.Text);
                         break;
-                    case 62://SEND_MAIL
+                    case Actions.SendMail:
                         EditText(Option3, "ValueMember", lblOption3.Text);
                         break;
-                    case 7://IS_SET
-                    case 14://IS_ACTIVE
-                    case 40://MACRO_COMPARE
-                    case 61://IS_STABLE
+                    case Actions.IfSet:
+                    case Actions.IfActive:
+                    case Actions.Math_Comparison:
+                    case Actions.IfStable:
                         EditSteps("OnSuccess");
                         break;
                     case 10://REPLACE_VALUE
@@ -1063,11 +1063,11 @@ namespace SeltaTro.Template.Admin
                     case 32://REPLACE_ENUM
                         EditText(Option3, "Value", "Value");
                         break;
-                    case 49://SUB_STRING
+                    case Actions.Substring:
                         EditText(Option3, "DisplayMember","Start");
                         break;
-                    case 66://ACTIVE_SETPOINT
-                    case 67://INACTIVE_SETPOINT
+                    case Actions.UpdateActive:
+                    case Actions.UpdateInactive:
                         EditText(Option3, "Value", lblOption3.Text);
                         break;
                 }
@@ -1084,23 +1084,23 @@ namespace SeltaTro.Template.Admin
             {
                 switch (SelectedAction)
                 {
-                    case 0://ASK_ALPHA
-                    case 1://ASK_NUMERIC
-                    case 7://IS_SET
-                    case 14://IS_ACTIVE
-                    case 40://MACRO_COMPARE
-                    case 61://IS_STABLE
+                    case Actions.AddAlpha:
+                    case Actions.ManualEntry:
+                    case Actions.IfSet:
+                    case Actions.IfActive:
+                    case Actions.Math_Comparison:
+                    case Actions.IfStable:
                         EditSteps("OnFail");
                         break;
-                    case 2://SELECT_FROM_LIST
-                    case 3://SELECT_ON_BUTTON
-                    case 4://DYNAMIC_GALLERY
+                    case Actions.Gallery:
+                    case Actions.Picklist:
+                    case Actions.Fetch:
                         ChooseSequence(Option4, "OnSuccess");
                         break;
-                    case 22://LOOKUP
+                    case Actions.Lookup:
                         ChooseColumn(Option4, "ValueMember");
                         break;
-                    case 49://SUB_STRING
+                    case Actions.Substring:
                         EditText(Option4, "ValueMember", "Length");
                         break;
                 }
