@@ -796,7 +796,7 @@ namespace SeltaTro.Template.Code
         /// <summary>
         /// Renders the named template line by line and mails it. Lines that fail to format are
         /// skipped. Filter and ValueMember are treated as variable names and resolved to their
-        /// values when set; otherwise they are used literally. An empty ID cancels the send.
+        /// values when set; otherwise they are used literally. An empty recipient cancels the send.
         /// </summary>
         private void DoSendMail(DataRow Step)
         {
@@ -827,31 +827,31 @@ namespace SeltaTro.Template.Code
             var Body = SB.ToString().Replace("\r", "");
 
             // Recipient
-            var Email = string.Empty;
-            var ID = string.Empty;
+            var Subject = string.Empty;
+            var Recipient = string.Empty;
             if (!Step.IsNull("Filter"))
             {
-                ID = Step["Filter"].ToString();
+                Recipient = Step["Filter"].ToString();
             }
-            var v = ZendaliaApplication.GetValue(ID.ToUpper());
+            var v = ZendaliaApplication.GetValue(Recipient.ToUpper());
             if (v != null)
             {
-                ID = v.ToString();
+                Recipient = v.ToString();
             }
 
             if (!Step.IsNull("ValueMember"))
             {
-                Email = Step["ValueMember"].ToString();
-                v = ZendaliaApplication.GetValue(Email.ToUpper());
+                Subject = Step["ValueMember"].ToString();
+                v = ZendaliaApplication.GetValue(Subject.ToUpper());
                 if (v != null)
                 {
-                    Email = v.ToString();
+                    Subject = v.ToString();
                 }
             }
 
-            if (string.IsNullOrEmpty(ID)) { return; }
+            if (string.IsNullOrEmpty(Recipient)) { return; }
 
-            ScaleManager.SendMail(ID, Email, Body);
+            ScaleManager.SendMail(Recipient, Subject, Body);
         }
 
         /// <summary>
