@@ -325,17 +325,17 @@ namespace Unattended
         {
           System.Diagnostics.Trace.WriteLine(string.Format("Message Dialog: {0}", Caption));
 
-          List<string> text = new List<string>();
+          List<string> captions = new List<string>();
 
           foreach (MenuItem item in Buttons)
           {
-            text.Add(item.Caption);
+            captions.Add(item.Caption);
           }
 
-          string Caption2 = frmDialog.Instance.ShowMessage(Caption, Text, text.ToArray());
+          string pressed = frmDialog.Instance.ShowMessage(Caption, Text, captions.ToArray());
           // An empty answer, for example a closed dialog, resets the station instead of sending a
           // step.
-          if (string.IsNullOrEmpty(Caption2))
+          if (string.IsNullOrEmpty(pressed))
             Reset();
           else
           {
@@ -344,7 +344,7 @@ namespace Unattended
             {
               // Matches on caption text, so when two buttons share a caption, the first one's
               // Value is sent. A caption that matches nothing sends no step at all.
-              if (item.Caption == Caption2)
+              if (item.Caption == pressed)
               {
                 CompleteStep(item.Value);
                 break;

@@ -50,19 +50,19 @@ namespace Aurora.Desktop
         // A null Macro gets a fresh id, so the lookup below finds nothing and a new sequence row
         // is created for it.
         Guid id = (AdminItem.IsNull("Macro") ? Guid.NewGuid() : (Guid)AdminItem["Macro"]);
-        DataTable t = session.GetRecords("SELECT * FROM [Sequences] WHERE Oid=@Param1", id);
-        if (t.Rows.Count < 1)
+        DataTable sequences = session.GetRecords("SELECT * FROM [Sequences] WHERE Oid=@Param1", id);
+        if (sequences.Rows.Count < 1)
         {
           // Rows.Add fills columns in order, so Oid must be the first column of Sequences.
-          t.Rows.Add(id);
-          session.ApplyUpdates(t);
+          sequences.Rows.Add(id);
+          session.ApplyUpdates(sequences);
           // The new row is saved at once and marked unchanged, so saving on close does not insert
           // it again.
-          t.AcceptChanges();
+          sequences.AcceptChanges();
           if (AdminItem.IsNull("Macro"))
             AdminItem["Macro"] = id;
         }
-        Macro = t.Rows[0];
+        Macro = sequences.Rows[0];
         Steps = session.GetRecords("SELECT * FROM [Steps] WHERE [Sequence]=@Param1", id);
         macroStepEditor1.MacroId = id;
         macroStepEditor1.Steps = Steps;

@@ -694,10 +694,10 @@ namespace zendalia.Panels
         {
             try
             {
-                string Value = string.Format(System.IO.Path.Combine(ScaleManager.ExternFolder, "Icons\\{0}.jpg"), Caption);
-                if (System.IO.File.Exists(Value))
+                string FileName = string.Format(System.IO.Path.Combine(ScaleManager.ExternFolder, "Icons\\{0}.jpg"), Caption);
+                if (System.IO.File.Exists(FileName))
                 {
-                    using (Stream inputStream = System.IO.File.OpenRead(Value))
+                    using (Stream inputStream = System.IO.File.OpenRead(FileName))
                     using (Bitmap Loaded = new Bitmap(inputStream))
                     {
                         return new Bitmap(Loaded);

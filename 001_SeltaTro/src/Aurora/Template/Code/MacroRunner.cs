@@ -361,10 +361,10 @@ namespace Aurora.Template.Code
                 template = SeltaTro.Template.Application.ZendaliaApplication.Session.FindRecord("Templates", "Name", "Header");
                 if (template != null && !template.IsNull("Template"))
                 {
-                    string text2 = template["Template"].ToString();
-                    if (!String.IsNullOrEmpty(text2))
+                    string headerText = template["Template"].ToString();
+                    if (!String.IsNullOrEmpty(headerText))
                     {
-                        ticket.AppendLine(text2);
+                        ticket.AppendLine(headerText);
                         // The lone space lines keep a visible gap between the header, the body and
                         // the footer.
                         ticket.AppendLine(" ");
@@ -376,11 +376,11 @@ namespace Aurora.Template.Code
                 // Add the Footer
                 if (template != null && !template.IsNull("Template"))
                 {
-                    string text2 = template["Template"].ToString();
-                    if (!String.IsNullOrEmpty(text2))
+                    string footerText = template["Template"].ToString();
+                    if (!String.IsNullOrEmpty(footerText))
                     {
                         ticket.AppendLine(" ");
-                        ticket.AppendLine(text2);
+                        ticket.AppendLine(footerText);
                     }
                 }
                 printer.Print(copies, ticket.ToString(), SeltaTro.Template.Application.ZendaliaApplication.Variables);
@@ -469,10 +469,10 @@ namespace Aurora.Template.Code
                 template = SeltaTro.Template.Application.ZendaliaApplication.Session.FindRecord("Templates", "Name", "Header");
                 if (template != null && !template.IsNull("Template"))
                 {
-                    string text2 = template["Template"].ToString();
-                    if (!String.IsNullOrEmpty(text2))
+                    string headerText = template["Template"].ToString();
+                    if (!String.IsNullOrEmpty(headerText))
                     {
-                        ticket.AppendLine(text2);
+                        ticket.AppendLine(headerText);
                         ticket.AppendLine(" ");
                     }
                 }
@@ -482,11 +482,11 @@ namespace Aurora.Template.Code
                 // Add the Footer
                 if (template != null && !template.IsNull("Template"))
                 {
-                    string text2 = template["Template"].ToString();
-                    if (!String.IsNullOrEmpty(text2))
+                    string footerText = template["Template"].ToString();
+                    if (!String.IsNullOrEmpty(footerText))
                     {
                         ticket.AppendLine(" ");
-                        ticket.AppendLine(text2);
+                        ticket.AppendLine(footerText);
                     }
                 }
                 printer.Print(copies, ticket.ToString(), SeltaTro.Template.Application.ZendaliaApplication.Variables);
@@ -1022,8 +1022,8 @@ namespace Aurora.Template.Code
                     Parameters.Add(DBNull.Value);
                 else if (val is DataRow)
                 {
-                    DataRow x = (DataRow)val;
-                    Parameters.Add(x["Oid"]);
+                    DataRow row = (DataRow)val;
+                    Parameters.Add(row["Oid"]);
                 }
                 else
                     Parameters.Add(val);
@@ -1657,8 +1657,8 @@ namespace Aurora.Template.Code
                     object val = SeltaTro.Template.Application.ZendaliaApplication.Variables[varName];
                     if (val != null)
                     {
-                        string temp = String.Format("@{0}", varName);
-                        Message = Message.Replace(temp, val.ToString());
+                        string placeholder = String.Format("@{0}", varName);
+                        Message = Message.Replace(placeholder, val.ToString());
                     }
                 }
             }
