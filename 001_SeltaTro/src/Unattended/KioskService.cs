@@ -44,36 +44,36 @@ namespace Unattended
     /// </summary>
     public virtual void CardScanned(Int32 SiteCode, Int32 AccessCode)
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
       // "Unattended" is the service library name and must be the same on client and server. Every
       // method in this class uses it.
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "CardScanned");
-      __loc1.WriteInt32("SiteCode", SiteCode);
-      __loc1.WriteInt32("AccessCode", AccessCode);
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "CardScanned");
+      __msg.WriteInt32("SiteCode", SiteCode);
+      __msg.WriteInt32("AccessCode", AccessCode);
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     public virtual void CompleteStep(System.String Entry)
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "CompleteStep");
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "CompleteStep");
       // Entry goes over the wire as an ANSI string, so it has to match an AnsiString parameter on
       // the server. Characters outside the ANSI code page may not survive the trip.
-      __loc1.WriteAnsiString("Entry", Entry);
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      __msg.WriteAnsiString("Entry", Entry);
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     public virtual void Confirmed()
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Confirmed");
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Confirmed");
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     /// <summary>
@@ -82,25 +82,25 @@ namespace Unattended
     /// </summary>
     public virtual System.String[] GetStationList()
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "GetStationList");
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      System.String[] Result = (System.String[])__loc1.Read("Result", typeof(System.String[]), RemObjects.SDK.StreamingFormat.WideString);
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "GetStationList");
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      System.String[] Result = (System.String[])__msg.Read("Result", typeof(System.String[]), RemObjects.SDK.StreamingFormat.WideString);
       // Clear must come after Read, because clearing discards the response that the result is read
       // from.
-      __loc1.Clear();
+      __msg.Clear();
       return Result;
     }
     
     public virtual System.String GetWeight()
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "GetWeight");
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      System.String Result = __loc1.ReadAnsiString("Result");
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "GetWeight");
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      System.String Result = __msg.ReadAnsiString("Result");
+      __msg.Clear();
       return Result;
     }
     
@@ -109,33 +109,33 @@ namespace Unattended
     /// </summary>
     public virtual System.Boolean Login(System.String Station)
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Login");
-      __loc1.WriteAnsiString("Station", Station);
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      System.Boolean Result = __loc1.ReadBoolean("Result");
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Login");
+      __msg.WriteAnsiString("Station", Station);
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      System.Boolean Result = __msg.ReadBoolean("Result");
+      __msg.Clear();
       return Result;
     }
     
     public virtual void LogOut()
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "LogOut");
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "LogOut");
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     public virtual System.Boolean Ping()
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Ping");
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      System.Boolean Result = __loc1.ReadBoolean("Result");
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Ping");
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      System.Boolean Result = __msg.ReadBoolean("Result");
+      __msg.Clear();
       return Result;
     }
     
@@ -145,44 +145,44 @@ namespace Unattended
     /// </summary>
     public virtual void ProcessCreditCard(System.String Track1, System.String Track2, System.String Track3)
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "ProcessCreditCard");
-      __loc1.WriteAnsiString("Track1", Track1);
-      __loc1.WriteAnsiString("Track2", Track2);
-      __loc1.WriteAnsiString("Track3", Track3);
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "ProcessCreditCard");
+      __msg.WriteAnsiString("Track1", Track1);
+      __msg.WriteAnsiString("Track2", Track2);
+      __msg.WriteAnsiString("Track3", Track3);
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     public virtual void Reset()
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Reset");
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "Reset");
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     public virtual void SaveSignature(RemObjects.SDK.Types.Binary Signature)
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "SaveSignature");
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "SaveSignature");
       // The signature is sent as raw bytes in the library's Default streaming format.
-      __loc1.Write("Signature", Signature, typeof(RemObjects.SDK.Types.Binary), RemObjects.SDK.StreamingFormat.Default);
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      __msg.Write("Signature", Signature, typeof(RemObjects.SDK.Types.Binary), RemObjects.SDK.StreamingFormat.Default);
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
     
     public virtual void SendKeys(System.String Keys)
     {
-      RemObjects.SDK.IMessage __loc1 = __GetMessage();
-      __loc1.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "SendKeys");
-      __loc1.WriteAnsiString("Keys", Keys);
-      __loc1.FinalizeMessage();
-      __ClientChannel.Dispatch(__loc1);
-      __loc1.Clear();
+      RemObjects.SDK.IMessage __msg = __GetMessage();
+      __msg.InitializeRequestMessage(__ClientChannel, "Unattended", __GetActiveInterfaceName(), "SendKeys");
+      __msg.WriteAnsiString("Keys", Keys);
+      __msg.FinalizeMessage();
+      __ClientChannel.Dispatch(__msg);
+      __msg.Clear();
     }
   }
   
