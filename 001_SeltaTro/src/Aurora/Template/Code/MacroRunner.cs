@@ -1305,8 +1305,7 @@ namespace Aurora.Template.Code
                                 Captions.Add(_cap);
                             else
                             {
-                                string _val = Row["Value"].ToString();
-                                object val = GetCaption(_val);
+                                object val = GetCaption(Row["Value"].ToString());
                                 if (val == null)
                                     Captions.Add(_cap);
                                 else
