@@ -577,18 +577,18 @@ namespace Aurora
                 // created by a split. A vertex with no neighbours would divide by zero, which
                 // throws in the integer colour averages.
                 int[] neighbSelect = Mesh.Vertices.GetVertexNeighbours(Mesh.Vertices.Count - 1);
-                double val = 0;
-                double val2 = 0;
-                float val3 = 0;
-                Color val4 = Color.Empty;
+                double inheritedActiveRange = 0;
+                double inheritedEdgeRange = 0;
+                float inheritedCurvature = 0;
+                Color inheritedColor = Color.Empty;
                 int Rval = 0;
                 int Gval = 0;
                 int Bval = 0;
                 for (int j = 0; j < neighbSelect.Length; j++)
                 {
-                    val += activeRange[neighbSelect[j]];
-                    val2 += edgeRange[neighbSelect[j]];
-                    val3 += curvature[neighbSelect[j]];
+                    inheritedActiveRange += activeRange[neighbSelect[j]];
+                    inheritedEdgeRange += edgeRange[neighbSelect[j]];
+                    inheritedCurvature += curvature[neighbSelect[j]];
 
                     Rval += cols[neighbSelect[j]].R;
                     Gval += cols[neighbSelect[j]].G;
@@ -601,15 +601,15 @@ namespace Aurora
                 Gval /= neighbSelect.Length;
                 Bval /= neighbSelect.Length;
 
-                val4 = Color.FromArgb(Rval, Gval, Bval);
+                inheritedColor = Color.FromArgb(Rval, Gval, Bval);
 
-                cols.Add(val4);
-                val /= neighbSelect.Length;
-                val3 /= neighbSelect.Length;
-                activeRange.Add((float)val);
-                curvature.Add(val3);
-                val2 /= neighbSelect.Length;
-                edgeRange.Add(val2);
+                cols.Add(inheritedColor);
+                inheritedActiveRange /= neighbSelect.Length;
+                inheritedCurvature /= neighbSelect.Length;
+                activeRange.Add((float)inheritedActiveRange);
+                curvature.Add(inheritedCurvature);
+                inheritedEdgeRange /= neighbSelect.Length;
+                edgeRange.Add(inheritedEdgeRange);
             }
 
             void NewSplitFace(bool enableGPU, double borderDist)

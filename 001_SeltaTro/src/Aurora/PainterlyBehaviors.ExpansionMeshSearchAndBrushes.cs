@@ -549,8 +549,8 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
     rhinoMesh.Vertices.UseDoublePrecisionVertices = false;
 
     var vertToFaces = vertexFaceTopology.FaceVertices;
-	// vertCount is the column count of the vertex-to-face table; each row ends at the first -1.
-	var vertCount = vertexFaceTopology.FaceCount;
+	// faceCounts holds how many faces touch each vertex; each row of the table ends at the first -1.
+	var faceCounts = vertexFaceTopology.FaceCount;
 
     var vIndices = activeVertices as int[] ?? activeVertices.ToArray();
     int vCountRhino = rhinoMesh.Vertices.Count;
@@ -624,7 +624,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 				int vi = vIndices[k];
 				if ((uint)vi >= (uint)maxV) return;
 
-				for (int j = 0; j < vertCount[vi]; j++) {
+				for (int j = 0; j < faceCounts[vi]; j++) {
                     int fi = vertToFaces[vi, j];
                     if (fi == -1) break;
                     // Weld location continuity only; tagging (normals) can differ per face.
@@ -639,7 +639,7 @@ public unsafe void UpdateMeshUnsafe(PlanktonMesh pMesh, Rhino.Geometry.Mesh rhin
 				int vi = vIndices[k];
 				if ((uint)vi >= (uint)maxV) continue;
 
-				for (int j = 0; j < vertCount[vi]; j++) {
+				for (int j = 0; j < faceCounts[vi]; j++) {
                     int fi = vertToFaces[vi, j];
                     if (fi == -1) break;
                     // Weld location continuity only; tagging (normals) can differ per face.

@@ -32,7 +32,7 @@ namespace Aurora
                 public int[] activeFaces;
                 public Mesh rhinoMesh;
                 public int vCountRhino;
-                public int[] vertCount;
+                public int[] faceCounts;
                 public int[,] vertToFaces;
                 /// <summary>
                 /// Vertex position buffer, indexed by Rhino vertex index; it must hold at least
@@ -115,9 +115,9 @@ namespace Aurora
                         return;
                     }
 
-                    // vertCount gives how many columns of vertToFaces are used for this vertex; -1
+                    // faceCounts gives how many columns of vertToFaces are used for this vertex; -1
                     // marks an empty slot inside that range.
-                    int faceCount = vertCount[vertexIndex];
+                    int faceCount = faceCounts[vertexIndex];
                     Vector3f sum = Vector3f.Zero;
                     for (int j = 0; j < faceCount; j++)
                     {
@@ -218,12 +218,12 @@ namespace Aurora
                         // The ray is aimed from the camera toward the box centre; when the camera
                         // sits on the centre the direction cannot be unitized, so it falls back to
                         // looking straight down.
-                        Vector3d scant = box.Center - cameraLocation;
-                        if (!scant.Unitize())
+                        Vector3d rayDirection = box.Center - cameraLocation;
+                        if (!rayDirection.Unitize())
                         {
-                            scant = -Vector3d.ZAxis;
+                            rayDirection = -Vector3d.ZAxis;
                         }
-                        Ray3d scanRay = new Ray3d(cameraLocation, scant);
+                        Ray3d scanRay = new Ray3d(cameraLocation, rayDirection);
                         // MeshRay returns a negative value on a miss, so only a non-negative
                         // distance is turned into a point.
                         double hitDist = Intersection.MeshRay(m, scanRay);
@@ -282,12 +282,12 @@ namespace Aurora
                         {
                             BoundingBox box = warmedMesh.GetBoundingBox(false);
                             Point3d cameraLocation = RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport.CameraLocation;
-                            Vector3d scant = box.Center - cameraLocation;
-                            if (!scant.Unitize())
+                            Vector3d rayDirection = box.Center - cameraLocation;
+                            if (!rayDirection.Unitize())
                             {
-                                scant = -Vector3d.ZAxis;
+                                rayDirection = -Vector3d.ZAxis;
                             }
-                            Ray3d scanRay = new Ray3d(cameraLocation, scant);
+                            Ray3d scanRay = new Ray3d(cameraLocation, rayDirection);
                             double hitDist = Intersection.MeshRay(warmedMesh, scanRay);
                             Point3d hitPt = new Point3d();
                             if (hitDist >= 0.0)

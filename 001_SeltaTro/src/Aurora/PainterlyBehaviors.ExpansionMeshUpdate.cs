@@ -91,9 +91,9 @@ namespace Aurora
                 {
 
                     var swA = new DiagStopwatch(DiagnosticsTimingsEnabled);
-                    var swTest = new DiagStopwatch(DiagnosticsTimingsEnabled);
+                    var swTotal = new DiagStopwatch(DiagnosticsTimingsEnabled);
                     bool updatedRhinoMesh = true;
-                    swTest.Start();
+                    swTotal.Start();
 
                     PainterlyBehaviors.DiagVerboseReset();
 
@@ -276,7 +276,7 @@ namespace Aurora
                         //Start Main Solver
                         if (enableGPU && !paint & activeFound || pinToggled && foldingBehaviour)
                         {
-                            int[] gpuErrors = new int[5];
+                            int[] gpuStageTimes = new int[5];
 
                             var swB = new DiagStopwatch(DiagnosticsVerboseEnabled);
                             swB.Start();
@@ -315,7 +315,7 @@ namespace Aurora
                             int aLength = 1;
 
                             swB.Stop();
-                            gpuErrors[0] = (int)swB.ElapsedMilliseconds;
+                            gpuStageTimes[0] = (int)swB.ElapsedMilliseconds;
                             swB.Restart();
                             colDist[0] = (float)CollisionDistance;
                             colDist[1] = (float)CollisionWeight;
@@ -357,7 +357,7 @@ namespace Aurora
                                 if (gpuActiveIndices.Length > 0)
                                 {
                                     swB.Stop();
-                                    gpuErrors[1] = (int)swB.ElapsedMilliseconds;
+                                    gpuStageTimes[1] = (int)swB.ElapsedMilliseconds;
                                     swB.Restart();
 
                                     Vector3 minBound = new Vector3(bbox.Min);
@@ -381,7 +381,7 @@ namespace Aurora
                                     gpuHash.CellSize = (float)CollisionDistance;
 
                                     swB.Stop();
-                                    gpuErrors[2] = (int)swB.ElapsedMilliseconds;
+                                    gpuStageTimes[2] = (int)swB.ElapsedMilliseconds;
                                     swB.Restart();
 
                                     // MouseForce
@@ -410,16 +410,16 @@ namespace Aurora
                                     pCompute.CalculateVectors(kernelCluster, gpuVerts, gpuActiveIndices, colDist, minBounds, gpuHash, offsets3D, halfedges, activeHE.ToArray(), bendingWeights, foldingBehaviour, pLines, mForce, vertexNeighbors, keys.ToArray(), pLineDirections, out edgeIndices);
 
                                     swB.Stop();
-                                    gpuErrors[3] = (int)swB.ElapsedMilliseconds;
+                                    gpuStageTimes[3] = (int)swB.ElapsedMilliseconds;
                                     swB.Restart();
 
                                     // get vectors
                                     swB.Stop();
-                                    gpuErrors[4] = (int)swB.ElapsedMilliseconds;
+                                    gpuStageTimes[4] = (int)swB.ElapsedMilliseconds;
                                     // The GPU timings come from the device-side counters on
-                                    // pCompute. gpuErrors holds the host-side stage times in
-                                    // milliseconds and does not hold error codes.
-                                    gpuDiagnostics = "\n|  GPU Diagnostics  |\n Device Time: " + pCompute.deviceTime.ToString() + "ms\n SpatialHash Time: " + pCompute.kernelTime.ToString() + "ms" + pCompute.kernelDescription + pCompute.kernelSort + "\n Search Time: " + pCompute.searchTime.ToString() + "ms" + pCompute.eulerianVals + "\n Bending Calc Time: " + pCompute.bendingCalcTime.ToString() + "ms\n Host Time: " + pCompute.hostTime.ToString() + "ms\n Total GPU Compute: " + pCompute.deviceTotalTime.ToString() + "ms\nActive Half Edges: " + activeHE.Count.ToString() + "\n \n Halfedge: " + gpuErrors[0].ToString() + "ms\n load data: " + gpuErrors[1].ToString() + "ms\n spatial hash: " + gpuErrors[2].ToString() + "ms\n wait for gpu: " + gpuErrors[3].ToString() + "ms\n add vectors: " + gpuErrors[4].ToString() + "ms";
+                                    // pCompute. gpuStageTimes holds the host-side stage times in
+                                    // milliseconds.
+                                    gpuDiagnostics = "\n|  GPU Diagnostics  |\n Device Time: " + pCompute.deviceTime.ToString() + "ms\n SpatialHash Time: " + pCompute.kernelTime.ToString() + "ms" + pCompute.kernelDescription + pCompute.kernelSort + "\n Search Time: " + pCompute.searchTime.ToString() + "ms" + pCompute.eulerianVals + "\n Bending Calc Time: " + pCompute.bendingCalcTime.ToString() + "ms\n Host Time: " + pCompute.hostTime.ToString() + "ms\n Total GPU Compute: " + pCompute.deviceTotalTime.ToString() + "ms\nActive Half Edges: " + activeHE.Count.ToString() + "\n \n Halfedge: " + gpuStageTimes[0].ToString() + "ms\n load data: " + gpuStageTimes[1].ToString() + "ms\n spatial hash: " + gpuStageTimes[2].ToString() + "ms\n wait for gpu: " + gpuStageTimes[3].ToString() + "ms\n add vectors: " + gpuStageTimes[4].ToString() + "ms";
 
                                     // On the GPU path, timing slot 4 reports the device bending
                                     // time, because BendingResistance is not run on the CPU in
@@ -518,7 +518,7 @@ namespace Aurora
                         string diag = "";
                         try
                         {
-                            int[] updateErrors = new int[5];
+                            int[] updateStageTimes = new int[5];
 
 
                             // The mesh is refreshed when vertices moved, when a key is held, or
@@ -550,7 +550,7 @@ namespace Aurora
                                                 int faceCount = Mesh.Faces.Count;
 
                                                 int[] activeFaces = new int[0];
-                                                bool needCpuFallback = false;
+                                                bool skipCpuFallback = false;
                                                 // normalsCalculated never changes from true, so the
                                                 // GPU normal pass depends only on searchIndices
                                                 // being non-empty.
@@ -594,13 +594,13 @@ namespace Aurora
                                                         faceC.deviceActiveFaceCount.CopyFromCPU(new int[] { 0 });
 
                                                         activeFaces = copiedActiveFaces;
-                                                        // Despite its name, needCpuFallback is true when the
-                                                        // GPU pass succeeded. That selects the
+                                                        // skipCpuFallback is true when the GPU pass
+                                                        // succeeded. That selects the
                                                         // UpdateMeshUnsafe overload that takes no explicit
                                                         // face list. If the pass fails or is skipped, the
                                                         // active faces are rebuilt on the CPU from
                                                         // vertex-face topology.
-                                                        needCpuFallback = true;
+                                                        skipCpuFallback = true;
 
                                                         DiagVerboseAppend("\nActive Face Scan: " + sw.ElapsedMilliseconds.ToString() + "ms");
                                                         sw.Restart();
@@ -610,7 +610,7 @@ namespace Aurora
                                                 {
                                                     eM = "\nNormal Calculation Error: " + ex.ToString();
                                                     error = true;
-                                                    needCpuFallback = false;
+                                                    skipCpuFallback = false;
                                                 }
 
                                                 // Store for external use
@@ -620,7 +620,7 @@ namespace Aurora
                                                 //so fall back to CPU active-face build.
                                                 try
                                                 {
-                                                    if (needCpuFallback)
+                                                    if (skipCpuFallback)
                                                     {
                                                         UpdateMeshUnsafe(Mesh, tempMesh, searchIndices, true);
                                                     }
@@ -664,7 +664,7 @@ namespace Aurora
                                             int faceCount = Mesh.Faces.Count;
 
                                             int[] activeFaces = new int[0];
-                                            bool needCpuFallback = false;
+                                            bool skipCpuFallback = false;
 
 
                                             try
@@ -704,22 +704,22 @@ namespace Aurora
                                                     faceC.deviceActiveFaceCount.CopyFromCPU(new int[] { 0 });
 
                                                     activeFaces = copiedActiveFaces;
-                                                    needCpuFallback = true;
+                                                    skipCpuFallback = true;
 
                                                     DiagVerboseAppend("\nActive Face Scan: " + sw.ElapsedMilliseconds.ToString() + "ms");
                                                     sw.Restart();
                                                 }
-                                                // In the polish path needCpuFallback ends up true
+                                                // In the polish path skipCpuFallback ends up true
                                                 // even when no vertex was active, so only an
                                                 // exception leads to the CPU-built face list.
-                                                needCpuFallback = true;
+                                                skipCpuFallback = true;
                                             }
                                             catch (System.Exception ex)
                                             {
                                                 eM = eM + "\nNormal Calculation Error: " + ex.ToString();
                                                 error = true;
 
-                                                needCpuFallback = false;
+                                                skipCpuFallback = false;
                                                 activeFaces = BuildActiveFacesFast(searchIndices, vFT, faceCount);
                                             }
 
@@ -731,7 +731,7 @@ namespace Aurora
                                             //so fall back to CPU active-face build.
                                             try
                                             {
-                                                if (needCpuFallback)
+                                                if (skipCpuFallback)
                                                 {
                                                     UpdateMeshUnsafe(Mesh, tempMesh, searchIndices, polish);
                                                 }
@@ -837,7 +837,7 @@ namespace Aurora
                                 // preview source for this update.
                                 Mesh meshClone = tempMesh.DuplicateMesh();
                                 Developability developability = new Developability();
-                                Vector3f[] FaceNormals = tempMesh.FaceNormals.ToArray();
+                                Vector3f[] faceNormals = tempMesh.FaceNormals.ToArray();
 
 
 
@@ -869,9 +869,9 @@ namespace Aurora
                                 {
                                     activeFacesArray.AddRange(localFaceBuckets[t]);
                                 }
-                                developability.CalculateEnergy(meshClone, FaceNormals, 1.2f, 1f, 1.6f, 1, aFT.AdjacentFaces, fV.FaceVerts, activeFacesArray.ToArray());
+                                developability.CalculateEnergy(meshClone, faceNormals, 1.2f, 1f, 1.6f, 1, aFT.AdjacentFaces, fV.FaceVerts, activeFacesArray.ToArray());
 
-                                Mesh = developability.PlanarizeMesh(meshClone, Mesh, FaceNormals, activeEdge, borderDist, edgeRange, vFT.FaceVertices, searchIndices.ToArray(), activeRange.ToArray());
+                                Mesh = developability.PlanarizeMesh(meshClone, Mesh, faceNormals, activeEdge, borderDist, edgeRange, vFT.FaceVertices, searchIndices.ToArray(), activeRange.ToArray());
 
                                 if (tempMesh.VertexColors.Count > 0)
                                 {
@@ -904,7 +904,7 @@ namespace Aurora
                             timing[6] = (int)swA.ElapsedMilliseconds;
                             swA.Reset();
 
-                            diag = diag + "\n Load Values" + updateErrors[0].ToString() + "\n Run Curvature Analysis" + updateErrors[1].ToString() + "\n Apply Color" + updateErrors[2].ToString();
+                            diag = diag + "\n Load Values" + updateStageTimes[0].ToString() + "\n Run Curvature Analysis" + updateStageTimes[1].ToString() + "\n Apply Color" + updateStageTimes[2].ToString();
                         }
                         catch (Exception ex)
                         {
@@ -919,9 +919,9 @@ namespace Aurora
                     }
                     // The total time and the snapshot are recorded even when a stage threw,
                     // because both catch blocks above record the exception without rethrowing it.
-                    swTest.Stop();
+                    swTotal.Stop();
 
-                    timing[7] = (int)swTest.ElapsedMilliseconds;
+                    timing[7] = (int)swTotal.ElapsedMilliseconds;
                     PainterlyBehaviors.DiagVerboseCommitSnapshot();
                     asyncTest = true;
                 });

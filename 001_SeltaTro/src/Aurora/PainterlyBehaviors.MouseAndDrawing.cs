@@ -72,9 +72,9 @@ namespace Aurora
             // interpolated.
             if(_pts.Branch(i).Count() > 0)
             {
-                Curve run1 = Curve.CreateInterpolatedCurve( _pts.Branch(i), 3);
-                if (run1 != null)
-                    mousePaths.Add(run1);
+                Curve path = Curve.CreateInterpolatedCurve( _pts.Branch(i), 3);
+                if (path != null)
+                    mousePaths.Add(path);
             }
         }
         }  
@@ -161,8 +161,8 @@ namespace Aurora
                    Point3d mVertex = new Point3d(painterlymesh.Mesh.Vertices[i].ToPoint3d());
                    Point3d mSample = samples[h];
                    double dist = mSample.DistanceTo(mVertex);
-                   double mRadInt = mRad;
-                   if (dist < mRadInt)
+                   double radius = mRad;
+                   if (dist < radius)
                         {
                             // Falloff here comes from the nearest stroke curve instead of the
                             // sample point, so the gain follows the whole stroke path.
@@ -181,13 +181,13 @@ namespace Aurora
                             }
                             // Clamping the distance to the radius keeps the falloff from going
                             // negative.
-                            if(cDist > mRadInt)
+                            if(cDist > radius)
                             {
-                                cDist = mRadInt;
+                                cDist = radius;
                             }
                             // Falloff is linear and divided by 8, so one sample adds at most
                             // 0.125; a vertex at half the radius gains 0.0625.
-                            double cDist01 = (1- (cDist/ mRadInt)) / 8;
+                            double cDist01 = (1- (cDist/ radius)) / 8;
                             if(keys[h] == 13)
                             {
                                 // On the key-13 path activeRange is incremented both here and
@@ -195,11 +195,11 @@ namespace Aurora
                                 painterlymesh.activeRange[i] += (float)cDist01;   
                                 if(h-1 >= 0)
                                 {
-                                    Vector3d run1 = samples[h] - samples[h-1];
-                                    run1.Unitize();
+                                    Vector3d strokeDir = samples[h] - samples[h-1];
+                                    strokeDir.Unitize();
                                     // The paint direction is nudged by 0.05 of the unit stroke
                                     // direction, scaled by the point-distance falloff.
-                                    painterlymesh.paintVecs[i] = painterlymesh.paintVecs[i] + run1 * (1- dist/mRadInt) * 0.05;
+                                    painterlymesh.paintVecs[i] = painterlymesh.paintVecs[i] + strokeDir * (1- dist/radius) * 0.05;
                                 }                           
                             }
                             painterlymesh.activeRange[i] += (float)cDist01;
@@ -236,18 +236,18 @@ namespace Aurora
                 Point3d mVertex = new Point3d(painterlymesh.Mesh.Vertices[i].ToPoint3d());
                 Point3d mSample = samples[h];
                 double dist = mSample.DistanceTo(mVertex);
-                double mRadInt = mRad;
-                if (dist < mRadInt)
+                double radius = mRad;
+                if (dist < radius)
                 {
-                    double cDist01 = (1- (dist/ mRadInt)) / 8;
+                    double cDist01 = (1- (dist/ radius)) / 8;
                     if(keys[h] == 0)
                     {
                         painterlymesh.activeRange[i] += (float)cDist01;
                         if(h-1 >= 0)
                         {
-                            Vector3d run1 = samples[h] - samples[h-1];
-                            run1.Unitize();
-                            painterlymesh.paintVecs[i] = painterlymesh.paintVecs[i] + run1 *0.05 * (1- dist/mRadInt);
+                            Vector3d strokeDir = samples[h] - samples[h-1];
+                            strokeDir.Unitize();
+                            painterlymesh.paintVecs[i] = painterlymesh.paintVecs[i] + strokeDir *0.05 * (1- dist/radius);
                         }
                     }
                     else if(keys[h] == 1)

@@ -16,35 +16,35 @@ namespace Aurora
         {
             base.AppendAdditionalComponentMenuItems(menu);
 
-            var item = new System.Windows.Forms.ToolStripMenuItem("GPU Acceleration");
-            item.Checked = runGPU;
+            var gpuItem = new System.Windows.Forms.ToolStripMenuItem("GPU Acceleration");
+            gpuItem.Checked = runGPU;
             // Menu items are rebuilt each time the menu opens, so Checked reflects the current
             // field and needs no update after a click.
-            item.Click += (s, e) => { runGPU = !runGPU; };
-            menu.Items.Add(item);
+            gpuItem.Click += (s, e) => { runGPU = !runGPU; };
+            menu.Items.Add(gpuItem);
 
-            var item2 = new System.Windows.Forms.ToolStripMenuItem("Paint Only");
-            item2.Checked = paintOnly;
-            item2.Click += (s, e) => { paintOnly = !paintOnly; };
-            menu.Items.Add(item2);
+            var paintOnlyItem = new System.Windows.Forms.ToolStripMenuItem("Paint Only");
+            paintOnlyItem.Checked = paintOnly;
+            paintOnlyItem.Click += (s, e) => { paintOnly = !paintOnly; };
+            menu.Items.Add(paintOnlyItem);
 
-            var item1 = new System.Windows.Forms.ToolStripMenuItem("Mouse Momentum");
-            item1.Checked = mouseForce;
-            item1.Click += (s, e) => { mouseForce = !mouseForce; };
-            menu.Items.Add(item1);
+            var mouseMomentumItem = new System.Windows.Forms.ToolStripMenuItem("Mouse Momentum");
+            mouseMomentumItem.Checked = mouseForce;
+            mouseMomentumItem.Click += (s, e) => { mouseForce = !mouseForce; };
+            menu.Items.Add(mouseMomentumItem);
 
-            var item3 = new System.Windows.Forms.ToolStripMenuItem("Polish Behaviour");
-            item3.Checked = polish;
-            item3.Click += (s, e) => { polish = !polish; };
-            menu.Items.Add(item3);
+            var polishItem = new System.Windows.Forms.ToolStripMenuItem("Polish Behaviour");
+            polishItem.Checked = polish;
+            polishItem.Click += (s, e) => { polish = !polish; };
+            menu.Items.Add(polishItem);
 
-             var item31 = new System.Windows.Forms.ToolStripMenuItem("Folding Behaviour");
-            item31.Checked = foldingBehaviour;
-            item31.Click += (s, e) => { foldingBehaviour = !foldingBehaviour; };
-            menu.Items.Add(item31);
+             var foldingItem = new System.Windows.Forms.ToolStripMenuItem("Folding Behaviour");
+            foldingItem.Checked = foldingBehaviour;
+            foldingItem.Click += (s, e) => { foldingBehaviour = !foldingBehaviour; };
+            menu.Items.Add(foldingItem);
 
             // top-level menu
-            var item4 = new System.Windows.Forms.ToolStripMenuItem("Spatial Search");
+            var spatialSearchItem = new System.Windows.Forms.ToolStripMenuItem("Spatial Search");
 
             // submenu 1
             var miSpatialHash = new System.Windows.Forms.ToolStripMenuItem("Spatial Hash");
@@ -80,19 +80,19 @@ namespace Aurora
                 RefreshSpatialSearchChecks();
             };
 
-            item4.DropDownItems.Add(miSpatialHash);
-            item4.DropDownItems.Add(miSparseEulerian);
+            spatialSearchItem.DropDownItems.Add(miSpatialHash);
+            spatialSearchItem.DropDownItems.Add(miSparseEulerian);
 
-            menu.Items.Add(item4);
+            menu.Items.Add(spatialSearchItem);
 
             // Runs once at menu build so the checks match the current state, and any stale
             // wire-box flag is cleared.
             RefreshSpatialSearchChecks();
 
-            var item5 = new System.Windows.Forms.ToolStripMenuItem("Freeze Border");
-            item5.Checked = activeEdge;
-            item5.Click += (s, e) => { activeEdge = !activeEdge; };
-            menu.Items.Add(item5);
+            var freezeBorderItem = new System.Windows.Forms.ToolStripMenuItem("Freeze Border");
+            freezeBorderItem.Checked = activeEdge;
+            freezeBorderItem.Click += (s, e) => { activeEdge = !activeEdge; };
+            menu.Items.Add(freezeBorderItem);
 
             menu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
 
@@ -376,19 +376,19 @@ namespace Aurora
             // GH_DocumentObject.Menu_AppendSeparator to add space between the base items and the ones you just created
             GH_DocumentObject.Menu_AppendSeparator(menu);
 
-            var durationModeItem = new System.Windows.Forms.ToolStripMenuItem("Diagnostics: Info");
-            AppendDiagnosticsMenuItem(durationModeItem, "Off", DiagnosticsMode.Off);
-            AppendDiagnosticsMenuItem(durationModeItem, "Basic", DiagnosticsMode.Basic);
-            AppendDiagnosticsMenuItem(durationModeItem, "Detailed", DiagnosticsMode.Detailed);
-            AppendDiagnosticsMenuItem(durationModeItem, "Extended", DiagnosticsMode.Extended);
-            menu.Items.Add(durationModeItem);
+            var diagnosticsModeItem = new System.Windows.Forms.ToolStripMenuItem("Diagnostics: Info");
+            AppendDiagnosticsMenuItem(diagnosticsModeItem, "Off", DiagnosticsMode.Off);
+            AppendDiagnosticsMenuItem(diagnosticsModeItem, "Basic", DiagnosticsMode.Basic);
+            AppendDiagnosticsMenuItem(diagnosticsModeItem, "Detailed", DiagnosticsMode.Detailed);
+            AppendDiagnosticsMenuItem(diagnosticsModeItem, "Extended", DiagnosticsMode.Extended);
+            menu.Items.Add(diagnosticsModeItem);
 
-            var durationRateItem = new System.Windows.Forms.ToolStripMenuItem("Diagnostics: Report Rate");
-            AppendDiagnosticsPollItem(durationRateItem, "5 fps (200ms)", 200);
-            AppendDiagnosticsPollItem(durationRateItem, "10 fps (100ms)", 100);
-            AppendDiagnosticsPollItem(durationRateItem, "20 fps (50ms)", 50);
-            AppendDiagnosticsPollItem(durationRateItem, "60 fps (16ms)", 16);
-            menu.Items.Add(durationRateItem);
+            var diagnosticsRateItem = new System.Windows.Forms.ToolStripMenuItem("Diagnostics: Report Rate");
+            AppendDiagnosticsPollItem(diagnosticsRateItem, "5 fps (200ms)", 200);
+            AppendDiagnosticsPollItem(diagnosticsRateItem, "10 fps (100ms)", 100);
+            AppendDiagnosticsPollItem(diagnosticsRateItem, "20 fps (50ms)", 50);
+            AppendDiagnosticsPollItem(diagnosticsRateItem, "60 fps (16ms)", 16);
+            menu.Items.Add(diagnosticsRateItem);
         }
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)

@@ -55,7 +55,7 @@ namespace Aurora
             fFall = 1;
             // The paint-force input (index 7) is only read when mouseForce is set. Otherwise
             // paintforce stays at the 0 assigned next.
-            bool readFibreMesh = mouseForce;
+            bool readPaintForce = mouseForce;
 
             paintforce = 0;
 
@@ -134,7 +134,7 @@ namespace Aurora
                 }
             }
 
-            if (readFibreMesh)
+            if (readPaintForce)
             {
                 DA.GetData(7, ref paintforce);
             }
@@ -1048,32 +1048,32 @@ namespace Aurora
                 {
                     if (inputMesh != null && inputMesh.IsValid)
                     {
-                        Mesh tmp;
+                        Mesh rayMesh;
                         if (intersectMesh == null || !intersectMesh.IsValid)
                         {
-                            tmp = inputMesh.DuplicateMesh();
-                            var bb = tmp.GetBoundingBox(false);
+                            rayMesh = inputMesh.DuplicateMesh();
+                            var bb = rayMesh.GetBoundingBox(false);
                             var camPos = RhinoDoc.ActiveDoc.Views.ActiveView.ActiveViewport.CameraLocation;
                             var dir = bb.Center - camPos;
                             if (!dir.Unitize()) dir = -Vector3d.ZAxis;
                             var ray = new Ray3d(camPos, dir);
-                            double t = Intersection.MeshRay(tmp, ray);
+                            double t = Intersection.MeshRay(rayMesh, ray);
                             Point3d hit = (t >= 0) ? ray.PointAt(t) : new Point3d(0, 0, 0);
-                            var centre = tmp.ClosestMeshPoint(mouseSample, 50);
+                            var centre = rayMesh.ClosestMeshPoint(mouseSample, 50);
                             inputMesh.NormalAt(centre);
                         }
                         else
                         {
                             // The existing ray mesh is updated in place, only at activeVerts when
                             // given, otherwise at all vertices.
-                            tmp = intersectMesh;
+                            rayMesh = intersectMesh;
                             if (activeVerts != null && activeVerts.Count > 0)
                             {
-                                UpdateMeshVerticesUnsafe(tmp, inputMesh, activeVerts);
+                                UpdateMeshVerticesUnsafe(rayMesh, inputMesh, activeVerts);
                             }
                             else
                             {
-                                UpdateMeshVerticesUnsafe(tmp, inputMesh);
+                                UpdateMeshVerticesUnsafe(rayMesh, inputMesh);
                             }
                         }
                         try
@@ -1081,13 +1081,13 @@ namespace Aurora
                             _isWarmingMesh = false;
                             // Assigned on both paths, so the first call also stores the new
                             // duplicate.
-                            intersectMesh = tmp;
+                            intersectMesh = rayMesh;
                             _isWarmComplete = true;
                         }
                         catch
                         {
                             _isWarmingMesh = false;
-                            intersectMesh = tmp;
+                            intersectMesh = rayMesh;
                             _isWarmComplete = true;
                         }
                     }

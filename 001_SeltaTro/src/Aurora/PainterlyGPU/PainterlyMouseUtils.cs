@@ -347,11 +347,11 @@ namespace Aurora.PainterlyGPU
                 mouseIndices[s] = new List<int>();
                 int numThreads = 32;
 
-                List<int>[] localFaceBuckets = new List<int>[numThreads];
+                List<int>[] localVertexBuckets = new List<int>[numThreads];
 
                 for (int t = 0; t < numThreads; t++)
                 {
-                    localFaceBuckets[t] = new List<int>();
+                    localVertexBuckets[t] = new List<int>();
                 }
 
                 int searchCount = vertCount;
@@ -361,7 +361,7 @@ namespace Aurora.PainterlyGPU
                     // so on, which together cover the whole range with no overlap.
                     int startIndex = (t * searchCount) / numThreads;
                     int endIndex = ((t + 1) * searchCount) / numThreads;
-                    List<int> localBucket = localFaceBuckets[t];
+                    List<int> localBucket = localVertexBuckets[t];
 
                     for (int i = startIndex; i < endIndex; i++)
                     {
@@ -375,7 +375,7 @@ namespace Aurora.PainterlyGPU
 
                 for (int t = 0; t < numThreads; t++)
                 {
-                    mouseIndices[s].AddRange(localFaceBuckets[t]);
+                    mouseIndices[s].AddRange(localVertexBuckets[t]);
                 }
 
             }
@@ -443,11 +443,11 @@ namespace Aurora.PainterlyGPU
                                     mw *= -1;
 
 
-                                Vector3d vecs2 = mw * camVecs[j];
+                                Vector3d pushVec = mw * camVecs[j];
 
-                                vecs2 *= PainterlyBehaviors.sculptingForce;
+                                pushVec *= PainterlyBehaviors.sculptingForce;
 
-                                vecs[i] += vecs2;
+                                vecs[i] += pushVec;
 
                                 updateVecs = true;
                                 mflags[i] = true;
@@ -514,11 +514,11 @@ namespace Aurora.PainterlyGPU
 
                         }
 
-                        Curve[] curve1 = Curve.JoinCurves(nakedCrvs);
+                        Curve[] joinedEdges = Curve.JoinCurves(nakedCrvs);
                         double closestDist = double.MaxValue;
-                        for (int k = 0; k < curve1.Length; k++)
+                        for (int k = 0; k < joinedEdges.Length; k++)
                         {
-                            Curve c = curve1[k];
+                            Curve c = joinedEdges[k];
                             double cParam = -1;
                             c.ClosestPoint(painterlymesh.Mesh.Vertices[i].ToPoint3d(), out cParam);
 

@@ -259,11 +259,11 @@ namespace PainterlyExpansion.PainterlyGPU
             // — start multithreaded scan —
             int numThreads = 32;
             // Each slice writes to its own list, so Parallel.For needs no locking.
-            var localFaceBuckets = new List<int>[numThreads];
+            var localVertexBuckets = new List<int>[numThreads];
 
             for (int i = 0; i < numThreads; i++)
             {
-                localFaceBuckets[i] = new List<int>();
+                localVertexBuckets[i] = new List<int>();
             }
             int vertCount = dFlags.Length;
             Parallel.For(0, numThreads, t =>
@@ -273,7 +273,7 @@ namespace PainterlyExpansion.PainterlyGPU
                 // Slices never overlap and together cover every vertex.
                 int start = t * vertCount / numThreads;
                 int end = (t + 1) * vertCount / numThreads;
-                var bucket = localFaceBuckets[t];
+                var bucket = localVertexBuckets[t];
                 for (int v = start; v < end; v++)
                 {
                     // Only vertices whose flag is above zero are collected.
@@ -282,15 +282,15 @@ namespace PainterlyExpansion.PainterlyGPU
                 }
             });
 
-            // now merge all threads’ faces into one List<int>
+            // now merge all threads’ vertices into one List<int>
 
-            var rebuildFaces = new List<int>();
+            var rebuildVertices = new List<int>();
             // Lists are merged in slice order, so the resulting indices stay ascending.
             for (int i = 0; i < numThreads; i++)
             {
-                rebuildFaces.AddRange(localFaceBuckets[i]);
+                rebuildVertices.AddRange(localVertexBuckets[i]);
             }
-            rebuildIndices = rebuildFaces;
+            rebuildIndices = rebuildVertices;
             timer.Stop();
             PainterlyBehaviors.timingDiagnostics += "\nUser PaintVecs & Input Flag Processing Time: " + Math.Round(timer.Elapsed.TotalMilliseconds, 2).ToString() + "ms";
             timer.Restart();

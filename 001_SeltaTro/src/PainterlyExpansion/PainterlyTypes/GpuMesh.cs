@@ -114,16 +114,16 @@ namespace PainterlyExpansion.PainterlyTypes
             // 100, chunk 0 covers 0..2 and chunk 1 covers 3..5 (100/32 = 3, 200/32 = 6). (t + 1) *
             // edgeCount must stay within int range.
             int numThreads = 32;
-            List<int>[] localFaceBuckets = new List<int>[numThreads];
+            List<int>[] localEdgeBuckets = new List<int>[numThreads];
             for(int i=0; i<numThreads; i++)
             {
-                localFaceBuckets[i] = new List<int>();
+                localEdgeBuckets[i] = new List<int>();
             }
             Parallel.For(0, numThreads, t =>
             {
                 int start = t * edgeCount / numThreads;
                 int end = (t + 1) * edgeCount / numThreads;
-                var current = localFaceBuckets[t];
+                var current = localEdgeBuckets[t];
                 for (int i = start; i < end; i++)
                 {
                     // activeRange is indexed by topology vertex and must cover every index stored
@@ -140,7 +140,7 @@ namespace PainterlyExpansion.PainterlyTypes
             // would give.
             for(int i=0; i<numThreads; i++)
             {
-                activeEdges.AddRange(localFaceBuckets[i]);
+                activeEdges.AddRange(localEdgeBuckets[i]);
             }
 
             return activeEdges;

@@ -74,12 +74,12 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
             {
                 // FaceVertices[i, j] is used here as a face index into hostFaceNormals, not as a
                 // vertex index.
-                int faceVertIndex = 0;
+                int faceIndex = 0;
 
-                var faceEdgeCount = vertexList.hostVertexFaceTopology.FaceCount[i];
+                var faceCount = vertexList.hostVertexFaceTopology.FaceCount[i];
                 // A vertex with no attached faces gets +Z instead of a zero vector, which
                 // Normalize could not handle.
-                if (faceEdgeCount <= 0)
+                if (faceCount <= 0)
                 {
                     vertexNormals[i] = new PainterlyExpansion.PainterlyTypes.Vector3(0f, 0f, 1f);
                     return;
@@ -87,18 +87,18 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
 
                 PainterlyExpansion.PainterlyTypes.Vector3 normalSum = new PainterlyExpansion.PainterlyTypes.Vector3();
 
-                for (int j = 0; j < faceEdgeCount; j++)
+                for (int j = 0; j < faceCount; j++)
                 {
-                    faceVertIndex = vertexList.hostVertexFaceTopology.FaceVertices[i, j];
+                    faceIndex = vertexList.hostVertexFaceTopology.FaceVertices[i, j];
                     // Negative entries are padding and are skipped, but they still count toward
                     // the divisor below; the later Normalize removes that scaling.
-                    if (faceVertIndex < 0) continue;
+                    if (faceIndex < 0) continue;
 
-                    normalSum += faceNormals.hostFaceNormals[faceVertIndex];
+                    normalSum += faceNormals.hostFaceNormals[faceIndex];
                 }
 
                 // Normalize accumulated sum into current vertex normal
-                normalSum /= faceEdgeCount;
+                normalSum /= faceCount;
                 // The division only scales the sum, so the direction comes from the sum itself;
                 // opposite face normals that cancel give a zero sum.
                 vertexNormals[i] = PainterlyExpansion.PainterlyTypes.Vector3.Normalize(normalSum);

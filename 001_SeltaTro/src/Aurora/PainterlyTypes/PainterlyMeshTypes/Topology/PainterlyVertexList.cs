@@ -432,7 +432,7 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
                 }
 
                 var p = m.Vertices.Point3dAt(i);
-                double bestDistSq = double.MaxValue;
+                double bestDist = double.MaxValue;
                 double searchRadius = initialRadius;
                 bool found = false;
 
@@ -458,10 +458,8 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
                         foreach (int ci in candidates)
                         {
                             var candidatePt = nakedVertexPts[ci];
-                            // Despite the name bestDistSq, the value stored is a plain distance,
-                            // not a squared one.
                             double d = p.DistanceTo(candidatePt);
-                            if (d < bestDistSq) bestDistSq = d;
+                            if (d < bestDist) bestDist = d;
                         }
                         found = true;
                         break;
@@ -473,7 +471,7 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
 
                 // A vertex with no border point found within 16 tries gets 0, the same value as a
                 // border vertex.
-                result[i] = bestDistSq == double.MaxValue ? 0f : (float)bestDistSq;
+                result[i] = bestDist == double.MaxValue ? 0f : (float)bestDist;
             });
 
             return result;
