@@ -788,7 +788,7 @@ private int[] BuildActiveFacesFast(IReadOnlyList<int> searchList, PainterlyExpan
             int v = searchList[i];
 
             // inner loop over k
-			for (int k = 0; k < vk_shift; k++)
+			for (int k = 0; k < 16; k++)
 			{
 				int f = vFT.FaceVertices[v, k];
 				if (f == -1) break; // end of this vertex's incident faces
