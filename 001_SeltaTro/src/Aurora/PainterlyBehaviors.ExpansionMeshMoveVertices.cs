@@ -66,7 +66,7 @@ namespace Aurora
                             }
                             if (foldingBehaviour)
                             {
-                                parameters[6] = (float)1; // folding behaviour
+                                parameters[6] = 1; // folding behaviour
                             }
                             // The number of iterations since the last GPU sample batch. Fewer than
                             // 15 sets flag 7, which tells the kernel the strokes are arriving
@@ -262,12 +262,12 @@ namespace Aurora
                                 parameters[5] = (float)mForce; // push force
                                 if (foldingBehaviour)
                                 {
-                                    parameters[6] = (float)1; // folding behaviour
+                                    parameters[6] = 1; // folding behaviour
                                 }
 
                                 if (kDown)
                                 {
-                                    parameters[7] = (float)1; // smoothing behaviour
+                                    parameters[7] = 1; // smoothing behaviour
                                    
                                 }
                               
@@ -275,12 +275,12 @@ namespace Aurora
                                 parameters[8] = (float)paintforce; // paint force
                                 if (mouseForce)
                                 {
-                                    parameters[9] = (float)1; // paint active
+                                    parameters[9] = 1; // paint active
                                 }
 
                                 if (eulerianBehaviour)
                                 {
-                                    parameters[10] = (float)1; // painterly behaviour
+                                    parameters[10] = 1; // painterly behaviour
                                 }
 
                                 stage = "Copying Vectors To Device";
@@ -304,7 +304,7 @@ namespace Aurora
                             {
                                 Parallel.For(0, moveList.Count, i =>
                                 {
-                                    int index = (int)moveList[i];
+                                    int index = moveList[i];
                                     // moveVecs is indexed by vertex index, not by position in
                                     // moveList. This assumes the kernel returns one vector per
                                     // mesh vertex.
@@ -365,7 +365,7 @@ namespace Aurora
                     {
                         Parallel.For(0, moveList.Count, i =>
                         {
-                            int index = (int)moveList[i];
+                            int index = moveList[i];
                             // A vertex with zero total weight got no spring or bending force.
                             // Dividing by its weight would give NaN, so it moves only through
                             // sculpting.

@@ -893,7 +893,7 @@ namespace Aurora
                                 // Each edge is made of two halfedges, so the edge count is the
                                 // halfedge count halved. For example, 600 halfedges give 300
                                 // edges.
-                                activeEdgeList = PainterlyExpansion.PainterlyTypes.EdgeTopology.GetActiveEdges(topoVerts, activeRange, searchIndices, (int)Mesh.Halfedges.Count / 2, tempMesh.Vertices.Count);
+                                activeEdgeList = PainterlyExpansion.PainterlyTypes.EdgeTopology.GetActiveEdges(topoVerts, activeRange, searchIndices, Mesh.Halfedges.Count / 2, tempMesh.Vertices.Count);
 
 
 

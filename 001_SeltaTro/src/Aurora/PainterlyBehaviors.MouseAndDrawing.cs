@@ -588,7 +588,7 @@ namespace Aurora
                 normals[i * 3 + 2] = nV.Z;                 
                 if (paintShaderMode)
                 {
-                    float r01 = Clamp01((float)painterlyMesh.activeRange[i]);
+                    float r01 = Clamp01(painterlyMesh.activeRange[i]);
                     // Shader: clr stored as negative in attributedColor.a => activeRange = -_attributedColor.a
                     colors[i * 4 + 3] = -(r01 + 1e-6f);
                 }
@@ -624,18 +624,18 @@ namespace Aurora
                 int idx = activeVerts[i];
 
                 var p = mesh.Vertices[idx];
-                positions[idx * 3 + 0] = (float)p.X;
-                positions[idx * 3 + 1] = (float)p.Y;
-                positions[idx * 3 + 2] = (float)p.Z;
+                positions[idx * 3 + 0] = p.X;
+                positions[idx * 3 + 1] = p.Y;
+                positions[idx * 3 + 2] = p.Z;
 
                 var nV = mesh.Normals[idx];
-                normals[idx * 3 + 0] = (float)nV.X;
-                normals[idx * 3 + 1] = (float)nV.Y;
-                normals[idx * 3 + 2] = (float)nV.Z;
+                normals[idx * 3 + 0] = nV.X;
+                normals[idx * 3 + 1] = nV.Y;
+                normals[idx * 3 + 2] = nV.Z;
 
                 if (paintShaderMode)
                 {
-                    float r01 = Clamp01((float)painterlyMesh.activeRange[idx]);
+                    float r01 = Clamp01(painterlyMesh.activeRange[idx]);
                     colors[idx * 4 + 3] = -(r01 + 1e-6f);
                 }
                 else

@@ -754,11 +754,11 @@ namespace Aurora
 
                         // Progress messages from the mesh build are passed straight to the
                         // component message.
-                        painterlyMesh = new PainterlyExpansionMesh(_mesh, attMesh, token, (Action<string>)(msg =>
+                        painterlyMesh = new PainterlyExpansionMesh(_mesh, attMesh, token, msg =>
                         {
                             _resetStatus = msg;
                             Message = _resetStatus;
-                        }));
+                        });
 
                         mousePaths = new List<Rhino.Geometry.Curve>();
                         mousePositions = new List<Point3d>();
