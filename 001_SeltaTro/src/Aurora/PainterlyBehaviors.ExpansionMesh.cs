@@ -577,8 +577,7 @@ namespace Aurora
                     {
                         gpuVecs[i] = new(totalWeightedMoves[i]);
                     });
-                    var inputVecs = gpuVecs;
-                    pCompute.painterlyMesh.MotionVectors.updateMotionVectorData(inputVecs, _lastContext.GetAccelerator());
+                    pCompute.painterlyMesh.MotionVectors.updateMotionVectorData(gpuVecs, _lastContext.GetAccelerator());
                     stopwatch.Stop();
                     _ResetTimer += $"\nVariable Build Time: {stopwatch.ElapsedMilliseconds:F2}";
                     stopwatch.Restart();

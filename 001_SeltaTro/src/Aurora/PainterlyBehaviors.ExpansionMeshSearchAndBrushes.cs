@@ -716,19 +716,17 @@ public Mesh UpdateRhinoMesh(PlanktonMesh pMesh, Mesh m, List<Rhino.Geometry.Poin
 		Parallel.For(0, splitFaceList.Count, i =>
 		{   
 			var realIndex = splitFaceList[i];
-		
-			var faceIndexLog = realIndex;
 
 			try {
-				int a = pMesh.Halfedges[pMesh.Faces[faceIndexLog].FirstHalfedge].StartVertex;
-				int b = pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[faceIndexLog].FirstHalfedge].NextHalfedge].StartVertex;
-				int c = pMesh.Halfedges[pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[faceIndexLog].FirstHalfedge].NextHalfedge].NextHalfedge].StartVertex;
+				int a = pMesh.Halfedges[pMesh.Faces[realIndex].FirstHalfedge].StartVertex;
+				int b = pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[realIndex].FirstHalfedge].NextHalfedge].StartVertex;
+				int c = pMesh.Halfedges[pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[realIndex].FirstHalfedge].NextHalfedge].NextHalfedge].StartVertex;
 				m.Faces.SetFace(realIndex, new MeshFace(a, b, c));
 			} catch (Exception e) {
 				// fallback: read start vertices directly
-				int a = pMesh.Halfedges[pMesh.Faces[faceIndexLog].FirstHalfedge].StartVertex;
-				int b = pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[faceIndexLog].FirstHalfedge].NextHalfedge].StartVertex;
-				int c = pMesh.Halfedges[pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[faceIndexLog].FirstHalfedge].NextHalfedge].NextHalfedge].StartVertex;
+				int a = pMesh.Halfedges[pMesh.Faces[realIndex].FirstHalfedge].StartVertex;
+				int b = pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[realIndex].FirstHalfedge].NextHalfedge].StartVertex;
+				int c = pMesh.Halfedges[pMesh.Halfedges[pMesh.Halfedges[pMesh.Faces[realIndex].FirstHalfedge].NextHalfedge].NextHalfedge].StartVertex;
 				m.Faces.SetFace(realIndex, new MeshFace(a, b, c));
 			}
 		});

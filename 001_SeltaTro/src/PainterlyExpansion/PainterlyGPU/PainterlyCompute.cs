@@ -673,8 +673,7 @@ namespace PainterlyExpansion.PainterlyGPU
             out float[] curvatureOut )
         {
 
-            Vector3[] gpuVertsHost = verts;
-            var gpuVerts = accelerator.Allocate1D(gpuVertsHost);
+            var gpuVerts = accelerator.Allocate1D(verts);
             var gpuNormals= accelerator.Allocate1D(normals);
             var gpuCurves = accelerator.Allocate1D(gpuCurvature);
             // The launch count is taken from the normals length. Connectivity comes from the
