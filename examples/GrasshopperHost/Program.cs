@@ -43,7 +43,7 @@ static class Program
         viewport.SetCameraLocations(box.Center, box.Center + new Vector3d(0, 0, box.Diagonal.Length));
         var centre = new Point2d(viewport.Bounds.Width / 2.0, viewport.Bounds.Height / 2.0);
 
-        User32.Keyboard.SetKeyDown(0x11, true);   // Ctrl: paint
+        User32.Keyboard.SetKeyDown(PainterlyBehaviors.vk_control, true);   // Ctrl: paint
         Set(component, 0, true);
         component.ExpireSolution(true);
         // Each growth step runs in the background; the solutions in between only queue brush samples.
@@ -54,7 +54,7 @@ static class Program
             doc.ProcessSolutions(1000);
             Draw(component, viewport);
         }
-        User32.Keyboard.SetKeyDown(0x11, false);
+        User32.Keyboard.SetKeyDown(PainterlyBehaviors.vk_control, false);
         // Growth goes on in the painted region after the key is let go.
         while (Steps() < 2 * passes)
             doc.ProcessSolutions(1000);

@@ -717,7 +717,7 @@ namespace Aurora
             {
                 _eulerianWireStream = new GLSLViewModel.StreamMeshData(eulerianWireVertexCount)
                 {
-                    DrawModeOverride = 1u,
+                    DrawModeOverride = (uint)GLSLViewModel.StreamDataDrawMode.Lines,
                     PassId = 2,
                 };
                 _eWirePos = new float[eulerianWireVertexCount * 3];
@@ -921,7 +921,7 @@ namespace Aurora
                 }
                 // Rejects a direction too short to unitize, so a point at the camera location
                 // never yields a zero or invalid brush direction.
-                if (!rayDirection.IsValid || rayDirection.Length <= 2.3283064365386963E-10 || !rayDirection.Unitize())
+                if (!rayDirection.IsValid || rayDirection.Length <= RhinoMath.ZeroTolerance || !rayDirection.Unitize())
                 {
                     ClearPrevDepthMouseCache();
                     return false;

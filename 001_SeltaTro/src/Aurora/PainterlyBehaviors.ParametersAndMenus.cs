@@ -417,7 +417,7 @@ namespace Aurora
                     // The stored integer is clamped to 0..3 so a corrupt or out-of-range value
                     // still maps to one of the four menu modes; the static copy is updated too
                     // because the verbose helpers read only the static field.
-                    _diagnosticsMode = (DiagnosticsMode)Math.Max(0, Math.Min(3, diag));
+                    _diagnosticsMode = (DiagnosticsMode)Math.Max((int)DiagnosticsMode.Off, Math.Min((int)DiagnosticsMode.Extended, diag));
                     s_diagnosticsMode = _diagnosticsMode;
                 }
 

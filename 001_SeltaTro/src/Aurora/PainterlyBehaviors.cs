@@ -127,7 +127,7 @@ namespace Aurora
         /// Virtual-key codes for Ctrl, Alt, Shift, P, X, 1, 2, 3, '=' and numpad '-'. vk_bools
         /// holds one pressed flag per entry, so both lists must keep the same length and order.
         /// </summary>
-        public List<int> vk_keys = new List<int> { 0x11, 0x12, 0x10, 0x50, 0x58, 0x31, 0x32, 0x33, 0xBB, 0x6D };
+        public List<int> vk_keys = new List<int> { vk_control, vk_alt, vk_shift, 0x50, 0x58, 0x31, 0x32, 0x33, 0xBB, 0x6D };
         public List<int> vk_Combos;
         /// <summary>
         /// Parallel to vk_keys by index; adding a key to one list without the other misaligns every
