@@ -134,9 +134,9 @@ namespace Aurora.PainterlyGPU
 
             float sculptForce = userParams[3];
 
-            bool shiftToggle = false;
+            bool paintMomentum = false;
             if (userParams[5] > 0.0f)
-                shiftToggle = true;
+                paintMomentum = true;
 
             if (activeRange[ind] > 0.0f)
             {
@@ -183,10 +183,10 @@ namespace Aurora.PainterlyGPU
                             if (activeRange[ind] > 1)
                                 activeRange[ind] = 1;
 
-                            // With shift held, key 0 samples push paint along the stroke direction
-                            // taken from consecutive samples. Normalizing a zero-length step gives
-                            // NaN, which the checks below filter out.
-                            if (shiftToggle == true)
+                            // With a paint force set (Mouse Momentum), key 0 samples push paint along
+                            // the stroke direction taken from consecutive samples. Normalizing a
+                            // zero-length step gives NaN, which the checks below filter out.
+                            if (paintMomentum == true)
                             {
                                 if((keys[i] == 0) && (keys[i] != 1))
                                 {
