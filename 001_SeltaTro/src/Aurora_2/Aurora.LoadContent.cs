@@ -224,34 +224,34 @@ namespace Aurora_2
                     // The file is rewritten in the same layout the read branch expects, so the
                     // next start skips the texture sampling.
                     FileStream fs = File.Create(fileName);
-                    BinaryWriter br = new BinaryWriter(fs);
+                    BinaryWriter bw = new BinaryWriter(fs);
                     // This assumes exactly 950 stars were just added to an empty
                     // menuFaction.Stars. Extra earlier entries would shift which orders get saved.
                     for (int x = 0; x < 950; x++)
                     {
-                        br.Write(menuFaction.Stars[x].MyOrder.Position.X);
-                        br.Write(menuFaction.Stars[x].MyOrder.Position.Y);
+                        bw.Write(menuFaction.Stars[x].MyOrder.Position.X);
+                        bw.Write(menuFaction.Stars[x].MyOrder.Position.Y);
                     }
                     for (int x = 0; x < 500; x++)
                     {
-                        br.Write(mainMenuStars[x].topLeftPos.X);
-                        br.Write(mainMenuStars[x].topLeftPos.Y);
-                        br.Write(mainMenuStars[x].topMidPos.X);
-                        br.Write(mainMenuStars[x].topMidPos.Y);
-                        br.Write(mainMenuStars[x].topRightPos.X);
-                        br.Write(mainMenuStars[x].topRightPos.Y);
-                        br.Write(mainMenuStars[x].bottomLeftPos.X);
-                        br.Write(mainMenuStars[x].bottomLeftPos.Y);
-                        br.Write(mainMenuStars[x].bottomMidPos.X);
-                        br.Write(mainMenuStars[x].bottomMidPos.Y);
-                        br.Write(mainMenuStars[x].bottomRightPos.X);
-                        br.Write(mainMenuStars[x].bottomRightPos.Y);
-                        br.Write(mainMenuStars[x].creditsPos.X);
-                        br.Write(mainMenuStars[x].creditsPos.Y);
-                        br.Write(mainMenuStars[x].exitPos.X);
-                        br.Write(mainMenuStars[x].exitPos.Y);
+                        bw.Write(mainMenuStars[x].topLeftPos.X);
+                        bw.Write(mainMenuStars[x].topLeftPos.Y);
+                        bw.Write(mainMenuStars[x].topMidPos.X);
+                        bw.Write(mainMenuStars[x].topMidPos.Y);
+                        bw.Write(mainMenuStars[x].topRightPos.X);
+                        bw.Write(mainMenuStars[x].topRightPos.Y);
+                        bw.Write(mainMenuStars[x].bottomLeftPos.X);
+                        bw.Write(mainMenuStars[x].bottomLeftPos.Y);
+                        bw.Write(mainMenuStars[x].bottomMidPos.X);
+                        bw.Write(mainMenuStars[x].bottomMidPos.Y);
+                        bw.Write(mainMenuStars[x].bottomRightPos.X);
+                        bw.Write(mainMenuStars[x].bottomRightPos.Y);
+                        bw.Write(mainMenuStars[x].creditsPos.X);
+                        bw.Write(mainMenuStars[x].creditsPos.Y);
+                        bw.Write(mainMenuStars[x].exitPos.X);
+                        bw.Write(mainMenuStars[x].exitPos.Y);
                     }
-                    br.Close();
+                    bw.Close();
                 }
             }
             catch

@@ -120,38 +120,38 @@ namespace Aurora_2
                 // saveHighScores exactly.
                 if (File.Exists(scorePath2))
                 {
-                    FileStream command = File.Open(scorePath2, FileMode.Open, FileAccess.Read);
-                    BinaryReader bWriter = new BinaryReader(command);
+                    FileStream scoreFile = File.Open(scorePath2, FileMode.Open, FileAccess.Read);
+                    BinaryReader reader = new BinaryReader(scoreFile);
 
                     for (int i = 15; i < 18; i++)
                     {
-                        highscores[i] = bWriter.ReadInt32();
-                        beaten[i] = bWriter.ReadBoolean();
+                        highscores[i] = reader.ReadInt32();
+                        beaten[i] = reader.ReadBoolean();
                     }
 
-                    bWriter.Close();
-                    command.Close();
+                    reader.Close();
+                    scoreFile.Close();
                 }
                 else
                 {
 
                     // When the file is missing, it is created with zeroed, unbeaten slots. The
                     // in-memory arrays are set to the same values, so file and memory agree.
-                    FileStream command = File.Create(scorePath2);
-                    BinaryWriter bWriter = new BinaryWriter(command);
+                    FileStream scoreFile = File.Create(scorePath2);
+                    BinaryWriter writer = new BinaryWriter(scoreFile);
 
                     for (int i = 15; i < 18; i++)
                     {
-                        bWriter.Write(0);
+                        writer.Write(0);
                         highscores[i] = 0;
 
-                        bWriter.Write(false);
+                        writer.Write(false);
                         beaten[i] = false;
 
                     }
 
-                    bWriter.Close();
-                    command.Close();
+                    writer.Close();
+                    scoreFile.Close();
 
                 }
 
@@ -162,16 +162,16 @@ namespace Aurora_2
                 // in all. Reordering any field breaks existing files.
                 if (File.Exists(scorePath))
                 {
-                    FileStream command = File.Open(scorePath, FileMode.Open, FileAccess.Read);
-                    BinaryReader bWriter = new BinaryReader(command);
+                    FileStream scoreFile = File.Open(scorePath, FileMode.Open, FileAccess.Read);
+                    BinaryReader reader = new BinaryReader(scoreFile);
 
-                    menuHintsShown = bWriter.ReadInt32();
-                    lastSelectedMenu = (MenuState)bWriter.ReadInt32();
-                    speedModeOn = bWriter.ReadBoolean();
+                    menuHintsShown = reader.ReadInt32();
+                    lastSelectedMenu = (MenuState)reader.ReadInt32();
+                    speedModeOn = reader.ReadBoolean();
                     // The radius is stored as an Int32, so any fractional part is lost when it is
                     // saved and loaded again.
-                    mouseSelectionRadius = (float)bWriter.ReadInt32();
-                    numGamesWon = bWriter.ReadInt32();
+                    mouseSelectionRadius = (float)reader.ReadInt32();
+                    numGamesWon = reader.ReadInt32();
                     // Reaching 20 wins unlocks speed mode even when the marker file is absent.
                     if (numGamesWon >= 20)
                         speedModeEnabled = true;
@@ -179,43 +179,43 @@ namespace Aurora_2
 
                     for (int i = 0; i < 15; i++)
                     {
-                        highscores[i] = bWriter.ReadInt32();
-                        beaten[i] = bWriter.ReadBoolean();
+                        highscores[i] = reader.ReadInt32();
+                        beaten[i] = reader.ReadBoolean();
                     }
 
-                    bWriter.Close();
-                    command.Close();
+                    reader.Close();
+                    scoreFile.Close();
                 }
                 else
                 {
                     // The defaults written here must keep the same field order and types as the
                     // read branch above. They are false for speed mode, 120 for the selection
                     // radius and 0 wins.
-                    FileStream command = File.Create(scorePath);
-                    BinaryWriter bWriter = new BinaryWriter(command);
+                    FileStream scoreFile = File.Create(scorePath);
+                    BinaryWriter writer = new BinaryWriter(scoreFile);
 
-                    bWriter.Write(menuHintsShown);
-                    bWriter.Write((int)lastSelectedMenu);
-                    bWriter.Write(false);
+                    writer.Write(menuHintsShown);
+                    writer.Write((int)lastSelectedMenu);
+                    writer.Write(false);
                     // 120 is written as an Int32, matching the (int) cast used when saving the
                     // float radius.
-                    bWriter.Write(120);
-                    bWriter.Write(0);
+                    writer.Write(120);
+                    writer.Write(0);
                     numGamesWon = 0;
                     mouseSelectionRadius = 120f;
 
                     for (int i = 0; i < 15; i++)
                     {
-                        bWriter.Write(0);
+                        writer.Write(0);
                         highscores[i] = 0;
 
-                        bWriter.Write(false);
+                        writer.Write(false);
                         beaten[i] = false;
 
                     }
 
-                    bWriter.Close();
-                    command.Close();
+                    writer.Close();
+                    scoreFile.Close();
 
                 }
 
@@ -233,59 +233,59 @@ namespace Aurora_2
 
         void saveHighScores()
         {
-            string Path = "Content\\aurorascores.data";
-            string Path2 = "Content\\aurorascores2.data";
-            string path3 = "Content\\SpeedModeEnabled";
+            string scorePath = "Content\\aurorascores.data";
+            string scorePath2 = "Content\\aurorascores2.data";
+            string speedPath = "Content\\SpeedModeEnabled";
             
             try
             {
                 // The second file is rewritten first. File.Create truncates, so each file always
                 // holds exactly the current values.
-                FileStream command2 = File.Create(Path2);
-                BinaryWriter bWriter2 = new BinaryWriter(command2);
+                FileStream scoreFile2 = File.Create(scorePath2);
+                BinaryWriter writer2 = new BinaryWriter(scoreFile2);
 
                 for (int i = 15; i < 18; i++)
                 {
-                    bWriter2.Write(highscores[i]);
-                    bWriter2.Write(beaten[i]);
+                    writer2.Write(highscores[i]);
+                    writer2.Write(beaten[i]);
                 }
 
-                bWriter2.Close();
-                command2.Close();
+                writer2.Close();
+                scoreFile2.Close();
 
                 // The marker file is written once 20 wins are reached. Initialize then enables
                 // speed mode from its mere presence.
                 if (numGamesWon >= 20)
                 {
-                    FileStream c = File.Create(path3);
-                    StreamWriter sw = new StreamWriter(c);
+                    FileStream markerFile = File.Create(speedPath);
+                    StreamWriter sw = new StreamWriter(markerFile);
 
                     sw.WriteLine("What are you doing poking around here? How silly. Thanks for playing my game, though.");
 
                     sw.Close();
-                    c.Close();
+                    markerFile.Close();
                 }
 
                 // The field order here is the format that Initialize reads back. Change both
                 // together.
-                FileStream command = File.Create(Path);
-                BinaryWriter bWriter = new BinaryWriter(command);
+                FileStream scoreFile = File.Create(scorePath);
+                BinaryWriter writer = new BinaryWriter(scoreFile);
 
-                bWriter.Write(menuHintsShown);
-                bWriter.Write((int)lastSelectedMenu);
-                bWriter.Write(speedModeOn);
+                writer.Write(menuHintsShown);
+                writer.Write((int)lastSelectedMenu);
+                writer.Write(speedModeOn);
                 // The float radius is truncated to an Int32, so 120.7 is stored as 120.
-                bWriter.Write((int)mouseSelectionRadius);
-                bWriter.Write(numGamesWon);
+                writer.Write((int)mouseSelectionRadius);
+                writer.Write(numGamesWon);
 
                 for (int i = 0; i < 15; i++)
                 {
-                    bWriter.Write(highscores[i]);
-                    bWriter.Write(beaten[i]);
+                    writer.Write(highscores[i]);
+                    writer.Write(beaten[i]);
                 }
 
-                bWriter.Close();
-                command.Close();
+                writer.Close();
+                scoreFile.Close();
             }
             catch
             {
