@@ -87,9 +87,9 @@ namespace Aurora_2
                                 star.Highlight.setDirection(o.Position);
                                 star.Highlight.Alpha = 1;
                                 starHighlights.Add(star.Highlight);
-                                StarHighlight s2 = new StarHighlight(star.Position);
-                                s2.Alpha = star.Highlight.Alpha;
-                                star.Highlight = s2;
+                                StarHighlight freshHighlight = new StarHighlight(star.Position);
+                                freshHighlight.Alpha = star.Highlight.Alpha;
+                                star.Highlight = freshHighlight;
                             }
                         }
                         return;
@@ -123,9 +123,9 @@ namespace Aurora_2
                             star.Highlight.setDirection(o.Position);
                             star.Highlight.Alpha = 1;
                             starHighlights.Add(star.Highlight);
-                            StarHighlight s2 = new StarHighlight(star.Position);
-                            s2.Alpha = star.Highlight.Alpha;
-                            star.Highlight = s2;
+                            StarHighlight freshHighlight = new StarHighlight(star.Position);
+                            freshHighlight.Alpha = star.Highlight.Alpha;
+                            star.Highlight = freshHighlight;
                         }
                     }
                     return;
@@ -175,9 +175,9 @@ namespace Aurora_2
                     star.Highlight.setDirection(toGameVector(new Vector2(Mouse.GetState().X, Mouse.GetState().Y)));
                     star.Highlight.Alpha = 1;
                     starHighlights.Add(star.Highlight);
-                    StarHighlight s2 = new StarHighlight(star.Position);
-                    s2.Alpha = star.Highlight.Alpha;
-                    star.Highlight = s2;
+                    StarHighlight freshHighlight = new StarHighlight(star.Position);
+                    freshHighlight.Alpha = star.Highlight.Alpha;
+                    star.Highlight = freshHighlight;
                 }
             }
             
@@ -476,15 +476,15 @@ namespace Aurora_2
             // A new Random is created on each call, so it is seeded from the clock, and calls made
             // very close together can produce the same order.
             Random randomNum = new Random();
-            int holder = 0;
+            int pick = 0;
 
             // This empties the list that is passed in. Callers get the shuffled items back only
             // through the returned list.
             while (inputList.Count > 0)
             {
-                holder = randomNum.Next(0, inputList.Count);
-                result.Add(inputList[holder]);
-                inputList.RemoveAt(holder);
+                pick = randomNum.Next(0, inputList.Count);
+                result.Add(inputList[pick]);
+                inputList.RemoveAt(pick);
             }
 
             return result;
@@ -582,61 +582,61 @@ namespace Aurora_2
 
                 height = newHeight;
             }
-            int power;
+            int column;
             for (int i = 0; i < blueSunScores.Count; i++)
             {
-                Vector3 tmp = blueSunScores[i];
+                Vector3 marker = blueSunScores[i];
                 // Sun markers store their sample index in X. It is mapped to the rolled-down
                 // column by displayW/Count. With 1500 samples, index 750 becomes column 300.
-                power = (int)(tmp.X * displayW / blueScores.Count); // loses resolution here
+                column = (int)(marker.X * displayW / blueScores.Count); // loses resolution here
                 // When there are fewer samples than the display width, no rolling down took place,
                 // so the raw index is the column.
                 if (blueScores.Count < displayW)
-                    power = (int)tmp.X;
-                if (power >= displayW) // these shouldn't be needed, but present at 2am.
-                    power = displayW-1;
+                    column = (int)marker.X;
+                if (column >= displayW) // these shouldn't be needed, but present at 2am.
+                    column = displayW-1;
                 // This clamp keeps the lookup inside the list when there are fewer samples than
                 // the width.
-                if (power >= blueScores.Count)
-                    power = blueScores.Count - 1;
-                tmp.Y = ((float)blueScores[power] * (float)displayH / (float)largest);
+                if (column >= blueScores.Count)
+                    column = blueScores.Count - 1;
+                marker.Y = ((float)blueScores[column] * (float)displayH / (float)largest);
                 // X is rescaled only when the lists were rolled down, so markers line up with the
                 // compressed curve.
                 if (blueScores.Count > displayW)
-                    tmp.X *= ((float)displayW / (float)blueScores.Count);
-                blueSunScores[i] = tmp;
+                    marker.X *= ((float)displayW / (float)blueScores.Count);
+                blueSunScores[i] = marker;
             }
             for (int i = 0; i < redSunScores.Count; i++)
             {
-                Vector3 tmp = redSunScores[i];
+                Vector3 marker = redSunScores[i];
                 // The blue list count sets the scale for every team, so all score lists are
                 // assumed to be the same length.
-                power = (int)(tmp.X * displayW / blueScores.Count); // loses resolution here
+                column = (int)(marker.X * displayW / blueScores.Count); // loses resolution here
                 if (blueScores.Count < displayW)
-                    power = (int)tmp.X;
-                if (power >= displayW) // these shouldn't be needed, but present at 2am.
-                    power = displayW - 1;
-                if (power >= blueScores.Count)
-                    power = blueScores.Count - 1;
-                tmp.Y = ((float)redScores[power] * (float)displayH / (float)largest);
+                    column = (int)marker.X;
+                if (column >= displayW) // these shouldn't be needed, but present at 2am.
+                    column = displayW - 1;
+                if (column >= blueScores.Count)
+                    column = blueScores.Count - 1;
+                marker.Y = ((float)redScores[column] * (float)displayH / (float)largest);
                 if (blueScores.Count > displayW)
-                    tmp.X *= ((float)displayW / (float)blueScores.Count);
-                redSunScores[i] = tmp;
+                    marker.X *= ((float)displayW / (float)blueScores.Count);
+                redSunScores[i] = marker;
             }
             for (int i = 0; i < greenSunScores.Count; i++)
             {
-                Vector3 tmp = greenSunScores[i];
-                power = (int)(tmp.X * displayW / blueScores.Count); // loses resolution here
+                Vector3 marker = greenSunScores[i];
+                column = (int)(marker.X * displayW / blueScores.Count); // loses resolution here
                 if (blueScores.Count < displayW)
-                    power = (int)tmp.X;
-                if (power >= displayW) // these shouldn't be needed, but present at 2am.
-                    power = displayW - 1;
-                if (power >= blueScores.Count)
-                    power = blueScores.Count - 1;
-                tmp.Y = ((float)greenScores[power] * (float)displayH / (float)largest);
+                    column = (int)marker.X;
+                if (column >= displayW) // these shouldn't be needed, but present at 2am.
+                    column = displayW - 1;
+                if (column >= blueScores.Count)
+                    column = blueScores.Count - 1;
+                marker.Y = ((float)greenScores[column] * (float)displayH / (float)largest);
                 if (blueScores.Count > displayW)
-                    tmp.X *= ((float)displayW / (float)blueScores.Count);
-                greenSunScores[i] = tmp;
+                    marker.X *= ((float)displayW / (float)blueScores.Count);
+                greenSunScores[i] = marker;
             }
         }
     }

@@ -528,10 +528,10 @@ namespace Aurora_2
             }
                 
 
-            Vector2 mouse2 = new Vector2(mouse.X, mouse.Y);
+            Vector2 newCursorPos = new Vector2(mouse.X, mouse.Y);
 
             // Idle time builds only while the cursor stays on exactly the same pixel.
-            if (mouse2 == cursorPos)
+            if (newCursorPos == cursorPos)
             {
                 cursorIdleTime += gameTime.ElapsedGameTime.TotalSeconds;
             }
@@ -539,7 +539,7 @@ namespace Aurora_2
             {
                 cursorIdleTime = 0;
             }
-            cursorPos = mouse2;
+            cursorPos = newCursorPos;
 
 
             

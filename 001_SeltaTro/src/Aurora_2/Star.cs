@@ -426,9 +426,9 @@ namespace Aurora_2
                     // Both points go through the same world-to-screen transform. The selection
                     // radius is therefore measured in screen pixels and covers the same on-screen
                     // area at any zoom.
-                    Vector2 adjustedpos = (position + Aurora.center) / (float)Aurora.zoom + Aurora.resOffset;
-                    Vector2 adjustedPos = (Aurora.orderSource + Aurora.center) / (float)Aurora.zoom + Aurora.resOffset;
-                    targeted = Vector2.Distance(adjustedpos, adjustedPos) < Aurora.mouseSelectionRadius;
+                    Vector2 starScreenPos = (position + Aurora.center) / (float)Aurora.zoom + Aurora.resOffset;
+                    Vector2 orderSourceScreenPos = (Aurora.orderSource + Aurora.center) / (float)Aurora.zoom + Aurora.resOffset;
+                    targeted = Vector2.Distance(starScreenPos, orderSourceScreenPos) < Aurora.mouseSelectionRadius;
                    }
                 else
                 {
@@ -574,7 +574,7 @@ namespace Aurora_2
                 {
                     for (int x = 0; x < lockedOnPartners.Values.Count; x++)
                     {
-                        bool re = false;
+                        bool partnerDied = false;
                         Vector2 dif = (lockedOnPartners.Values.ToList())[x].Position - position;
                         speed += dif * 0.003f;
                         speed *= 0.95f;
@@ -604,9 +604,9 @@ namespace Aurora_2
                                 // must lose the pre-hit value, not what is left. For example, 3
                                 // against 5 leaves this star at -2, clamped to 0, and the partner
                                 // at 5 - 3 = 2.
-                                int temppower = power;
+                                int powerBeforeHit = power;
                                 power -= (lockedOnPartners.Values.ToList())[x].Power;
-                                lockedOnPartners.Values.ToList()[x].Power -= temppower;
+                                lockedOnPartners.Values.ToList()[x].Power -= powerBeforeHit;
 
                                 if (power < 0)
                                     power = 0;
@@ -631,7 +631,7 @@ namespace Aurora_2
                                     // grid registration are then released, so nothing else will
                                     // find it.
                                     untargetDeadStar(lockedOnPartners.Values.ToList()[x], frame);
-                                    re = true;
+                                    partnerDied = true;
 
                                     if (lockedOnPartners.Count == 0)
                                     {
@@ -656,7 +656,7 @@ namespace Aurora_2
                             }
                         }
                         Star star = (lockedOnPartners.Values.ToList())[x];
-                        if (re)
+                        if (partnerDied)
                         {
                             lockedOnPartners.Remove(star.ID);
                             if (lockedOnPartners.Count == 0)
@@ -1399,7 +1399,7 @@ namespace Aurora_2
         {
             for (int x = 0; x < lockedOnPartners.Values.Count; x++)
             {
-                bool re = false;
+                bool partnerDied = false;
                 Vector2 dif = (lockedOnPartners.Values.ToList())[x].Position - position;
                 speed += dif * 0.003f;
                 speed *= 0.95f;
@@ -1418,9 +1418,9 @@ namespace Aurora_2
                             Aurora.backgroundFlashAlpha += 0.025f;
                         }
                         Aurora.clashes.Add(new Clash(position, Math.Min(power, (lockedOnPartners.Values.ToList())[x].Power) * 1.5f, faction.FactionColor, lockedOnPartners.Values.ToList()[x].MyFaction.FactionColor));
-                        int temppower = power;
+                        int powerBeforeHit = power;
                         power -= (lockedOnPartners.Values.ToList())[x].Power;
-                        lockedOnPartners.Values.ToList()[x].Power -= temppower;
+                        lockedOnPartners.Values.ToList()[x].Power -= powerBeforeHit;
 
                         if (power < 0)
                             power = 0;
@@ -1441,7 +1441,7 @@ namespace Aurora_2
                         if (lockedOnPartners.Values.ToList()[x].Power <= 0)
                         {
                             untargetDeadStar(lockedOnPartners.Values.ToList()[x], frame);
-                            re = true;
+                            partnerDied = true;
 
                             if (lockedOnPartners.Count == 0)
                             {
@@ -1463,7 +1463,7 @@ namespace Aurora_2
                     }
                 }
                 Star star = (lockedOnPartners.Values.ToList())[x];
-                if (re)
+                if (partnerDied)
                 {
                     lockedOnPartners.Remove(star.ID);
                     if (lockedOnPartners.Count == 0)
