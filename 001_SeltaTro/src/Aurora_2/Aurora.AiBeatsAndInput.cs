@@ -843,7 +843,7 @@ namespace Aurora_2
             double thisSixteenthPortion = elapsedSeconds % (beatSeconds / 16);
             sunSoundStarting = false;
             sunGrowSoundStarting = false;
-            sunGrowSoundStarting2 = false;
+            sunHitSoundStarting = false;
             starSoundStarting = false;
             beatFull = false;
             beatHalf = false;

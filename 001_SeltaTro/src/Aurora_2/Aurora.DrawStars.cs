@@ -135,7 +135,7 @@ namespace Aurora_2
         public static bool beatSixteenth = false;
 		public static bool sunSoundStarting = false;
 		public static bool sunGrowSoundStarting = false;
-		public static bool sunGrowSoundStarting2 = false;
+		public static bool sunHitSoundStarting = false;
 		public static bool starSoundStarting = false;
 		
         public static float zoomVolumeCoefficient = 1;

@@ -791,13 +791,13 @@ namespace Aurora_2
                                     else
                                     {
                                         myOrder.TargetSun.Health -= power;
-                                        if (!Aurora.sunGrowSoundStarting2)
+                                        if (!Aurora.sunHitSoundStarting)
                                         {
                                             if (Aurora.isOnScreen(position))
                                                 Aurora.sHitSun.Play(Aurora.zoomVolumeCoefficient, -(1 - myOrder.TargetSun.Health / 100), 0);
                                             else
                                                 Aurora.sHitSun.Play(Aurora.zoomVolumeCoefficient * 0.5f, -(1 - myOrder.TargetSun.Health / 100), 0);
-                                            Aurora.sunGrowSoundStarting2 = true;
+                                            Aurora.sunHitSoundStarting = true;
                                         }
                                     }
                                     Color c = Color.White;
@@ -1585,13 +1585,13 @@ namespace Aurora_2
                             else
                             {
                                 myOrder.TargetSun.Health -= power;
-                                if (!Aurora.sunGrowSoundStarting2)
+                                if (!Aurora.sunHitSoundStarting)
                                 {
                                     if (Aurora.isOnScreen(position))
                                         Aurora.sHitSun.Play(Aurora.zoomVolumeCoefficient, -(1 - myOrder.TargetSun.Health / 100), 0);
                                     else
                                         Aurora.sHitSun.Play(Aurora.zoomVolumeCoefficient * 0.5f, -(1 - myOrder.TargetSun.Health / 100), 0);
-                                    Aurora.sunGrowSoundStarting2 = true;
+                                    Aurora.sunHitSoundStarting = true;
                                 }
                             }
                             Color c = Color.White;
