@@ -215,8 +215,7 @@ namespace Aurora_2
             {
                 // highscores is indexed by currentLevel, so it needs an entry for every level
                 // number that can be reached.
-                int index = currentLevel;
-                int currentRecord = highscores[index];
+                int currentRecord = highscores[currentLevel];
                 // The round time is the later of the green and red defeat times, meaning when the
                 // last enemy fell.
                 double currentTime = scoreData.greenDefeated;
