@@ -141,12 +141,12 @@ namespace Aurora_2
                     dir.Normalize();
                     speed += dir * 0.01f;
 
-                    float dist = Vector2.DistanceSquared(position, myOrder.Position);
+                    float distSquared = Vector2.DistanceSquared(position, myOrder.Position);
                     if (!arrived)
                     {
                         // Squared distance 100, so a star within 10 units of its title spot counts
                         // as arrived and halves its speed.
-                        if (dist < 100)
+                        if (distSquared < 100)
                         {
                             arrived = true;
                             speed *= 0.5f;
@@ -154,7 +154,7 @@ namespace Aurora_2
                     }
                     else
                     {
-                        if (dist > 25)
+                        if (distSquared > 25)
                         {
                             // A settled star that drifts more than 5 units away is nudged back by
                             // moving its position directly, without touching its speed.
@@ -991,12 +991,12 @@ namespace Aurora_2
                             Star s = node.Value;
                             if (!s.MyFaction.Equals(faction) && !s.dead)
                             {
-                                float dist = Vector2.DistanceSquared(position, s.position);
+                                float distSquared = Vector2.DistanceSquared(position, s.position);
                                 // 10000 is the squared lock range, a radius of 100 units. The lock
                                 // is recorded on both stars, keyed by ID, so a repeated lock on
                                 // the same pair overwrites rather than duplicates. Returning right
                                 // away means at most one new partner is taken per update.
-                                if (dist < 10000)
+                                if (distSquared < 10000)
                                 {
                                     lockedOn = true;
                                     s.LockedOn = true;
@@ -1021,8 +1021,8 @@ namespace Aurora_2
                                 Star s = node.Value;
                                 if (!s.MyFaction.Equals(faction) && !s.dead)
                                 {
-                                    float dist = Vector2.DistanceSquared(position, s.position);
-                                    if (dist < 10000)
+                                    float distSquared = Vector2.DistanceSquared(position, s.position);
+                                    if (distSquared < 10000)
                                     {
                                         lockedOn = true;
                                         s.LockedOn = true;
@@ -1048,8 +1048,8 @@ namespace Aurora_2
                                 Star s = node.Value;
                                 if (!s.MyFaction.Equals(faction) && !s.dead)
                                 {
-                                    float dist = Vector2.DistanceSquared(position, s.position);
-                                    if (dist < 10000)
+                                    float distSquared = Vector2.DistanceSquared(position, s.position);
+                                    if (distSquared < 10000)
                                     {
                                         lockedOn = true;
                                         s.LockedOn = true;
@@ -1077,8 +1077,8 @@ namespace Aurora_2
                                     Star s = node.Value;
                                     if (!s.MyFaction.Equals(faction) && !s.dead)
                                     {
-                                        float dist = Vector2.DistanceSquared(position, s.position);
-                                        if (dist < 10000)
+                                        float distSquared = Vector2.DistanceSquared(position, s.position);
+                                        if (distSquared < 10000)
                                         {
                                             lockedOn = true;
                                             s.LockedOn = true;
@@ -1106,8 +1106,8 @@ namespace Aurora_2
                                     Star s = node.Value;
                                     if (!s.MyFaction.Equals(faction) && !s.dead)
                                     {
-                                        float dist = Vector2.DistanceSquared(position, s.position);
-                                        if (dist < 10000)
+                                        float distSquared = Vector2.DistanceSquared(position, s.position);
+                                        if (distSquared < 10000)
                                         {
                                             lockedOn = true;
                                             s.LockedOn = true;
@@ -1135,8 +1135,8 @@ namespace Aurora_2
                                     Star s = node.Value;
                                     if (!s.MyFaction.Equals(faction) && !s.dead)
                                     {
-                                        float dist = Vector2.DistanceSquared(position, s.position);
-                                        if (dist < 10000)
+                                        float distSquared = Vector2.DistanceSquared(position, s.position);
+                                        if (distSquared < 10000)
                                         {
                                             lockedOn = true;
                                             s.LockedOn = true;
@@ -1163,8 +1163,8 @@ namespace Aurora_2
                                     Star s = node.Value;
                                     if (!s.MyFaction.Equals(faction) && !s.dead)
                                     {
-                                        float dist = Vector2.DistanceSquared(position, s.position);
-                                        if (dist < 10000)
+                                        float distSquared = Vector2.DistanceSquared(position, s.position);
+                                        if (distSquared < 10000)
                                         {
                                             lockedOn = true;
                                             s.LockedOn = true;
@@ -1189,8 +1189,8 @@ namespace Aurora_2
                                 Star s = node.Value;
                                 if (!s.MyFaction.Equals(faction) && !s.dead)
                                 {
-                                    float dist = Vector2.DistanceSquared(position, s.position);
-                                    if (dist < 10000)
+                                    float distSquared = Vector2.DistanceSquared(position, s.position);
+                                    if (distSquared < 10000)
                                     {
                                         lockedOn = true;
                                         s.LockedOn = true;
@@ -1215,8 +1215,8 @@ namespace Aurora_2
                                 Star s = node.Value;
                                 if (!s.MyFaction.Equals(faction) && !s.dead)
                                 {
-                                    float dist = Vector2.DistanceSquared(position, s.position);
-                                    if (dist < 10000)
+                                    float distSquared = Vector2.DistanceSquared(position, s.position);
+                                    if (distSquared < 10000)
                                     {
                                         lockedOn = true;
                                         s.LockedOn = true;
@@ -1710,8 +1710,8 @@ namespace Aurora_2
                         Star s = node.Value;
                         if (!s.MyFaction.Equals(faction) && !s.dead)
                         {
-                            float dist = Vector2.DistanceSquared(position, s.position);
-                            if (dist < 10000)
+                            float distSquared = Vector2.DistanceSquared(position, s.position);
+                            if (distSquared < 10000)
                             {
                                 // Returns false on a lock, not on a miss. ProximityDetection stops
                                 // scanning as soon as any cell returns false.
