@@ -55,7 +55,7 @@ namespace Aurora_2
         public bool Update(long frame)
         {
             rotation += 0.002f;
-            rotation %= 6.28318548f;
+            rotation %= MathHelper.TwoPi;
             glowAlpha = MathHelper.Clamp(glowAlpha - 0.01f, 0f, 1f);
             dyingAlpha = MathHelper.Clamp(dyingAlpha - 0.01f, 0f, 1f);
             backgroundHighlightAlpha = MathHelper.Clamp(backgroundHighlightAlpha + (Targeted ? 0.1f : -0.1f), 0f, 1f);

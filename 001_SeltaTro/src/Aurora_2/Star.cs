@@ -494,7 +494,7 @@ namespace Aurora_2
                     rotation += 0.25f;
                 // Wraps rotation to one full turn in radians, so the float keeps its precision
                 // over long games.
-                rotation %= 6.28318548f;
+                rotation %= MathHelper.TwoPi;
 
                 if (!canceloutmovement)
                 {
@@ -1310,7 +1310,7 @@ namespace Aurora_2
             rotation += rotSpeed;
             if (lockedOn)
                 rotation += 0.25f;
-            rotation %= 6.28318548f;
+            rotation %= MathHelper.TwoPi;
 
             if (!canceloutmovement)
             {

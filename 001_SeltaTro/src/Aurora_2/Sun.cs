@@ -85,7 +85,7 @@ namespace Aurora_2
             }
 
             rotation += 0.002f;
-            rotation %= 6.28318548f;
+            rotation %= MathHelper.TwoPi;
             Scale += (ScaleStatic - Scale) * 0.05f;
 
             backgroundHighlightAlpha = Fade(backgroundHighlightAlpha, Targeted, 0.1f);
