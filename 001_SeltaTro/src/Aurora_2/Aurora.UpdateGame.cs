@@ -199,9 +199,9 @@ namespace Aurora_2
                             if (s.Power < s.MaxPower)
                             {
                                 s.Power = s.MaxPower - 1;
-                                s.Growth = 100;
+                                s.Growth = s.NextGrowthCost;
                             }
-                            s.Health = 100;
+                            s.Health = s.MaxHealth;
                         }
                 }
             }
@@ -405,7 +405,7 @@ namespace Aurora_2
                     if (endingfinale && ns.MaxPower > 1)
                     {
                         ns.Power = ns.MaxPower - 1;
-                        ns.Growth = 100;
+                        ns.Growth = ns.NextGrowthCost;
                     }
                     if (!endingfinale)
                     {

@@ -692,7 +692,7 @@ namespace Aurora_2
                             // needs it still set. The random kick scatters the stars that were
                             // waiting there.
                             if ((!myOrder.TargetSun.MyFaction.Equals(faction) && myOrder.TargetSun.Health < 0) ||
-                                (myOrder.TargetSun.MyFaction.Equals(faction) && myOrder.TargetSun.Growth >= 100))
+                                (myOrder.TargetSun.MyFaction.Equals(faction) && myOrder.TargetSun.Growth >= myOrder.TargetSun.NextGrowthCost))
                             {
                                 cancelOrdersOnMySun();
                                 myOrder = null;
@@ -720,10 +720,10 @@ namespace Aurora_2
                                     {
                                         // A damaged friendly sun is healed first. Growth only
                                         // starts once health is back at 100.
-                                        if (myOrder.TargetSun.Health < 100)
+                                        if (myOrder.TargetSun.Health < myOrder.TargetSun.MaxHealth)
                                         {
                                             myOrder.TargetSun.Health += power;
-                                            if (myOrder.TargetSun.Health >= 100)
+                                            if (myOrder.TargetSun.Health >= myOrder.TargetSun.MaxHealth)
                                             {
                                                 // When the sun reaches full health, same-faction
                                                 // stars still bound for it are released. Those
@@ -731,7 +731,7 @@ namespace Aurora_2
                                                 // scattered. The rest get a plain position order at
                                                 // the sun, which releases them once they are within
                                                 // 200 units.
-                                                myOrder.TargetSun.Health = 100;
+                                                myOrder.TargetSun.Health = myOrder.TargetSun.MaxHealth;
 
                                                 foreach (Star s in faction.Stars)
                                                 {
@@ -751,10 +751,10 @@ namespace Aurora_2
                                         }
                                         else
                                         {
-                                            if (myOrder.TargetSun.Growth < 100)
+                                            if (myOrder.TargetSun.Growth < myOrder.TargetSun.NextGrowthCost)
                                             {
                                                 myOrder.TargetSun.Growth += power;
-                                                if (myOrder.TargetSun.Growth >= 100)
+                                                if (myOrder.TargetSun.Growth >= myOrder.TargetSun.NextGrowthCost)
                                                 {
                                                     if(Aurora.isOnScreen(myOrder.TargetSun.Position))
                                                         Aurora.sSunUpgrade.Play(Aurora.zoomVolumeCoefficient, 0, 0);
@@ -1499,7 +1499,7 @@ namespace Aurora_2
                 if (myOrder.TargetSun != null)
                 {
                     if ((!myOrder.TargetSun.MyFaction.Equals(faction) && myOrder.TargetSun.Health < 0) ||
-                        (myOrder.TargetSun.MyFaction.Equals(faction) && myOrder.TargetSun.Growth >= 100))
+                        (myOrder.TargetSun.MyFaction.Equals(faction) && myOrder.TargetSun.Growth >= myOrder.TargetSun.NextGrowthCost))
                     {
                         cancelOrdersOnMySun();
                         myOrder = null;
@@ -1520,12 +1520,12 @@ namespace Aurora_2
                         {
                             if (myOrder.TargetSun.MyFaction.Equals(faction))
                             {
-                                if (myOrder.TargetSun.Health < 100)
+                                if (myOrder.TargetSun.Health < myOrder.TargetSun.MaxHealth)
                                 {
                                     myOrder.TargetSun.Health += power;
-                                    if (myOrder.TargetSun.Health >= 100)
+                                    if (myOrder.TargetSun.Health >= myOrder.TargetSun.MaxHealth)
                                     {
-                                        myOrder.TargetSun.Health = 100;
+                                        myOrder.TargetSun.Health = myOrder.TargetSun.MaxHealth;
 
                                         foreach (Star s in faction.Stars)
                                         {
@@ -1545,10 +1545,10 @@ namespace Aurora_2
                                 }
                                 else
                                 {
-                                    if (myOrder.TargetSun.Growth < 100)
+                                    if (myOrder.TargetSun.Growth < myOrder.TargetSun.NextGrowthCost)
                                     {
                                         myOrder.TargetSun.Growth += power;
-                                        if (myOrder.TargetSun.Growth >= 100)
+                                        if (myOrder.TargetSun.Growth >= myOrder.TargetSun.NextGrowthCost)
                                         {
                                             if (Aurora.isOnScreen(myOrder.TargetSun.Position))
                                                 Aurora.sSunUpgrade.Play(Aurora.zoomVolumeCoefficient, 0, 0);
