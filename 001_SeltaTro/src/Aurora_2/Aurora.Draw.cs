@@ -98,7 +98,7 @@ namespace Aurora_2
                             zero = "0";
                         }
                         // Below one hour the time is rebuilt as m:ss, for example 754 s becomes
-                        // "12:34". From 3600 s up, the TimeSpan.ToString text from line 69 is
+                        // "12:34". From 3600 s up, the TimeSpan.ToString text set above is
                         // kept, for example 3725 s becomes "01:02:05".
                         if (highscores[2] < 3600)
                         {
@@ -288,8 +288,8 @@ namespace Aurora_2
                     }
 
                     // With the speed mode line present, the arrow buttons' boxes are 60 px tall,
-                    // covering y from 160 to 220. Without it, lines 258 and 535 move them up 30 px
-                    // to y from 130 to 190, together with the drawn buttons (200 versus 170).
+                    // covering y from 160 to 220. Without it, the hit boxes here and in Update move up
+                    // 30 px to y from 130 to 190, together with the drawn buttons (200 versus 170).
                     if (cursorPos.X > 70 + Xresolution / 2 && cursorPos.X < 230 + Xresolution / 2 && cursorPos.Y > 160 + Yresolution / 2 && cursorPos.Y < 220 + Yresolution / 2)
                     {
                         // During a transition the button stays white only if the menu being
@@ -870,8 +870,8 @@ namespace Aurora_2
                         }
                         if (cursorPos.X > -230 + Xresolution / 2 && cursorPos.X < -70 + Xresolution / 2 && cursorPos.Y > 160 + Yresolution / 2 && cursorPos.Y < 220 + Yresolution / 2)
                         {
-                            // The target list here differs from the one in the unlocked branch at
-                            // line 703.
+                            // The target list here differs from the one in the unlocked branch
+                            // above.
                             if (!stateChanging || newState == MenuState.EasyMenu || newState == MenuState.MediumMenu)
                             {
                                 backarrowcol = Color.White;
