@@ -1024,8 +1024,8 @@ namespace Aurora_2
                 {
                     foreach (Sun s in f.Suns)
                     {
-                        float distanceFromCursor = Vector2.DistanceSquared(toGameVector(cursorPos), s.Position);
-                        if (distanceFromCursor < cursorRange)
+                        float distSquaredFromCursor = Vector2.DistanceSquared(toGameVector(cursorPos), s.Position);
+                        if (distSquaredFromCursor < cursorRange)
                         {
                             // Suns owned by the player are highlighted only when they can still
                             // grow or be repaired. Other suns are always highlighted.
@@ -1047,8 +1047,8 @@ namespace Aurora_2
                 }
                 foreach (Seed s in seeds)
                 {
-                    float distanceFromCursor = Vector2.DistanceSquared(toGameVector(cursorPos), s.Position);
-                    if (distanceFromCursor < cursorRange)
+                    float distSquaredFromCursor = Vector2.DistanceSquared(toGameVector(cursorPos), s.Position);
+                    if (distSquaredFromCursor < cursorRange)
                     {
                         s.Targeted = true;
                     }

@@ -127,10 +127,10 @@ namespace Aurora_2
                     speed += rando * 0.075f;
                 }
 
-                float mag = speed.LengthSquared();
+                float speedSquared = speed.LengthSquared();
                 // A squared speed of 25 limits speed to 5 units per frame, with a gentle 0.5%
                 // brake above it.
-                if (mag > 25)
+                if (speedSquared > 25)
                 {
                     speed *= 0.995f;
                 }
@@ -349,9 +349,9 @@ namespace Aurora_2
                     }
                 }
 
-                float mag = speed.LengthSquared();
+                float speedSquared = speed.LengthSquared();
                 // Outside the title the cap is a squared speed of 50, about 7.07 units per frame.
-                if (mag > 50)
+                if (speedSquared > 50)
                 {
                     speed *= 0.995f;
                 }
