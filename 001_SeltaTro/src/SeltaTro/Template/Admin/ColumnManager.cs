@@ -71,13 +71,10 @@ namespace SeltaTro.Template.Admin
                     if (PopupDlg.ShowPanel(f) == DialogResult.Cancel)
                         return;
 
-                    foreach (object obj in listBox1.Items)
+                    if (f.ColumnName != listBox1.Text && listBox1.Items.Contains(f.ColumnName))
                     {
-                        if ((string)obj == f.ColumnName && (string)obj != listBox1.Text)
-                        {
-                            ErrorDialog.ShowError(string.Format("A column named '{0}' already exists.", f.ColumnName));
-                            return;
-                        }
+                        ErrorDialog.ShowError(string.Format("A column named '{0}' already exists.", f.ColumnName));
+                        return;
                     }
 
                     string sql = "UPDATE [Columns] SET [Name]=@Param1, [DataType]=@Param2, [MaxLength]=@Param3 WHERE [Oid]=@Param4";
@@ -150,13 +147,10 @@ namespace SeltaTro.Template.Admin
                         return;
 
                     // The editor may have renamed the column, so the name is checked again.
-                    foreach (object obj in listBox1.Items)
+                    if (listBox1.Items.Contains(f.ColumnName))
                     {
-                        if ((string)obj == f.ColumnName)
-                        {
-                            ErrorDialog.ShowError(string.Format("A column named '{0}' already exists.", f.ColumnName));
-                            return;
-                        }
+                        ErrorDialog.ShowError(string.Format("A column named '{0}' already exists.", f.ColumnName));
+                        return;
                     }
 
                     string sql = "INSERT INTO [Columns] ([Oid], [Table], [Name], [DataType], [MaxLength]) VALUES (@Param1, @Param2, @Param3, @Param4, @Param5)";
