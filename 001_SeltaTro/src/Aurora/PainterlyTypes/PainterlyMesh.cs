@@ -74,16 +74,7 @@ namespace Aurora.PainterlyTypes
         public void updateMeshData(PlanktonMesh planktonMesh, Accelerator accelerator)
         {
             // All per-vertex and per-face lists are rebuilt so they match the new counts.
-            this.HalfEdges.Dispose();
-            this.Vertices.Dispose();
-            this.MotionVectors?.Dispose();
-            this.ActiveRange?.Dispose();
-            this.SpatialHash?.Dispose();
-            this.InputVariables?.Dispose();
-            this.Faces?.Dispose();
-            this.FaceNormals?.Dispose();
-            this.Normals?.Dispose();
-            this.deviceVerts?.Dispose();
+            Dispose();
             this.HalfEdges = new PainterlyHalfEdgeList(planktonMesh, accelerator);
             this.Vertices = new PainterlyVertexList(planktonMesh, accelerator);
             this.MotionVectors = new MontionVectorList(planktonMesh, accelerator);
