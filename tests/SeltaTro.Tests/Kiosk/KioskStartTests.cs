@@ -29,14 +29,15 @@ namespace SeltaTro.Tests.Kiosk
                     new object[] { "Action", Actions.Assign, "Value", "HELLO", "Variable", "FRONT_LABEL" },
                     new object[] { "Action", Actions.NumericKeyboard, "Caption", "WEIGHT", "Variable", "WEIGHT" },
                     new object[] { "Action", Actions.Gallery, "Caption", "TRUCK", "Variable", "TRUCK", "Table", trucks, "DisplayMember", "PLATE" },
+                    new object[] { "Action", Actions.Picklist, "Caption", "TRAILER", "Variable", "TRAILER", "Table", trucks, "DisplayMember", "PLATE" },
                     new object[] { "Action", Actions.Compare, "Variable", "WEIGHT", "ValueMember", "1000", "Value", "3", "OnSuccess", heavy, "OnFail", light },
                     new object[] { "Action", Actions.Dialog, "Caption", "TICKET", "Value", "@FRONT_LABEL @LOAD", "Variable", "CHOICE" },
                     new object[] { "Action", Actions.Confirm });
-                app.Insert("Items", "Step", weigh[5], "Index", 1, "Caption", "PRINT", "Value", "P");
-                app.Insert("Items", "Step", weigh[5], "Index", 2, "Caption", "SKIP", "Value", "S");
+                app.Insert("Items", "Step", weigh[6], "Index", 1, "Caption", "PRINT", "Value", "P");
+                app.Insert("Items", "Step", weigh[6], "Index", 2, "Caption", "SKIP", "Value", "S");
                 string[] confirmed = { "WEIGHT", "TRUCK", "LOAD", "CHOICE" };
                 for (int i = 0; i < confirmed.Length; i++)
-                    app.Insert("Items", "Step", weigh[6], "Index", i, "Caption", confirmed[i]);
+                    app.Insert("Items", "Step", weigh[7], "Index", i, "Caption", confirmed[i]);
                 byte[] icon;
                 using (var bitmap = new Bitmap(4, 4))
                 using (var png = new MemoryStream())
@@ -73,6 +74,13 @@ namespace SeltaTro.Tests.Kiosk
                         Assert.Equal(new[] { "AB123", "CD456" }, Panels.Find<SeltaTro.Controls.GalleryControl>(gallery).Items.Select(i => i.Caption));
                         Panels.Pick(gallery, "CD456");
                     });
+                    Ui.Run(() =>
+                    {
+                        var list = Panels.Front<ucList>(runner);
+                        Panels.Find<ListBox>(list).SelectedIndex = 0;
+                        Panels.Press(list, "OK");
+                    });
+                    Assert.Equal("AB123", ((DataRow)KioskApp.Variable("TRAILER"))["PLATE"]);
                     Assert.Equal("HEAVY", KioskApp.Variable("LOAD"));
                     Ui.Run(() =>
                     {

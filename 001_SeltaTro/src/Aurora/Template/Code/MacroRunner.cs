@@ -1699,27 +1699,17 @@ namespace Aurora.Template.Code
                 return;
             DataTable Entries = this.GetData();
             if (Entries == null || Entries.Rows.Count < 1)
+            {
+                NextStep();
                 return;
+            }
             object tmp = SeltaTro.Template.Application.ZendaliaApplication.GetValue(Current.Variable);
             string NextMacro = String.Empty;
             if (Current.OnSuccess != Guid.Empty)
                 NextMacro = this.GetMacroName(Current.OnSuccess);
-            tmp = null;
-            if (tmp == null)
-                throw new EAbort();
-            if (NextMacro == (string)tmp)
-            {
-                try
-                {
-                    Success();
-                }
-                catch (EAbort)
-                {
-                    System.Diagnostics.Trace.WriteLine(String.Format("Aborted '{0}'", NextMacro));
-                }
-            }
-            else
-                SeltaTro.Template.Application.ZendaliaApplication.SetValue(Current.Variable, tmp);
+            // The list answers through CompleteStep, which stores the chosen row in the variable
+            // and moves on, as DynamicGallery's list does.
+            ucMacroRunner.Instance.ShowList(Entries, Current.Caption, Current.DisplayMember, null, this.GetDisplayMember(tmp), NextMacro);
         }
         /// <summary>
         /// Prints the named template as a text ticket, on the aux printer first (its errors are
