@@ -123,7 +123,7 @@ namespace SeltaTro.Serial
                         FormatCursor++)
                 {
                     // Format syntax: {name} captures, {{ is a literal brace, and any other
-                    // character is skipped one for one.
+                    // character must match the input one for one.
                     if (Item.Format[FormatCursor] == '{')
                     {
                         if (((Item.Format.Length > (FormatCursor + 1))
@@ -179,8 +179,12 @@ namespace SeltaTro.Serial
                     }
                     else
                     {
-                        // Literal characters here are skipped by position without comparing them
-                        // to the input.
+                        // A literal character must match the input at this position, or the
+                        // macro is not run.
+                        if (Item.Buffer[InStart] != Item.Format[FormatCursor])
+                        {
+                            return;
+                        }
                         InStart += 1;
                         // Stops once the literals use up the input before the format ends, so the
                         // macro is not run.
