@@ -556,9 +556,8 @@ namespace SeltaTro.Utility
             if (String.IsNullOrEmpty(Settings)) return;
             using (MemoryStream ms = new MemoryStream())
             {
-                // Disposing the writer also closes the MemoryStream. Resetting Position and
-                // reading it afterwards throws ObjectDisposedException.
-                using (StreamWriter writer = new StreamWriter(ms))
+                // The writer leaves the MemoryStream open, so it can be rewound and read.
+                using (StreamWriter writer = new StreamWriter(ms, new System.Text.UTF8Encoding(false), 1024, true))
                 {
                     writer.Write(Settings);
                 }
