@@ -230,24 +230,23 @@ namespace Aurora.PainterlyTypes.PainterlyMeshTypes.Topology
         }
 
         /// <summary>
-        /// Here 1 marks a border vertex, which is the reverse of the flag the constructors set for
-        /// a Rhino mesh.
+        /// As in the constructors, 1 marks an interior vertex and 0 a border vertex.
         /// </summary>
         public void UpdateNakedVertices(Rhino.Geometry.Mesh m, Accelerator accelerator)
         {
             // Build a fresh one‑bit‑per‑vertex flag array
             hostNakedVertices = new int[m.Vertices.Count];
 
-            // Use Rhino to find open (border) edges; vertices belonging to one are flagged
+            // Use Rhino to find open (border) edges; vertices belonging to one are not flagged
             bool[] open = m.GetNakedEdgePointStatus();
 
-            // Parallel fill – 1 = open vertex, 0 = closed
+            // Parallel fill – 1 = closed (interior) vertex, 0 = open
             Parallel.For(0, m.Vertices.Count, i =>
             {
                 if (open[i])
-                    hostNakedVertices[i] = 1;
-                else
                     hostNakedVertices[i] = 0;
+                else
+                    hostNakedVertices[i] = 1;
             });
 
             // Replace the device buffer with the newly computed flags
