@@ -335,8 +335,8 @@ namespace Aurora.PainterlyGPU
 
         /// <summary>
         /// Splits the vertex range into 32 slices per sample, scans them in parallel, and joins the
-        /// per-thread buckets in slice order so the output stays sorted. Each slice stops at the
-        /// first false flag it finds. The incoming mouseIndices argument is replaced.
+        /// per-thread buckets in slice order so the output stays sorted. Each slice skips the
+        /// vertices whose flag is false. The incoming mouseIndices argument is replaced.
         /// </summary>
         public static List<int>[] processIndices(int vertCount, List<int>[] mouseIndices, bool[,] flags, List<Point3d> samples)
         {
@@ -367,7 +367,7 @@ namespace Aurora.PainterlyGPU
                     {
                         if (flags[i, s] == false)
                         {
-                            break;
+                            continue;
                         }
                         localBucket.Add(i);
                     }
