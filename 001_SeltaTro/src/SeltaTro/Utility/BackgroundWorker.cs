@@ -93,6 +93,11 @@ namespace SeltaTro.Utility
                 // skips it, but the flags are still reset.
                 DoWorkComplete();
             }
+            catch (System.Exception e)
+            {
+                // Left unhandled on a plain thread, the exception would end the whole process.
+                System.Diagnostics.Trace.WriteLine(e.ToString());
+            }
             finally
             {
                 // Because Invoke is synchronous, these resets happen after the completion handlers
