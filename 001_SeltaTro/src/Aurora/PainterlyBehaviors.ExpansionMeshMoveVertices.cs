@@ -182,7 +182,9 @@ namespace Aurora
                     // list. Only the first rebuildIndices.Count entries are filled and later read.
                     pts = new Point3d[rebuildIndices.Count];
                     rebuildIndices = rebuildIndices.Distinct().ToList();
-                    if (rTreeTest)
+                    // The R-tree is updated at the end whenever the GPU is off, so the old positions
+                    // are recorded then, whatever rTreeTest says.
+                    if (!enableGPU)
                     {
                         Parallel.For(0, rebuildIndices.Count, i =>
                         {
