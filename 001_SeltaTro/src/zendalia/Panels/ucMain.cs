@@ -1054,10 +1054,10 @@ namespace zendalia.Panels
             this.logoButton1.Name = "logoButton1";
             this.logoButton1.Size = new System.Drawing.Size(264, 64);
             this.logoButton1.TabIndex = 2;
-            this.logoButton1.TechPassword = "2835";
+            this.logoButton1.TechPassword = null;
             this.logoButton1.Text = "logoButton1";
             this.logoButton1.TimerDuration = 3;
-            this.logoButton1.UserPassword = "2050";
+            this.logoButton1.UserPassword = null;
             this.logoButton1.AfterPassword += new SeltaTro.Controls.LogoButton.LogoEventHandler(this.logoButton1_AfterPassword);
             this.logoButton1.BeforePassword += new SeltaTro.Controls.LogoButton.LogoEventHandler(this.logoButton1_BeforePassword);
             // 
