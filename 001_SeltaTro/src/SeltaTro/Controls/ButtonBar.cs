@@ -625,10 +625,6 @@ namespace SeltaTro.Controls{
             }
         }
 
-        /// <summary>
-        /// Only horizontal layout is drawn here; in vertical orientation nothing is drawn by this
-        /// method.
-        /// </summary>
         private void DrawButtons(Graphics g, Rectangle rect)
         {
             if (Items.Count == 0)
@@ -640,55 +636,65 @@ namespace SeltaTro.Controls{
             using (Brush textColorBrush = new SolidBrush(TextColorPressed))
             using (Brush foreColorBrush = new SolidBrush(ForeColor))
             {
-                if (Orientation == ButtonBarOrientation.Horizontal)
-                {
-                    // Each slot gets an equal share of rect.Width. Example: rect.Width 272 with 3
-                    // per page gives 90 pixels per slot; BorderWidth 0 leaves a button face 84
-                    // wide.
-                    int width = rect.Width / ButtonsPerPage;
+                // Each slot gets an equal share of rect.Width, or of rect.Height in a vertical
+                // bar. Example: rect.Width 272 with 3 per page gives 90 pixels per slot;
+                // BorderWidth 0 leaves a button face 84 wide.
+                bool horizontal = Orientation == ButtonBarOrientation.Horizontal;
+                int width = (horizontal ? rect.Width : rect.Height) / ButtonsPerPage;
 
+                if (horizontal)
+                {
                     back.Y = BorderWidth + 3;
                     back.Width = width - BorderWidth * 2 - 6;
                     back.Height = rect.Height - BorderWidth * 2 - 9;
+                }
+                else
+                {
+                    back.X = BorderWidth + 3;
+                    back.Width = rect.Width - BorderWidth * 2 - 9;
+                    back.Height = width - BorderWidth * 2 - 6;
+                }
 
-                    for (int i = 0; i < ButtonsPerPage; ++i)
+                for (int i = 0; i < ButtonsPerPage; ++i)
+                {
+                    // The last page may have fewer items than slots; empty slots are left
+                    // blank.
+                    if ((First + i) < Items.Count)
                     {
-                        // The last page may have fewer items than slots; empty slots are left
-                        // blank.
-                        if ((First + i) < Items.Count)
-                        {
+                        if (horizontal)
                             back.X = i * width + rect.Left + BorderWidth + 2;
+                        else
+                            back.Y = i * width + rect.Top + BorderWidth + 2;
 
-                            ButtonBarItem item = Items[First + i];
+                        ButtonBarItem item = Items[First + i];
 
-                            // A hidden item still takes its slot, so the positions of the others
-                            // do not move.
-                            if (item.Visible)
+                        // A hidden item still takes its slot, so the positions of the others
+                        // do not move.
+                        if (item.Visible)
+                        {
+                            SizeF size = g.MeasureString(item.Caption, Font);
+
+                            Rectangle image = new Rectangle();
+                            // The image is a square filling the height above the caption; a
+                            // tall font can make this height zero or negative.
+                            image.Height = back.Height - 4 - (int)size.Height;
+                            image.Width = image.Height;
+                            image.X = back.X + ((back.Width / 2) - (image.Width / 2));
+                            image.Y = back.Y + 2;
+
+                            if (item.IsDown)
                             {
-                                SizeF size = g.MeasureString(item.Caption, Font);
+                                GraphicsExtension.FillRoundedRectangle(g, pen, ButtonColorPressed, back, new Size(8, 8));
 
-                                Rectangle image = new Rectangle();
-                                // The image is a square filling the height above the caption; a
-                                // tall font can make this height zero or negative.
-                                image.Height = back.Height - 4 - (int)size.Height;
-                                image.Width = image.Height;
-                                image.X = back.X + ((back.Width / 2) - (image.Width / 2));
-                                image.Y = back.Y + 2;
+                                DrawButtonImage(g, item, image);
 
-                                if (item.IsDown)
-                                {
-                                    GraphicsExtension.FillRoundedRectangle(g, pen, ButtonColorPressed, back, new Size(8, 8));
+                                GraphicsExtension.Draw3DText(g, item.Caption, Font, textColorBrush, back, TextAlignment.BottomCenter, TextStyle, Offset, HighlightColor, ShadowColor, 0);
+                            }
+                            else
+                            {
+                                DrawButtonImage(g, item, image);
 
-                                    DrawButtonImage(g, item, image);
-
-                                    GraphicsExtension.Draw3DText(g, item.Caption, Font, textColorBrush, back, TextAlignment.BottomCenter, TextStyle, Offset, HighlightColor, ShadowColor, 0);
-                                }
-                                else
-                                {
-                                    DrawButtonImage(g, item, image);
-
-                                    GraphicsExtension.Draw3DText(g, item.Caption, Font, foreColorBrush, back, TextAlignment.BottomCenter, TextStyle, Offset, HighlightColor, ShadowColor, 0);
-                                }
+                                GraphicsExtension.Draw3DText(g, item.Caption, Font, foreColorBrush, back, TextAlignment.BottomCenter, TextStyle, Offset, HighlightColor, ShadowColor, 0);
                             }
                         }
                     }
@@ -751,8 +757,7 @@ namespace SeltaTro.Controls{
         }
 
         /// <summary>
-        /// The vertical arrows are never drawn disabled, and DrawButtons draws nothing for this
-        /// orientation.
+        /// The vertical arrows are never drawn disabled.
         /// </summary>
         private void DrawVerticalBar(Graphics g)
         {
@@ -775,6 +780,10 @@ namespace SeltaTro.Controls{
                 {
                     DrawArrow(g, new Rectangle(0, Height - 64, Width, 64), 3, ArrowColor);
                 }
+
+                // The buttons use the area between the two 64-pixel arrow strips, matching the
+                // hit-testing in GetButtonIndex.
+                DrawButtons(g, new Rectangle(0, 64, ClientRectangle.Width, ClientRectangle.Height - 128));
 
                 if ((BorderWidth > 0) && (BorderColor != Color.Transparent))
                 {
