@@ -640,19 +640,19 @@ namespace SeltaTro.Controls{
                 // bar. Example: rect.Width 272 with 3 per page gives 90 pixels per slot;
                 // BorderWidth 0 leaves a button face 84 wide.
                 bool horizontal = Orientation == ButtonBarOrientation.Horizontal;
-                int width = (horizontal ? rect.Width : rect.Height) / ButtonsPerPage;
+                int slotLength = (horizontal ? rect.Width : rect.Height) / ButtonsPerPage;
 
                 if (horizontal)
                 {
                     back.Y = BorderWidth + 3;
-                    back.Width = width - BorderWidth * 2 - 6;
+                    back.Width = slotLength - BorderWidth * 2 - 6;
                     back.Height = rect.Height - BorderWidth * 2 - 9;
                 }
                 else
                 {
                     back.X = BorderWidth + 3;
                     back.Width = rect.Width - BorderWidth * 2 - 9;
-                    back.Height = width - BorderWidth * 2 - 6;
+                    back.Height = slotLength - BorderWidth * 2 - 6;
                 }
 
                 for (int i = 0; i < ButtonsPerPage; ++i)
@@ -662,9 +662,9 @@ namespace SeltaTro.Controls{
                     if ((First + i) < Items.Count)
                     {
                         if (horizontal)
-                            back.X = i * width + rect.Left + BorderWidth + 2;
+                            back.X = i * slotLength + rect.Left + BorderWidth + 2;
                         else
-                            back.Y = i * width + rect.Top + BorderWidth + 2;
+                            back.Y = i * slotLength + rect.Top + BorderWidth + 2;
 
                         ButtonBarItem item = Items[First + i];
 
